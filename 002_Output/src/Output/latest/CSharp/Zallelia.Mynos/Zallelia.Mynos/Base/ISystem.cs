@@ -1,0 +1,10 @@
+using Zallelia.Mynos.Services;
+
+namespace Zallelia.Mynos
+{
+    public interface ISystem
+    {
+        void InitSystem(IGame game);
+        void UpdateSystem(float dt);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zallelia.Utilities
+{
+    public interface IDestructable
+    {
+        void Destroy();
+    }
+}

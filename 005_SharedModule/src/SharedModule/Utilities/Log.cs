@@ -1,0 +1,12 @@
+namespace Zallelia.Utilities
+{
+    public enum LogLevels
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal,
+        Off
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zallelia.Utilities
+{
+    public class SerializationUtils
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using Zallelia.Mynos.Attributes;
+
+namespace Zallelia.Mynos.EventData
+{
+	[Serializable]
+	[ActionDataType(MynosActionType.ADD_ACHIEVEMENT)]
+	public class AchievementData
+	{
+		public AchievementData ()
+		{
+			
+		}
+		
+		public AchievementData (string id)
+		{
+			AchievementId = id;
+		}
+		
+		public string AchievementId {
+			get;
+			set;
+		}
+	}
+}

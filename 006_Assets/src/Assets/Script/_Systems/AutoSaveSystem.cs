@@ -1,0 +1,84 @@
+using System;
+using System.Globalization;
+
+using UnityEngine;
+
+using Zallelia.Mynos;
+using Zallelia.Mynos.EventData;
+
+public class AutoSaveSystem : MynosSystem
+{
+	private const float minutesToSave = 10.0f;
+	
+	private float timeSinceLastSave = 0.0f;
+	
+	private bool counting = false;
+	
+	private const string autoSaveStateKey = "LastSavedAutoSaveName";
+	
+	public AutoSaveSystem()
+	{ }
+	
+	public override void InitSystem(IGame game)
+	{
+		base.InitSystem(game);
+		
+		Game.EventManager.RegisterListener(MynosEventType.EVENT_NEW_GAME, 					new EventManager.EventDelegate(OnStartTimer));
+		Game.EventManager.RegisterListener(MynosEventType.EVENT_SAVEGAME_LOADED, 			new EventManager.EventDelegate(OnStartTimer));
+		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_PAUSE_GAME, 		new EventManager.EventDelegate(OnPauseTimer));
+		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_CONTINUE_GAME, 		new EventManager.EventDelegate(OnContinueTimer));
+	}
+	
+	public override void UpdateSystem(float dt)
+	{
+		base.UpdateSystem(dt);
+		
+		if(counting)
+		{
+			timeSinceLastSave += dt;
+			if(timeSinceLastSave >= minutesToSave * 60)
+			{
+				timeSinceLastSave = 0.0f;
+				SaveGame(string.Empty);
+			}
+		}
+	}
+	
+	private void OnStartTimer(MynosEvent e)
+	{
+		timeSinceLastSave = 0.0f;
+		counting = true;
+	}
+	
+	private void OnPauseTimer(MynosEvent e)
+	{
+		counting = false;
+	}
+	
+	private void OnContinueTimer(MynosEvent e)
+	{
+		counting = true;	
+	}
+	
+	private void SaveGame(string savegameName)
+	{
+		savegameName = DateTime.Now.ToString("yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
+		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SAVEGAMESTATE, savegameName, "AutoSaveSystem.SaveGame");
+
+		string screenshotFilename = SavegameSystem.PathToSavegames + savegameName + ".png";
+		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SAVESCREENSHOT, screenshotFilename, "AutoSaveSystem.SaveGame");
+		
+		string prevSaveName = PlayerPrefs.GetString(autoSaveStateKey);
+		if(!prevSaveName.Equals(string.Empty))
+		{
+			DeleteGame(prevSaveName);
+		}
+		
+		PlayerPrefs.SetString(autoSaveStateKey, savegameName);
+	}
+
+	private void DeleteGame(string savegameName)
+	{
+		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_DELETE_SAVEGAME, savegameName, "AutoSaveSystem.DeleteGame");
+	}
+}

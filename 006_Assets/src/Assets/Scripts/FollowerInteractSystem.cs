@@ -1,0 +1,75 @@
+using UnityEngine;
+
+using Zallelia.Mynos;
+using Zallelia.Mynos.EventData;
+using Zallelia.Mynos.Util;
+
+public class FollowerInteractSystem : MynosSystem 
+{
+	private const int PositionFromCamera = 10;
+	private FollowerComponent follower;
+
+	private Vector3  lastFollowerPosition;
+	private bool followerPickedUp;
+	private EntityComponent followerPersecutee;
+
+	public FollowerInteractSystem () 
+	{
+	}
+	
+	public override void InitSystem(IGame game)
+	{
+		base.InitSystem(game);
+		Game.EventManager.RegisterListener(MynosActionType.FOLLOW, OnFollow);
+		Game.EventManager.RegisterListener(MynosEventType.ITEM_PICKEDUP, OnPickUp);
+		Game.EventManager.RegisterListener(MynosEventType.HOTSPOT_HOVERED, OnHotspotHovered);
+	}
+
+	public override void UpdateSystem(float dt)
+	{
+		base.UpdateSystem(dt);
+		if (followerPickedUp)
+		{
+			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+			follower.transform.position = ray.GetPoint(PositionFromCamera);
+		}
+	}
+
+	private void OnFollow(MynosEvent e)
+	{
+		IntIntData data = (IntIntData)e.EventData;
+		follower = Game.EntitySystem.GetEntity(data.FirstInt).GetComponent<FollowerComponent>();
+	}
+
+	private void OnPickUp(MynosEvent e)
+	{
+		if (follower != null)
+		{
+			if (followerPickedUp)
+			{
+				followerPickedUp = false;
+				follower.collider.enabled = true;
+				follower.Persecutee = followerPersecutee;
+				follower.transform.position = lastFollowerPosition;
+				IntIntData intData = new IntIntData(follower.EntityId, follower.Persecutee.EntityId);
+				Game.EventManager.QueueEvent(MynosActionType.FOLLOW, intData);
+				Game.EventManager.QueueEvent(MynosActionType.RESET_VERB, null);
+			}
+			else
+			{
+				followerPickedUp = true;
+				follower.collider.enabled = false;
+				lastFollowerPosition = follower.transform.position;
+				followerPersecutee = follower.Persecutee;
+				follower.Persecutee = null;
+				Game.EventManager.QueueEvent(MynosActionType.RESET_VERB, null);
+			}
+		}
+	}
+
+	private void OnHotspotHovered(MynosEvent e)
+	{
+		if(followerPickedUp)
+			Game.EventManager.QueueEvent(MynosEventType.HOTSPOT_CHECK_ABUSE, e.EventData);
+	}
+}

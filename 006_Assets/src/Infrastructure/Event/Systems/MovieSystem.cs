@@ -1,0 +1,296 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Zallelia.Mynos.Triggers;
+using Zallelia.Mynos.EventData;
+using System;
+
+public class MovieSystem : MynosSystem
+{
+    public const string MovieHDStateVarName = "VideoHD";
+
+    private MovieTexture movieTexture;
+    private bool paused;
+
+    Dictionary<int, MovieData> playingEntities = new Dictionary<int, MovieData>();
+    List<int> removables = new List<int>();
+
+    public MovieSystem()
+    {
+    }
+
+    public override void InitSystem(Zallelia.Mynos.IGame game)
+    {
+        base.InitSystem(game);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PLAY_MOVIE, OnPlayMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.STOP_MOVIE, OnStopMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PAUSE_RESUME_MOVIE, OnPauseMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PLAY_MOVIE_AT_ENTITY, OnPlayMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.STOP_MOVIE_AT_ENTITY, OnStopMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PAUSE_RESUME_MOVIE_AT_ENTITY, OnPauseMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SCENE, OnSceneChange);
+
+        ISettingsSystem settingSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
+        if (settingSystem != null)
+        {
+            MynosGameSettings mynosGameSettings = settingSystem.GetUserSettings<MynosGameSettings>("User");
+            if (mynosGameSettings == null) mynosGameSettings = settingSystem.GetDefaultSettings();
+
+            Game.EventManager.QueueEvent(
+                Zallelia.Mynos.MynosActionType.SET_BOOL_VAR,
+                new SetBoolActionData(MovieHDStateVarName, mynosGameSettings.GetVideoHD()),
+                "MovieSystem.InitSystem");
+        }
+
+
+    }
+
+    public override void UpdateSystem(float dt)
+    {
+        base.UpdateSystem(dt);
+        if (movieTexture != null && !movieTexture.isPlaying)
+        {
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
+                new SetIntActionData(
+                    ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
+                new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieTexture.name));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+        }
+
+        foreach (MovieData currentMovie in playingEntities.Values)
+        {
+            if (!currentMovie.Movie.isPlaying)
+            {
+                removables.Add(currentMovie.PlayingEntityID);
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
+                    new SetIntActionData(
+                        ReservedVariable.CurrentPlayingMovieEntity + "",
+                        currentMovie.PlayingEntityID));
+
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
+                    new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", currentMovie.Name));
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+            }
+        }
+
+        foreach (int id in removables)
+        {
+            playingEntities.Remove(id);
+        }
+
+        removables.Clear();
+    }
+
+    /// <summary>
+    /// Plays a video at the given path.
+    /// </summary>
+    private void OnPlayMovie(Zallelia.Mynos.MynosEvent e)
+    {
+        string movieName = e.EventData as string;
+        movieTexture = Resources.Load(movieName) as MovieTexture;
+        if (movieTexture != null)
+        {
+            if (!movieTexture.isPlaying)
+            {
+                movieTexture.Play();
+                paused = false;
+                
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, 
+                    new SetIntActionData(
+                        ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
+                    new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieName));
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_STARTED);
+            }
+        }
+        else
+        {
+            Debug.LogWarning(String.Format("Movie {0} could not be found.", movieName));
+        }
+    }
+
+    private void OnPlayMovieAtEntity(Zallelia.Mynos.MynosEvent e)
+    {
+        SetIntActionData data = (SetIntActionData)e.EventData;
+
+        GameObject entity = Game.EntitySystem.GetEntity(data.VariableValue);
+        MovieTexture clip = Resources.Load(data.VariableName) as MovieTexture;
+
+        if (entity == null)
+        {
+            Debug.LogError("Entity not found to play movie at: " + data.VariableValue);
+            return;
+        }
+        if (clip == null)
+        {
+            Debug.LogError("Movie file not found: " + data.VariableName);
+            return;
+        }
+
+        entity.renderer.material.mainTexture = clip;
+        (entity.renderer.material.mainTexture as MovieTexture).Play();
+
+        MovieData movieData = null;
+        int entityID = data.VariableValue;
+        if (playingEntities.ContainsKey(entityID))
+        {
+            movieData = playingEntities[entityID];
+        }
+        else
+        {
+            movieData = new MovieData();
+            movieData.PlayingEntityID = entityID;
+            playingEntities.Add(movieData.PlayingEntityID, movieData);
+        }
+        movieData.Name = data.VariableName;
+        movieData.Movie = entity.renderer.material.mainTexture as MovieTexture;
+
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
+            new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", movieData.PlayingEntityID));
+
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
+            new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieData.Name));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_STARTED);
+        
+    }
+
+    private void OnStopMovie(Zallelia.Mynos.MynosEvent e)
+    {
+        StopMovie();
+    }
+
+    private void OnStopMovieAtEntity(Zallelia.Mynos.MynosEvent e)
+    {
+        int entityID = (int) e.EventData;
+
+        StopMovieAtEntity(entityID);
+    }
+
+    private void OnPauseMovie(Zallelia.Mynos.MynosEvent e)
+    {
+        if (movieTexture != null)
+        {
+            if (paused)
+            {
+                movieTexture.Play();
+            }
+            else
+            {
+                movieTexture.Pause();
+            }
+            paused = !paused;
+        }
+    }
+
+    private void OnPauseMovieAtEntity(Zallelia.Mynos.MynosEvent e)
+    {
+        IntBoolData data = (IntBoolData)e.EventData;
+
+        GameObject entity = Game.EntitySystem.GetEntity(data.Int);
+        if (entity == null)
+        {
+            Debug.LogError("Entity not found to pause/resume movie at: " + data.Int);
+            return;
+        }
+
+        MovieTexture movie = entity.renderer.material.mainTexture as MovieTexture;
+        if (movie == null)
+        {
+            Debug.LogError("Entity has no MovieTexture attached: " + data.Int);
+            return;
+        }
+
+        if (data.Bool)
+        {
+            movie.Pause();
+        }
+        else
+        {
+            movie.Play();
+        }
+    }
+
+    private void OnSceneChange(Zallelia.Mynos.MynosEvent e)
+    {
+        playingEntities.Clear();
+        movieTexture = null;
+    }
+
+    private void OnSkipMovie(Zallelia.Mynos.MynosEvent e)
+    {
+        StopMovie();
+    }
+
+    private void OnSkipMovieAtEntity(Zallelia.Mynos.MynosEvent e)
+    {
+        int entityID = (e.EventData as SetIntActionData).VariableValue;
+        StopMovieAtEntity(entityID);
+    }
+
+    private void OnGUI()
+    {
+        if (movieTexture != null)
+        {
+            if (movieTexture.isPlaying || paused)
+            {
+                GUI.DrawTexture(
+                    new Rect(-1, -1, Screen.width + 2, Screen.height + 2),
+                    movieTexture,
+                    ScaleMode.StretchToFill);
+            } 
+            else if (!paused)
+            {
+                Game.EventManager.FireImmediately(new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.STOP_MOVIE));
+            }
+        }
+    }
+
+    private void StopMovie()
+    {
+        if (movieTexture != null)
+        {
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR, new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieTexture.name));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+
+            movieTexture.Stop();
+            movieTexture = null;
+        }
+    }
+
+    private void StopMovieAtEntity(int id)
+    {
+        GameObject entity = Game.EntitySystem.GetEntity(id);
+        if (entity == null)
+        {
+            Debug.LogError("Entity not found to stop movie at: " + id);
+            return;
+        }
+
+        MovieTexture movie = entity.renderer.material.mainTexture as MovieTexture;
+        if (movie == null)
+        {
+            Debug.LogError("Entity has no MovieTexture attached: " + id);
+            return;
+        }
+
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", playingEntities[id].PlayingEntityID));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR, new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", playingEntities[id].Name));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+
+        playingEntities.Remove(id);
+
+        movie.Stop();
+    }
+    
+
+    class MovieData
+    {
+        public string Name { get; set; }
+        public int PlayingEntityID { get; set; }
+        public MovieTexture Movie { get; set; }
+    }
+}

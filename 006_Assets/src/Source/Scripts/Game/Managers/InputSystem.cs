@@ -1,0 +1,502 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+using Zallelia.Mynos.Extensions;
+using Zallelia.Mynos.Systems.Input;
+using Zallelia.Mynos.Triggers;
+using Zallelia.Mynos.Util;
+using Zallelia.Mynos.EventData;
+using Zallelia.Mynos.Math;
+
+public class InputSystem : MynosSystem
+{
+    public const string raycastIgnoreTag = "IgnoreRaycast";
+
+	//double click time in seconds
+	private const float DoubleClickTime = 0.5f;
+    private bool ignoreInputCompletely = false;
+	private bool keyPressedEventEnabled = false;
+	private float timeLastLeftClick = 0;
+
+
+	public Camera HotSpotRayCastCamera { get; set; }
+
+	private bool debug = false;
+	public bool Debug
+	{
+		get { return debug; }
+		set { debug = value; }
+	}
+
+	private float debugObjectLifetime = 3f;
+	public float DebugObjectLifetime
+	{
+		get { return debugObjectLifetime; }
+		set { debugObjectLifetime = value; }
+	}
+
+	private bool hotspotActive = true;
+	private bool localItemActive = true;
+	private HotspotComponent hoveredHotspot = null;
+	private LocalItemComponent hoveredLocalItem = null;
+	private VariableSystem variableSystem;
+
+	List<KeyCode> keyCodes = new List<KeyCode>();
+	public int KeyCount
+	{
+		get
+		{
+			return this.keyCodes.Count;
+		}
+	}
+
+	public bool ReverseMouseButtons { get; set; }
+	public HotspotComponent HoveredHotspot
+	{
+		get { return this.hoveredHotspot;}
+	}
+	public LocalItemComponent HoveredLocalItem
+	{
+		get { return this.hoveredLocalItem; }
+	}
+
+    Vector3 positionLastLeftClick = new Vector3();
+    bool userInteractionEnabled = true;
+
+    private bool isChangingScene = false;
+
+
+    private List<GuiButton> registeredButtons = new List<GuiButton>();
+
+    public override void InitSystem(Zallelia.Mynos.IGame game)
+	{
+        base.InitSystem(game);
+
+		var inputSettings = XmlPersistence.ReadXmlFromFile<InputSettings>(InputSettings.PathToInputSettings, true);
+
+		foreach (var kvp in inputSettings.KeyCodes)
+		{
+			if (kvp.Value)
+			{
+				this.keyCodes.Add(kvp.Key);
+			}
+			 
+		}
+
+		this.variableSystem = ((MynosGame)this.Game).GetComponent<VariableSystem>();
+
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ChangeScene, OnChangeScene);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosEventType.SceneChanged, OnSceneChanged);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ReverseMouseButtons, OnReverseMouseButtons);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SetHotspotActive, SetHotspotActive);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SetHotspotReachable, SetHotspotReachable);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.DisableUserInteraction, OnDisableUserInteraction);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.IgnoreAllInput, this.OnIgnoreAllInput);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowMenu, this.OnShowMenu);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.HideMenu, this.OnShowMenu);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.RegisterKeyPressedEvents, OnKeyPressedEvent);
+
+		var settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
+
+		if (settingsSystem != null)
+		{
+			var settings = settingsSystem.GetUserSettings<MynosGameSettings>("User");
+
+			if (settings == null)
+			{
+				settings = settingsSystem.GetDefaultSettings();
+			}
+
+			this.ReverseMouseButtons = settings.GetInvertMouseButtons();
+		}
+    }
+
+	public override void UpdateSystem(float deltaTime)
+	{
+		if (this.HotSpotRayCastCamera == null)
+		{
+			this.HotSpotRayCastCamera = Camera.main;
+		}
+
+		this.timeLastLeftClick += deltaTime;
+
+		if (!ignoreInputCompletely && !isChangingScene)
+		{
+			foreach(var b in registeredButtons)
+			{
+				if (b != null && b.IsHovered())
+				{
+					return;
+				}
+			}
+
+			if (userInteractionEnabled && !Game.Pause)
+			{
+				var mouseClickData = new MouseClickData();
+				mouseClickData.ScreenPosition = new Vector2F(Input.mousePosition.x, Input.mousePosition.y);
+
+				var ray = HotSpotRayCastCamera.ScreenPointToRay(Input.mousePosition);
+
+				if (Debug)
+				{
+					UnityEngine.Debug.DrawLine(ray.origin, ray.GetPoint(HotSpotRayCastCamera.far), Color.blue, this.DebugObjectLifetime);
+				}
+
+
+				
+                var hits = Physics.RaycastAll(ray, HotSpotRayCastCamera.far);
+
+
+				var newHits = new List<RaycastHit>();
+
+				mouseClickData.RayCastHits = hits;
+
+				foreach (var hit in hits)
+				{
+					if (hit.collider.enabled && !(hit.collider.gameObject.tag.Equals(raycastIgnoreTag)))
+					{
+						newHits.Add(hit);
+					}
+				}
+
+				hits = newHits.ToArray();
+
+				if (hits != null && hits.Length >= 1)
+				{
+					var closestHit = hits[0];
+
+					foreach (var hit in hits)
+					{
+						if (hit.distance < closestHit.distance)
+						{
+							closestHit = hit;
+						}
+					}
+
+					if (Game.CheckHotspotsBehindObjects)
+					{
+						foreach (var hit in hits)
+						{
+							var t = hit.collider.gameObject.GetComponentAtParents<HotspotComponent>();
+
+							if (t != null && t.ReachAbleHotspot && hit.distance < closestHit.distance)
+							{
+								closestHit = hit;
+							}
+						}
+					}
+
+					mouseClickData.WorldPosition = closestHit.point.ToMynosVector();
+                    mouseClickData.ClickedObject = closestHit.collider.gameObject;
+
+					if (hotspotActive)
+					{
+						var hotspotComponent = closestHit.collider.gameObject.GetComponentAtParents<HotspotComponent>();
+
+						// Hotspots is not active anymore
+						if (hotspotComponent != hoveredHotspot)
+						{
+							if (hotspotComponent != null && hotspotComponent.ReachAbleHotspot)
+							{
+								var textcomponent = hotspotComponent.gameObject.GetComponent<TextComponent>();
+
+								hoveredHotspot = hotspotComponent;
+								if (Game.EqualLanguage())
+								{
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, textcomponent.Text);
+								}
+								else
+								{
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, Game.LanguageMessage(textcomponent.Id));
+								}
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotHovered, hotspotComponent.EntityId);
+							}
+							else
+							{
+								if (variableSystem.GetIntValue(ReservedVariable.s_cur_hotspot.ToString()) != -1)
+								{
+									hoveredHotspot = null;
+
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotHovered, -1);
+								}
+								
+							}
+						}
+					}
+
+
+					if (localItemActive)
+					{
+						var localItemComponent = closestHit.collider.gameObject.GetComponentAtParents<LocalItemComponent>();
+
+						// LocalItem is not active anymore
+						if (localItemComponent != hoveredLocalItem)
+						{
+
+							if (localItemComponent != null && localItemComponent.ReachAbleLocalItem)
+							{
+								var textcomponent = localItemComponent.gameObject.GetComponent<TextComponent>();
+
+								hoveredLocalItem = localItemComponent;
+								if (Game.EqualLanguage())
+								{
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, textcomponent.Text);
+								}
+								else
+								{
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, Game.LanguageMessage(textcomponent.Id));
+								}
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemHovered, localItemComponent.EntityId);
+							}
+							else
+							{
+								hoveredLocalItem = null;
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+							}
+						}
+					}	
+				}
+				else
+				{
+					if (hoveredHotspot != null)
+					{
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+
+						hoveredHotspot = null;
+					}
+					else if (hoveredLocalItem != null)
+					{
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+
+						hoveredLocalItem = null;
+					}
+
+					mouseClickData.WorldPosition = Input.mousePosition.ToMynosVector();
+				}
+
+				var currInvItem = variableSystem.GetStringValue(ReservedVariable.s_cur_item.ToString());
+				var curLocalItem = variableSystem.GetIntValue(ReservedVariable.s_cur_local_item.ToString());
+
+				if ((Input.GetMouseButtonDown(0) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && !ReverseMouseButtons && !Game.UseTwoClickCursor) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons && !Game.UseTwoClickCursor))
+				{
+					if (this.timeLastLeftClick <= DoubleClickTime && Input.mousePosition.Equals(positionLastLeftClick))
+					{
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftDoubleClick, mouseClickData);
+						positionLastLeftClick = new Vector3();
+					}
+					else
+					{
+						if (currInvItem.Equals("None") && curLocalItem.Equals(-1))
+						{
+							if (hoveredHotspot != null)
+							{
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotUsed, hoveredHotspot.EntityId);
+							}
+							else if (hoveredLocalItem != null)
+							{
+								variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
+								variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), hoveredLocalItem.EntityId);
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsed, hoveredLocalItem.EntityId);
+							}
+							else
+							{
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+							}
+						}
+						else if (hoveredHotspot != null && !currInvItem.Equals("None"))
+						{
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.InventoryItemUsedOnHotspot, hoveredHotspot.EntityId);
+						}
+						else if (hoveredHotspot != null && !curLocalItem.Equals(-1))
+						{
+							var usedLocalItem = variableSystem.GetIntValue(ReservedVariable.s_cur_local_item.ToString());
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsedOnHotspot, usedLocalItem);
+						}
+						else if (hoveredLocalItem != null)
+						{
+							variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
+							variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), hoveredLocalItem.EntityId);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsed, hoveredLocalItem.EntityId);
+						}
+						else if (hoveredLocalItem == null && !curLocalItem.Equals(-1))
+						{
+							variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), -1);
+							variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
+
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+						}
+
+						positionLastLeftClick = Input.mousePosition;
+					}
+
+					this.timeLastLeftClick = 0;
+				}
+				if ((Input.GetMouseButtonDown(1) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons))
+				{
+                    
+					if (currInvItem.Equals("None"))
+					{
+						if (hoveredHotspot != null && Game.UseTwoClickCursor)
+						{
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotActionUsed, hoveredHotspot.EntityId);
+						}
+						else
+						{
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+						}
+					}
+					else
+					{
+                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.CancelSelectedInventoryItem);
+                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+					}
+				}
+
+				//Middle click
+				if (Input.GetMouseButtonDown(2))
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleClick, mouseClickData);
+				}
+			}
+			else
+			{
+				var mouseClickData = new MouseClickData();
+				mouseClickData.ScreenPosition = new Vector2F(Input.mousePosition.x, Input.mousePosition.y);
+
+
+
+				if ((Input.GetMouseButtonDown(0) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && !ReverseMouseButtons && !Game.UseTwoClickCursor) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons && !Game.UseTwoClickCursor))
+				{
+					if (this.timeLastLeftClick <= DoubleClickTime && Input.mousePosition.Equals(positionLastLeftClick))
+					{
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftDoubleClick, mouseClickData);
+						positionLastLeftClick = new Vector3();
+					}
+					else
+					{
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+						positionLastLeftClick = Input.mousePosition;
+						this.timeLastLeftClick = 0;
+					}
+
+				}
+				if ((Input.GetMouseButtonDown(1) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons))
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+				}
+
+				//Middle click
+				if (Input.GetMouseButtonDown(2))
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleClick, mouseClickData);
+				}
+			}
+
+			foreach (KeyCode key in this.keyCodes)
+			{
+				//pressed
+				if (Input.GetKeyDown(key))
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.KeyDown, key);
+				}
+				//continuously
+				else if (Input.GetKey(key) && keyPressedEventEnabled)
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.KeyPressed, key);
+				}
+				//released
+				else if (Input.GetKeyUp(key))
+				{
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.KeyUp, key);
+				}
+
+			}
+
+			//Mouse Wheel
+			var mouseWheelScaleFactor = 10;
+
+			var scroll = Input.GetAxis("Mouse ScrollWheel") * mouseWheelScaleFactor;
+			if (scroll < 0)
+			{
+
+				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelScrollDown, (int)Mathf.Abs(scroll));
+			}
+			else if (scroll > 0)
+			{
+
+				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelScrollUp, (int)scroll);
+			}
+		}
+	}
+
+    public void RegisterButton(GuiButton button)
+    {
+        registeredButtons.Add(button);
+    }
+
+	
+	void OnChangeScene(Zallelia.Mynos.MynosEvent e)
+	{
+        registeredButtons.Clear();
+		isChangingScene = true;
+    }
+
+	void OnSceneChanged(Zallelia.Mynos.MynosEvent e)
+	{
+		isChangingScene = false;
+	}
+
+    void OnReverseMouseButtons(Zallelia.Mynos.MynosEvent e)
+    {
+        this.ReverseMouseButtons = (bool)e.EventData;
+    }
+
+	void SetHotspotActive(Zallelia.Mynos.MynosEvent e)
+	{
+		this.hotspotActive = (bool)e.EventData;
+		if (!this.hotspotActive)
+		{
+			Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+			this.hoveredHotspot = null;
+		}
+	}
+
+	void SetHotspotReachable(Zallelia.Mynos.MynosEvent e)
+	{
+		this.hoveredHotspot = null;
+	}
+
+	void OnDisableUserInteraction(Zallelia.Mynos.MynosEvent e)
+	{
+		this.hoveredHotspot = null;
+        userInteractionEnabled = false;
+	}
+
+	void OnEnableUserInteraction(Zallelia.Mynos.MynosEvent e)
+	{
+        userInteractionEnabled = true;
+	}
+
+	private void OnIgnoreAllInput(Zallelia.Mynos.MynosEvent e)
+	{
+        var ignoreInput = (bool)e.EventData;
+
+        ignoreInputCompletely = ignoreInput;
+	}
+
+    private void OnShowMenu(Zallelia.Mynos.MynosEvent e)
+    {
+        this.hoveredHotspot = null;
+    }
+
+
+    private void OnKeyPressedEvent(Zallelia.Mynos.MynosEvent e)
+    {
+        keyPressedEventEnabled = (bool)e.EventData;
+    }
+    
+
+
+}

@@ -1,0 +1,25 @@
+using Zallelia.Mynos;
+using Zallelia.Mynos.EventData;
+using UnityEngine;
+
+public class ActionAreaSystem : MynosSystem {
+
+    //Constructors
+    public ActionAreaSystem()
+        : base() {
+    }
+
+    //Methods
+    public void ActionAreaEntered( int actionAreaId, int entityId ) {
+        IntIntData data = new IntIntData( actionAreaId, entityId );
+        Game.EventManager.QueueEvent( MynosEventType.ActionAreaEnter, data );
+    }
+
+
+    public void ActionAreaLeaved() {
+        Game.EventManager.QueueEvent( MynosEventType.ActionAreaLeave );
+    }
+
+
+
+}
