@@ -70,27 +70,27 @@ public class SoundSystem : MynosSystem
 
         assetSystem = Game.SystemManager.GetSystemDerivedFrom<IAssetSystem>();
 
-        Game.EventManager.RegisterListener(MynosActionType.PlayEntitySound, OnPlaySoundAtEntity);
-        Game.EventManager.RegisterListener(MynosActionType.PlayPositionSound, OnPlaySoundAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.PlaySoundAtEntity, OnPlaySoundAtEntity);
+        Game.EventManager.RegisterListener(MynosActionType.PlaySoundAtPosition, OnPlaySoundAtPosition);
         Game.EventManager.RegisterListener(MynosActionType.Play2DSound, OnPlay2DSound);
 
-        Game.EventManager.RegisterListener(MynosActionType.FadePlayEntitySound, OnFadePlaySoundAtEntity);
-        Game.EventManager.RegisterListener(MynosActionType.FadePlayPositionSound, OnFadePlaySoundAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.FadePlaySoundAtEntity, OnFadePlaySoundAtEntity);
+        Game.EventManager.RegisterListener(MynosActionType.FadePlaySoundAtPosition, OnFadePlaySoundAtPosition);
         Game.EventManager.RegisterListener(MynosActionType.FadePlay2DSound, OnFadePlay2DSound);
 
         Game.EventManager.RegisterListener(MynosActionType.FadeOutSound, OnFadeOutSound);
 
         Game.EventManager.RegisterListener(MynosActionType.StopSound, OnStopSound);
-        Game.EventManager.RegisterListener(MynosActionType.UnloadSoundResources, OnUnloadSoundAssets);
+        Game.EventManager.RegisterListener(MynosActionType.UnloadSoundAssets, OnUnloadSoundAssets);
 
-        Game.EventManager.RegisterListener(MynosActionType.Shake, OnShake);
+        Game.EventManager.RegisterListener(MynosActionType.StartShaking, OnShake);
 
         Game.EventManager.RegisterListener(MynosActionType.SpeakText, OnSpeakText);
-        Game.EventManager.RegisterListener(MynosActionType.SpeakTextBlocking, OnSpeakText);
-        Game.EventManager.RegisterListener(MynosActionType.SpeakTextQueued, OnSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextById, OnSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextLipSynced, OnSpeakText);
 
-        Game.EventManager.RegisterListener(MynosActionType.PositionSpeakText, OnSpeakTextAtPosition);
-        Game.EventManager.RegisterListener(MynosActionType.PositionSpeakTextBlocking, OnSpeakTextAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextAtPosition, OnSpeakTextAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextByIdAtPosition, OnSpeakTextAtPosition);
 
         // set audio volume
         Game.EventManager.RegisterListener(MynosActionType.SetEffectVolume, OnSetVolume);
@@ -107,11 +107,11 @@ public class SoundSystem : MynosSystem
         Game.EventManager.RegisterListener(MynosActionType.PauseGame, OnPauseGame);
 
         // after a SkipCutscene all play audio events have to be skipped.
-        Game.EventManager.RegisterSkippable(MynosActionType.PositionSpeakText, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.PositionSpeakTextBlocking, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextAtPosition, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextByIdAtPosition, OnSkipSpeakText);
         Game.EventManager.RegisterSkippable(MynosActionType.SpeakText, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextQueued, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextBlocking, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextLipSynced, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextById, OnSkipSpeakText);
 
         // play game settings
         var settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
@@ -152,7 +152,7 @@ public class SoundSystem : MynosSystem
         foreach (int objectID in sourceDataToClean)
         {
             SoundSourceData sourceData = this.playingSoundsData[objectID];
-            if (sourceData.SoundType == MynosSoundType.SpeakText)
+            if (sourceData.SoundType == MynosSoundType.Speech)
             {
                 IntBoolData deadSpeakTextData = new IntBoolData();
                 deadSpeakTextData.Int = objectID;
@@ -163,7 +163,7 @@ public class SoundSystem : MynosSystem
                     "SoundSystem.UpdateSystem");
 
                 Game.EventManager.QueueEvent(
-                    MynosEventType.SpeakTextEnd,
+                    MynosEventType.SpeakTextStopped,
                     deadSpeakTextData, "SoundSystem.UpdateSystem");
 
                 this.speakTextActive = string.Empty;
@@ -184,7 +184,7 @@ public class SoundSystem : MynosSystem
                     MynosActionType.SetInt, new SetIntActionData(ReservedVariable.CurrentVoice.ToString(), holder.CharacterID),
                     "SoundSystem.UpdateSystem");
 
-                Game.EventManager.QueueEvent(MynosEventType.SpeakTextEnd,
+                Game.EventManager.QueueEvent(MynosEventType.SpeakTextStopped,
                                              new IntBoolData(holder.CharacterID, holder.IdleAfterSpeech),
                                              "SoundSystem.UpdateSystem");
 
@@ -328,7 +328,7 @@ public class SoundSystem : MynosSystem
         ShakeData data = (ShakeData)e.EventData;
         if (!string.IsNullOrEmpty(data.SoundFileName))
         {
-            this.PlaySound(data.SoundFileName, MynosSoundType.SoundEffect, data.SoundVolume, false, data.EntityId, false, 0.0f, false);
+            this.PlaySound(data.SoundFileName, MynosSoundType.Effect, data.SoundVolume, false, data.EntityId, false, 0.0f, false);
         }
     }
 
@@ -338,9 +338,9 @@ public class SoundSystem : MynosSystem
         SpeechActionData data = (SpeechActionData)e.EventData;
 
         Game.EventManager.FireImmediately(MynosActionType.SetInt, new SetIntActionData(ReservedVariable.CurrentVoice.ToString(), data.EntityId), "SoundSystem.OnSpeakText");
-        Game.EventManager.FireImmediately(MynosEventType.SpeakTextStart, null, "SoundSystem.OnSpeakText");
+        Game.EventManager.FireImmediately(MynosEventType.SpeakTextStarted, null, "SoundSystem.OnSpeakText");
 
-        this.PlaySound(data.SoundName, MynosSoundType.SpeakText, data.Volume, false, data.EntityId, false, 0.0f, false);
+        this.PlaySound(data.SoundName, MynosSoundType.Speech, data.Volume, false, data.EntityId, false, 0.0f, false);
 
         if (this.playingSoundsData.ContainsKey(data.EntityId))
         {
@@ -360,7 +360,7 @@ public class SoundSystem : MynosSystem
     {
         SpeechActionData data = (SpeechActionData)e.EventData;
 
-        this.PlaySound(data.SoundName, MynosSoundType.SpeakText, 1.0f, false, false, 0.0f);
+        this.PlaySound(data.SoundName, MynosSoundType.Speech, 1.0f, false, false, 0.0f);
 
         if (this.playingSoundsData.ContainsKey(data.EntityId))
         {
@@ -460,7 +460,7 @@ public class SoundSystem : MynosSystem
 
     private void PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, int entityId, bool alive, float fadeTime, bool destroyWhenFinished)
     {
-        if (soundType == MynosSoundType.SpeakText)
+        if (soundType == MynosSoundType.Speech)
         {
             clipName = Game.VoiceLanguage + "/" + clipName;
         }
@@ -681,16 +681,16 @@ public class SoundSystem : MynosSystem
 
         switch (soundType)
         {
-        case MynosSoundType.SoundEffect:
+        case MynosSoundType.Effect:
             calculatedVolume = volume * OverallVolume * EffectVolume;
             break;
         case MynosSoundType.Music:
             calculatedVolume = volume * OverallVolume * MusicVolume;
             break;
-        case MynosSoundType.Event:
+        case MynosSoundType.Overall:
             calculatedVolume = volume * OverallVolume;
             break;
-        case MynosSoundType.SpeakText:
+        case MynosSoundType.Speech:
             ISettingsSystem settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
             float masterVoiceAudioLevel = settingsSystem.GetDefaultSettings().MasterVoiceAudioLevel.GetValue(Game.VoiceLanguage.ToLower());
             calculatedVolume = volume * OverallVolume * SpeechVolume * masterVoiceAudioLevel;
@@ -727,9 +727,9 @@ public class SoundSystem : MynosSystem
             EffectVolume = value;
             foreach (KeyValuePair<int, SoundSourceData> sourceData in this.playingSoundsData)
             {
-                if (sourceData.Value.SoundType == MynosSoundType.SoundEffect)
+                if (sourceData.Value.SoundType == MynosSoundType.Effect)
                 {
-                    this.SetVolumeHelper(sourceData.Value, MynosSoundType.SoundEffect);
+                    this.SetVolumeHelper(sourceData.Value, MynosSoundType.Effect);
                 }
             }
             break;
@@ -754,9 +754,9 @@ public class SoundSystem : MynosSystem
             SpeechVolume = value;
             foreach (KeyValuePair<int, SoundSourceData> sourceData in this.playingSoundsData)
             {
-                if (sourceData.Value.SoundType == MynosSoundType.SpeakText)
+                if (sourceData.Value.SoundType == MynosSoundType.Speech)
                 {
-                    this.SetVolumeHelper(sourceData.Value, MynosSoundType.SpeakText);
+                    this.SetVolumeHelper(sourceData.Value, MynosSoundType.Speech);
                 }
             }
             break;
@@ -793,7 +793,7 @@ public class SoundSystem : MynosSystem
      * Skip the playing sound.
      * :effects: Considered soundType.
      *
-     * @param e (MynosActionType.PlayMusic, MynosActionType.PlaySoundEffect, MynosActionType.PlayEvent)
+     * @param e (MynosActionType.Play2DSound, MynosActionType.Play2DSound, MynosActionType.Play2DSound)
      */
     private void OnSkipSound(MynosEvent e)
     {
@@ -841,7 +841,7 @@ public class SoundSystem : MynosSystem
                 i--;
 
                 Game.EventManager.FireImmediately(MynosActionType.SetInt, new SetIntActionData(ReservedVariable.CurrentVoice.ToString(), holder.CharacterID), "SoundSystem.OnSkipSpeakText");
-                Game.EventManager.FireImmediately(MynosEventType.SpeakTextEnd,
+                Game.EventManager.FireImmediately(MynosEventType.SpeakTextStopped,
                     new IntBoolData(holder.CharacterID, holder.IdleAfterSpeech),
                     "SoundSystem.OnSkipSpeakText");
             }

@@ -8,7 +8,7 @@ namespace Zallelia.Mynos.EventData
     /// Data for actions with parameter Int - bool - bool.
     /// </summary>
     [Serializable]
-    [ActionDataType(MynosActionType.IntBoolBool)]
+    [ActionDataType(MynosActionType.ShowAnimatedSprite)]
     public class IntBoolBoolData
     {
         /// <summary>

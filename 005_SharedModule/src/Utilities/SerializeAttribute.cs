@@ -20,7 +20,7 @@ namespace Zallelia.Utilities
         private object defaultValue;
         public object Default { get { return defaultValue; } set { defaultValue = value; } }
 
-        public GameVersion Version { get; set; }
+        public Zallelia.Mynos.VersionInfo Version { get; set; }
 
         private SerializeMethod serializeMethod = SerializeMethod.Auto;
         public SerializeMethod SerializeMethod { get { return serializeMethod; } set { serializeMethod = value; } }

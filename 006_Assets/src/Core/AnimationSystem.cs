@@ -50,15 +50,15 @@ public class AnimationSystem : MynosSystem
 		Game.EventManager.RegisterListener(MynosActionType.ClearWalkAnimation, this.OnClearWalkAnimation);
 		
 		Game.EventManager.RegisterListener(MynosActionType.SpeakText, this.OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.SpeakTextPrivately, this.OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.HintText, this.OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.HintTextPrivately, this.OnSpeakText);
-		Game.EventManager.RegisterListener(MynosEventType.TextStopped, this.OnSpeakTextStopped);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextAtPosition, this.OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextById, this.OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextByIdAtPosition, this.OnSpeakText);
+		Game.EventManager.RegisterListener(MynosEventType.SpeakTextStopped, this.OnSpeakTextStopped);
 		
 		Game.EventManager.RegisterListener(MynosEventType.IsMoving, this.OnIsMoving);
 		
 		Game.EventManager.RegisterListener(MynosActionType.SetDefaultIdleAnimation, this.OnSetDefaultIdleAnimation);
-		Game.EventManager.RegisterListener(MynosActionType.SetAnimationReachedListener, this.OnSetAnimationReachedListener);
+		Game.EventManager.RegisterListener(MynosActionType.SetAnimationFrameReachedListener, this.OnSetAnimationReachedListener);
 		Game.EventManager.RegisterListener(MynosEventType.SceneChanged, this.OnSceneChanged);
 		Game.EventManager.RegisterListener(MynosActionType.PauseGame, this.OnPauseGame);
 	}
@@ -122,7 +122,7 @@ public class AnimationSystem : MynosSystem
 							data.MinimumValue = keyValue.Key.Integer;
 							data.VariableName = keyValue.Key.String;
 							
-							Game.EventManager.QueueEvent(MynosEventType.SetRandomInt, data, "AnimationSystem.UpdateSystem");
+							Game.EventManager.QueueEvent(MynosEventType.AnimationFrameReached, data, "AnimationSystem.UpdateSystem");
 							
 							if(!keyValue.Key.FirstBool)
 							{
@@ -176,7 +176,7 @@ public class AnimationSystem : MynosSystem
 	}
 
 	
-	private void ShowGesture(AdvancedAnimationComponent component, string animationName, GestureData.GestureMask mask = GestureData.GestureMask.None)
+	private void ShowGesture(AdvancedAnimationComponent component, string animationName, GestureData.GestureMask mask = GestureData.GestureMask.FullBody)
 	{
 		Transform maskBone = MapMaskToBone(component, mask);
 		
@@ -205,7 +205,7 @@ public class AnimationSystem : MynosSystem
 	{
 		switch(mask)
 		{
-		case GestureData.GestureMask.None:
+		case GestureData.GestureMask.FullBody:
 			return component.RootBone;
 		
 		case GestureData.GestureMask.UpperBody:
@@ -470,7 +470,7 @@ public class AnimationSystem : MynosSystem
 		SetIntActionData data = new SetIntActionData();
 		data.VariableName = animationState.name;
 		data.VariableValue = entityId;
-		Game.EventManager.FireImmediately(MynosEventType.AnimationStopped, data, "AnimationSystem.ListenAnimationStopped");
+		Game.EventManager.FireImmediately(MynosEventType.AnimationDone, data, "AnimationSystem.ListenAnimationStopped");
 	}
 	
 	private void CrossFadeAnimation(int entityId, string animationName)

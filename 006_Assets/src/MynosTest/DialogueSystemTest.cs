@@ -135,7 +135,7 @@ namespace Zallelia.Mynos.Tests
 			
 			Game.EventManager.FireImmediately(MynosActionType.StartDialogue, dialogue.Name);
 			Assert.False(option.State.GetUsed());
-			Game.EventManager.FireImmediately(MynosActionType.UseDialogueOption, 0);
+			Game.EventManager.FireImmediately(MynosActionType.ActivateDialogueOption, 0);
 			Assert.True(option.State.GetUsed());
 		}
 	}

@@ -47,7 +47,7 @@ namespace Zallelia.Mynos.Tests
 				EntityId = entityId
 			};
 
-			Game.EventManager.QueueEvent(MynosActionType.ChangeLight, lightData);
+			Game.EventManager.QueueEvent(MynosActionType.SetLight, lightData);
 			Game.EventManager.ProcessEvents();
 
 			var light = testLight.GetComponent<Light>();
@@ -70,7 +70,7 @@ namespace Zallelia.Mynos.Tests
 				EntityId = entityId
 			};
 
-			Game.EventManager.QueueEvent(MynosActionType.ChangeLight, lightData);
+			Game.EventManager.QueueEvent(MynosActionType.SetLight, lightData);
 			Game.EventManager.ProcessEvents();
 
 			var light = testLight.GetComponent<Light>();

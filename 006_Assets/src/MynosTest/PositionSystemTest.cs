@@ -45,7 +45,7 @@ namespace Zallelia.Mynos.Tests
             data.Vector3F = new Vector3F(10.0f, 10, 0);
             data.Int = entityId;
 						
-			Game.EventManager.QueueEvent(MynosActionType.SetPositionOfEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.SetPosition, data);
 			
 			Game.EventManager.ProcessEvents();
 			
@@ -59,13 +59,13 @@ namespace Zallelia.Mynos.Tests
             data.Vector3F = new Vector3F(1.0f, 2, 3);
             data.Int = entityId;
 						
-			Game.EventManager.QueueEvent(MynosActionType.SetPositionOfEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.SetPosition, data);
 			
 			data = new IntVector3FData();
             data.Vector3F = new Vector3F(4.0f, 5, 6);
             data.Int = entityId;
 						
-			Game.EventManager.QueueEvent(MynosActionType.TranslateEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.Translate, data);
 						
 			Game.EventManager.ProcessEvents();
 			
@@ -79,7 +79,7 @@ namespace Zallelia.Mynos.Tests
             data.Vector3F = new Vector3F(90.0f, 0, 0);
             data.Int = entityId;
 						
-			Game.EventManager.QueueEvent(MynosActionType.SetRotationOfEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.SetRotation, data);
 			
 			Game.EventManager.ProcessEvents();
 			
@@ -98,17 +98,17 @@ namespace Zallelia.Mynos.Tests
 			var data = new IntVector3FData();
             data.Vector3F = new Vector3F(10, 10, 0);
             data.Int = entityId;
-			Game.EventManager.QueueEvent(MynosActionType.SetPositionOfEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.SetPosition, data);
 			
 			data = new IntVector3FData();
             data.Vector3F = new Vector3F(10, 0, 0);
             data.Int = 34;
-			Game.EventManager.QueueEvent(MynosActionType.SetPositionOfEntity, data);
+			Game.EventManager.QueueEvent(MynosActionType.SetPosition, data);
 			
 			var lookAtData = new IntIntData();
 			lookAtData.FirstInt = entityId;
 			lookAtData.SecondInt = 34;
-			Game.EventManager.QueueEvent(MynosActionType.TurnTowards, lookAtData);
+			Game.EventManager.QueueEvent(MynosActionType.LookAt, lookAtData);
 			
 			Game.EventManager.ProcessEvents();
 			

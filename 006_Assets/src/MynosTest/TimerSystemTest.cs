@@ -35,14 +35,14 @@ namespace Zallelia.Mynos.Tests
 		public void TestAddTimer()
 		{		
 			Assert.Equal(0, timerSystem.TimersCount);
-            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StartTimer, timerData));
+            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.AddTimer, timerData));
 			Assert.Equal(1, timerSystem.TimersCount);
 		}
 		
 		[UnitTest]
 		public void TestStopTimer()
 		{		
-            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StartTimer, timerData));
+            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.AddTimer, timerData));
 			Assert.Equal(1, timerSystem.TimersCount);
             Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StopTimer, timerData.Name));
 			Assert.Equal(0, timerSystem.TimersCount);
@@ -51,7 +51,7 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestTimerDuration()
 		{		
-            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StartTimer, timerData));
+            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.AddTimer, timerData));
 			timerSystem.UpdateSystem(5.0f);
 			Assert.Equal(1, timerSystem.TimersCount);
 			timerSystem.UpdateSystem(5.0f);
@@ -63,7 +63,7 @@ namespace Zallelia.Mynos.Tests
 		{		
 			timerData.SetUseRandomDuration(true);
 			
-            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StartTimer, timerData));
+            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.AddTimer, timerData));
 			timerSystem.UpdateSystem(0.5f);
 			Assert.Equal(1, timerSystem.TimersCount);
 			timerSystem.UpdateSystem(2.0f);
@@ -76,7 +76,7 @@ namespace Zallelia.Mynos.Tests
 			timerData.ElapseCountTotal = 7;
 			Game.EventManager.RegisterListener(MynosEventType.TimerElapsed, OnTimerElapsed);
 			
-            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.StartTimer, timerData));
+            Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.AddTimer, timerData));
 			timerSystem.UpdateSystem(30.0f);
 			Game.EventManager.ProcessEvents();
 			

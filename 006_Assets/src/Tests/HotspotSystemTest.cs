@@ -24,7 +24,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.NotNull(walkToPoint);
 			
 			var hotspotData = new IntIntData(hotspotId, walkToPointId);
-			MynosEvent e = new MynosEvent(MynosActionType.SetWalkToPointFromEntity, hotspotData);
+			MynosEvent e = new MynosEvent(MynosActionType.SetWalkToPoint, hotspotData);
 			Game.EventManager.FireImmediately(e);
 
 			Assert.Equal(hotspot.WalkToPoint != null, walkToPoint != null);

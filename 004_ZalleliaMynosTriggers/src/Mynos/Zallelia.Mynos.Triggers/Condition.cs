@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using Zallelia.Mynos.Util;
 
 namespace Zallelia.Mynos.Triggers
 {
@@ -17,6 +18,7 @@ namespace Zallelia.Mynos.Triggers
     [XmlInclude(typeof(ConditionFalse))]
     [XmlInclude(typeof(ConditionString))]
     [XmlInclude(typeof(ConditionBool))]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public abstract class Condition : ICondition
     {
         public abstract ConditionType Type { get; }
@@ -24,6 +26,7 @@ namespace Zallelia.Mynos.Triggers
 
     #region ConditionTrue
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionTrue : Condition
     {
         public override ConditionType Type
@@ -37,6 +40,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionNot
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionNot : Condition
     {
         public override ConditionType Type
@@ -65,6 +69,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionOr
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionOr : Condition
     {
         public override ConditionType Type
@@ -87,6 +92,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionInt
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionInt : Condition
     {
         public override ConditionType Type
@@ -111,6 +117,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionFalse
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionFalse : Condition
     {
         public override ConditionType Type
@@ -124,6 +131,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionBool
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionBool : Condition
     {
         public override ConditionType Type
@@ -144,6 +152,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionAnd
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionAnd : Condition
     {
         public override ConditionType Type
@@ -166,6 +175,7 @@ namespace Zallelia.Mynos.Triggers
     #endregion
     #region ConditionString
     [Serializable]
+    [XmlType(Namespace=XmlPersistence.MynosNamespaceString)]
     public class ConditionString : Condition
     {
         public override ConditionType Type

@@ -50,7 +50,13 @@ namespace Zallelia.Mynos.Triggers
         TriggeringMovieName,
         AskedVariableExists,
         CurrentLanguage,
-        CurrentVoiceLanguage
+        CurrentVoiceLanguage,
+        CurrentEntity,
+        CurrentItem,
+        CurrentVoice,
+        CutsceneActive,
+        DialogueOpen,
+        MainMenuSceneActive
     }
     #endregion
     #region StatementType

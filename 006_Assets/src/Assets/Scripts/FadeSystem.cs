@@ -58,12 +58,12 @@ public class FadeSystem : MynosSystem
 	public override void InitSystem(IGame game)
 	{
 		base.InitSystem(game);
-		Game.EventManager.RegisterListener(MynosActionType.FADE_OUT, OnFadeOut);
-		Game.EventManager.RegisterListener(MynosActionType.FADE_IN, OnFadeIn);
-		Game.EventManager.RegisterListener(MynosActionType.SET_FADE_TIME, OnSetFadeTime);
-		Game.EventManager.RegisterListener(MynosActionType.CHANGESCENE, OnChangeScene);
-		Game.EventManager.RegisterListener(MynosEventType.SCENE_CHANGED, OnSceneChanged);
-		Game.EventManager.RegisterListener(MynosEventType.SCENE_HISTORY_STATE_APPLIED, OnSceneHistoryApplied);
+		Game.EventManager.RegisterListener(MynosActionType.FadeOut, OnFadeOut);
+		Game.EventManager.RegisterListener(MynosActionType.FadeIn, OnFadeIn);
+		Game.EventManager.RegisterListener(MynosActionType.SetFadeTime, OnSetFadeTime);
+		Game.EventManager.RegisterListener(MynosActionType.ChangeScene, OnChangeScene);
+		Game.EventManager.RegisterListener(MynosEventType.SceneChanged, OnSceneChanged);
+		Game.EventManager.RegisterListener(MynosEventType.SceneHistoryApplied, OnSceneHistoryApplied);
 
 		loadingScreenIcon.Add(game.SystemManager.GetSystemDerivedFrom<IAssetSystem>().LoadAssetByName("LoadingIcon/loading_animation_1") as Texture);
 		loadingScreenIcon.Add(game.SystemManager.GetSystemDerivedFrom<IAssetSystem>().LoadAssetByName("LoadingIcon/loading_animation_2") as Texture);
@@ -96,12 +96,12 @@ public class FadeSystem : MynosSystem
 			
 			if(fadeIn)
 			{
-				Game.EventManager.QueueEvent(MynosEventType.FADED_IN, null, "FadeSystem.UpdateSystem");
+				Game.EventManager.QueueEvent(MynosEventType.FadeInEnd, null, "FadeSystem.UpdateSystem");
 				paintToScreen = false;
 			}
 			else if(fadeOut)
 			{
-				Game.EventManager.QueueEvent(MynosEventType.FADED_OUT, null, "FadeSystem.UpdateSystem");
+				Game.EventManager.QueueEvent(MynosEventType.FadeOutEnd, null, "FadeSystem.UpdateSystem");
 			}
 			
 			fadeIn = false;
@@ -163,7 +163,7 @@ public class FadeSystem : MynosSystem
 
 	private void OnSceneChanged(MynosEvent e)
 	{
-		if(!(bool)Game.VariableSystem.GetBoolValue(ReservedVariable.adv_loaded.ToString()))
+		if(!(bool)Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
 		{
 			isChangingScene = false;
 		}
@@ -171,7 +171,7 @@ public class FadeSystem : MynosSystem
 	
 	private void OnSceneHistoryApplied(MynosEvent e)
 	{
-		if((bool)Game.VariableSystem.GetBoolValue(ReservedVariable.adv_loaded.ToString()))
+		if((bool)Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
 		{
 			isChangingScene = false;
 		}
@@ -179,7 +179,7 @@ public class FadeSystem : MynosSystem
 
 	private void FinishTheFade(MynosEvent e)
 	{
-		if (e.IsActionOfType(MynosActionType.FADE_IN))
+		if (e.IsActionOfType(MynosActionType.FadeIn))
 		{
 			alphaFadeValue = 0.0f;
 			paintToScreen = false;

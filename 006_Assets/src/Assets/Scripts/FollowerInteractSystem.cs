@@ -20,9 +20,9 @@ public class FollowerInteractSystem : MynosSystem
 	public override void InitSystem(IGame game)
 	{
 		base.InitSystem(game);
-		Game.EventManager.RegisterListener(MynosActionType.FOLLOW, OnFollow);
-		Game.EventManager.RegisterListener(MynosEventType.ITEM_PICKEDUP, OnPickUp);
-		Game.EventManager.RegisterListener(MynosEventType.HOTSPOT_HOVERED, OnHotspotHovered);
+		Game.EventManager.RegisterListener(MynosActionType.Follow, OnFollow);
+		Game.EventManager.RegisterListener(MynosEventType.LocalItemPickedUp, OnPickUp);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotHovered, OnHotspotHovered);
 	}
 
 	public override void UpdateSystem(float dt)
@@ -52,8 +52,8 @@ public class FollowerInteractSystem : MynosSystem
 				follower.Persecutee = followerPersecutee;
 				follower.transform.position = lastFollowerPosition;
 				IntIntData intData = new IntIntData(follower.EntityId, follower.Persecutee.EntityId);
-				Game.EventManager.QueueEvent(MynosActionType.FOLLOW, intData);
-				Game.EventManager.QueueEvent(MynosActionType.RESET_VERB, null);
+				Game.EventManager.QueueEvent(MynosActionType.Follow, intData);
+				Game.EventManager.QueueEvent(MynosActionType.ResetActiveItem, null);
 			}
 			else
 			{
@@ -62,7 +62,7 @@ public class FollowerInteractSystem : MynosSystem
 				lastFollowerPosition = follower.transform.position;
 				followerPersecutee = follower.Persecutee;
 				follower.Persecutee = null;
-				Game.EventManager.QueueEvent(MynosActionType.RESET_VERB, null);
+				Game.EventManager.QueueEvent(MynosActionType.ResetActiveItem, null);
 			}
 		}
 	}
@@ -70,6 +70,6 @@ public class FollowerInteractSystem : MynosSystem
 	private void OnHotspotHovered(MynosEvent e)
 	{
 		if(followerPickedUp)
-			Game.EventManager.QueueEvent(MynosEventType.HOTSPOT_CHECK_ABUSE, e.EventData);
+			Game.EventManager.QueueEvent(MynosEventType.FollowerHit, e.EventData);
 	}
 }

@@ -25,6 +25,6 @@ public class AnimationEventComponent : MonoBehaviour
 		setRandomIntActionData.MinimumValue = int.Parse(splittedString [1]);
 		setRandomIntActionData.MaximumValue = playerID;
 		
-		game.EventManager.QueueEvent (MynosEventType.SetRandomInt, setRandomIntActionData);
+		game.EventManager.QueueEvent (MynosEventType.AnimationFrameReached, setRandomIntActionData);
 	}
 }

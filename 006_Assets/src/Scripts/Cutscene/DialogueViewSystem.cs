@@ -73,17 +73,17 @@ public class DialogueViewSystem : MynosSystem
         activateLeaveDialogue = false;
         someDialogueIsOpen = false;
 
-        Game.EventManager.RegisterListener(MynosActionType.ShowOptionLeaveDialog, OnShowOptionLeaveDialogue);
-        Game.EventManager.RegisterListener(MynosActionType.StartDialog, OnStartDialogue);
-        Game.EventManager.RegisterListener(MynosActionType.EndCurrentDialog, OnEndCurrentDialog);
+        Game.EventManager.RegisterListener(MynosActionType.ShowOptionLeaveDialogue, OnShowOptionLeaveDialogue);
+        Game.EventManager.RegisterListener(MynosActionType.StartDialogue, OnStartDialogue);
+        Game.EventManager.RegisterListener(MynosActionType.EndCurrentDialogue, OnEndCurrentDialog);
         Game.EventManager.RegisterListener(MynosEventType.SceneChanged, OnSceneChanged);
         Game.EventManager.RegisterListener(MynosEventType.QuestProgressChanged, OnRedraw);
         Game.EventManager.RegisterListener(MynosEventType.PuzzleCompleted, OnRedraw);
-        Game.EventManager.RegisterListener(MynosEventType.OnFloatChanged, OnRedraw);
-        Game.EventManager.RegisterListener(MynosEventType.DialogJump, OnRedraw);
-        Game.EventManager.RegisterListener(MynosEventType.GotItem, OnRedraw);
-        Game.EventManager.RegisterListener(MynosEventType.OnIntChanged, OnRedraw);
-        Game.EventManager.RegisterListener(MynosEventType.OnStringChanged, OnRedraw);
+        Game.EventManager.RegisterListener(MynosEventType.FloatVariableValueChanged, OnRedraw);
+        Game.EventManager.RegisterListener(MynosEventType.DialogueLayerChanged, OnRedraw);
+        Game.EventManager.RegisterListener(MynosEventType.ItemAdded, OnRedraw);
+        Game.EventManager.RegisterListener(MynosEventType.IntVariableValueChanged, OnRedraw);
+        Game.EventManager.RegisterListener(MynosEventType.StringVariableValueChanged, OnRedraw);
         Game.EventManager.RegisterListener(MynosEventType.ScrollDialogueUp, OnScrollUp);
         Game.EventManager.RegisterListener(MynosEventType.ScrollDialogueDown, OnScrollDown);
         Game.EventManager.RegisterListener(MynosEventType.MainCharacterChanged, OnMainCharacterChanged);
@@ -327,7 +327,7 @@ public class DialogueViewSystem : MynosSystem
 
                         showCurrentDialogueOptions(true);
 
-                        Game.EventManager.QueueEvent(MynosEventType.CutsceneStateChanged, true, GetType().ToString() + ".Update");
+                        Game.EventManager.QueueEvent(MynosEventType.DialogueShowing, true, GetType().ToString() + ".Update");
                     }
                 }
             }
@@ -337,7 +337,7 @@ public class DialogueViewSystem : MynosSystem
                 StopAllCoroutines();
                 StartCoroutine(CloseVisualization());
 
-                Game.EventManager.QueueEvent(MynosEventType.CutsceneStateChanged, false, GetType().ToString() + ".Update");
+                Game.EventManager.QueueEvent(MynosEventType.DialogueShowing, false, GetType().ToString() + ".Update");
             }
         }
     }
@@ -356,7 +356,7 @@ public class DialogueViewSystem : MynosSystem
 
         showCurrentDialogueOptions(true);
 
-        Game.EventManager.QueueEvent(MynosEventType.CutsceneStateChanged, true, GetType().ToString() + ".Update");
+        Game.EventManager.QueueEvent(MynosEventType.DialogueShowing, true, GetType().ToString() + ".Update");
     }
 
     private void showCurrentDialogueOptions(bool recalculateAvailableOptions)
@@ -473,7 +473,7 @@ public class DialogueViewSystem : MynosSystem
             {
                 if(!Game.Pause)
                 {
-                    Game.EventManager.QueueEvent(new MynosEvent(MynosActionType.ClickedOption, optionIndex));
+                    Game.EventManager.QueueEvent(new MynosEvent(MynosActionType.ActivateDialogueOption, optionIndex));
                 }
             });
 
@@ -526,7 +526,7 @@ public class DialogueViewSystem : MynosSystem
         }
 
         someDialogueIsOpen = false;
-        Game.EventManager.QueueEvent(MynosEventType.CutsceneStateChanged, false, GetType().ToString() + ".Update");
+        Game.EventManager.QueueEvent(MynosEventType.DialogueShowing, false, GetType().ToString() + ".Update");
     }
 
     IEnumerator CloseVisualization()
@@ -546,15 +546,15 @@ public class DialogueViewSystem : MynosSystem
         if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null && dialogueSystem.Delay == 0)
         {
             bool redraw = true;
-            if (e.IsEventOfType(MynosEventType.OnIntChanged))
+            if (e.IsEventOfType(MynosEventType.IntVariableValueChanged))
             {
                 SetIntActionData data = (SetIntActionData)e.EventData;
-                redraw = data.VariableName.Equals(ReservedVariable.currentOptionId.ToString());
+                redraw = data.VariableName.Equals(ReservedVariable.TriggeringDialogueOption.ToString());
             }
-            else if (e.IsEventOfType(MynosEventType.OnStringChanged))
+            else if (e.IsEventOfType(MynosEventType.StringVariableValueChanged))
             {
                 SetStringActionData data = (SetStringActionData)e.EventData;
-                redraw = data.VariableName.Equals(ReservedVariable.currentDialogueId.ToString());
+                redraw = data.VariableName.Equals(ReservedVariable.CurrentDialogue.ToString());
             }
 
             if (redraw)

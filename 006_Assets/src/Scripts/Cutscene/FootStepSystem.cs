@@ -20,11 +20,11 @@ public class FootStepSystem : MynosSystem
 
         specialWalkSounds = new Dictionary<int, string>();
 
-        Game.EventManager.RegisterListener(MynosEventType.StartMovementFinished, OnIsMoving);
-        Game.EventManager.RegisterListener(MynosEventType.MoveToFinished, OnDestinationReached);
+        Game.EventManager.RegisterListener(MynosEventType.IsMoving, OnIsMoving);
+        Game.EventManager.RegisterListener(MynosEventType.DestinationReached, OnDestinationReached);
         Game.EventManager.RegisterListener(MynosEventType.RotateToFinished, OnRotateToFinished);
-        Game.EventManager.RegisterListener(MynosActionType.SetCharacterWalkSound, OnSetWalkSound);
-        Game.EventManager.RegisterListener(MynosActionType.ResetCharacterWalkSound, OnClearWalkSound);
+        Game.EventManager.RegisterListener(MynosActionType.SetWalkSound, OnSetWalkSound);
+        Game.EventManager.RegisterListener(MynosActionType.ClearWalkSound, OnClearWalkSound);
     }
 
     private void OnIsMoving(MynosEvent e)
@@ -111,10 +111,10 @@ public class FootStepSystem : MynosSystem
 		}
 
         soundData.Loop = true;
-        soundData.SoundType = MynosSoundType.AmbientSound;
+        soundData.SoundType = MynosSoundType.Effect;
         soundData.Volume = footstepVolume;
 
-        Game.EventManager.QueueEvent(MynosActionType.PlaySound, soundData);
+        Game.EventManager.QueueEvent(MynosActionType.PlaySoundAtEntity, soundData);
     }
 
     private void StopSound(int characterID)

@@ -36,7 +36,7 @@ class IncomingItemVisualizationSystem : MynosSystem
 
         itemTexturesQueue = new List<GUITexture>();
 
-        Game.EventManager.RegisterListener(MynosActionType.AddItemToInventory, OnAddItem);
+        Game.EventManager.RegisterListener(MynosActionType.AddItem, OnAddItem);
     }
 
     public override void UpdateSystem(float dt)
@@ -85,7 +85,7 @@ class IncomingItemVisualizationSystem : MynosSystem
 
     private IEnumerator VisualizeItemRoutine(GUITexture texture)
     {
-        int mainCharacterID = Game.VariableSystem.GetIntValue(ReservedVariable.mainCharacterID.ToString());
+        int mainCharacterID = Game.VariableSystem.GetIntValue(ReservedVariable.MainCharacter.ToString());
         GameObject mainCharacterObject = Game.EntitySystem.GetEntity(mainCharacterID);
         
         if(mainCharacterObject == null)

@@ -64,15 +64,15 @@ public class FollowerSystem : MynosSystem
 		base.InitSystem(game);
 
 		// Register listeners for the events concerning this system
-		Game.EventManager.RegisterListener(MynosActionType.FOLLOW, OnFollow);
-        Game.EventManager.RegisterListener(MynosActionType.SET_MAXIMUM_DISTANCE, OnSetMaximumDistance);
-        Game.EventManager.RegisterListener(MynosActionType.SET_MINIMUM_DISTANCE, OnSetMinimumDistance);
-        Game.EventManager.RegisterListener(MynosActionType.STAY, OnStay);
-		Game.EventManager.RegisterListener(MynosEventType.DESTINATION_REACHED, OnDestinationReached);
-		Game.EventManager.RegisterListener(MynosEventType.HAS_STOPPED, OnHasStopped);
-		Game.EventManager.RegisterListener(MynosEventType.IS_MOVING, OnIsMoving);
-		Game.EventManager.RegisterListener(MynosActionType.SET_POSITION, OnSetPosition);
-		Game.EventManager.RegisterListener(MynosEventType.OBSTACLE_DETECTED, OnObstacleDetected);
+		Game.EventManager.RegisterListener(MynosActionType.Follow, OnFollow);
+        Game.EventManager.RegisterListener(MynosActionType.SetMaximumDistance, OnSetMaximumDistance);
+        Game.EventManager.RegisterListener(MynosActionType.SetMinimumDistance, OnSetMinimumDistance);
+        Game.EventManager.RegisterListener(MynosActionType.Stay, OnStay);
+		Game.EventManager.RegisterListener(MynosEventType.DestinationReached, OnDestinationReached);
+		Game.EventManager.RegisterListener(MynosEventType.HasStopped, OnHasStopped);
+		Game.EventManager.RegisterListener(MynosEventType.IsMoving, OnIsMoving);
+		Game.EventManager.RegisterListener(MynosActionType.SetPosition, OnSetPosition);
+		Game.EventManager.RegisterListener(MynosEventType.ObstacleDetected, OnObstacleDetected);
 
         FollowerComponent[] followers = GameObject.FindObjectsOfType(typeof (FollowerComponent)) as FollowerComponent[];
 
@@ -84,7 +84,7 @@ public class FollowerSystem : MynosSystem
 
                 IntIntData followData = new IntIntData(follower.EntityId, follower.Persecutee.EntityId);
 
-            	Game.EventManager.QueueEvent(MynosActionType.FOLLOW, followData);
+            	Game.EventManager.QueueEvent(MynosActionType.Follow, followData);
             }
         }
 	}
@@ -459,7 +459,7 @@ public class FollowerSystem : MynosSystem
 
                     Vector3F destination = persecuteeAgent.destination.ToMynosVector();
                     IntVector3FData data = new IntVector3FData(persecutor.Persecutee.EntityId, destination);
-                    MynosEvent motionEvent = new MynosEvent(MynosActionType.FOLLOW_DODGE_MOVE, data);
+                    MynosEvent motionEvent = new MynosEvent(MynosActionType.MoveTo, data);
 
                     Game.EventManager.QueueEvent(motionEvent);
 
@@ -499,7 +499,7 @@ public class FollowerSystem : MynosSystem
 
 		            Vector3F nextAgentPosition = vectorTowardsNextAgentPosition.ToMynosVector();
                     IntVector3FData data = new IntVector3FData(persecutor.EntityId, nextAgentPosition);
-                    MynosEvent motionEvent = new MynosEvent(MynosActionType.FOLLOW_DODGE_MOVE, data);
+                    MynosEvent motionEvent = new MynosEvent(MynosActionType.MoveTo, data);
 		            
                     Game.EventManager.QueueEvent(motionEvent);
 
@@ -555,7 +555,7 @@ public class FollowerSystem : MynosSystem
 	            {
 	                Vector3F fallbackPosition = nextAgentPosition.ToMynosVector();
 	                IntVector3FData data = new IntVector3FData(follower.EntityId, fallbackPosition);
-	                MynosEvent motionEvent = new MynosEvent(MynosActionType.FOLLOW_DODGE_MOVE, data);
+	                MynosEvent motionEvent = new MynosEvent(MynosActionType.MoveTo, data);
 
 	                Game.EventManager.QueueEvent(motionEvent);
 		            

@@ -18,7 +18,7 @@ public class FootstepSoundSystem : MynosSystem
         SetupFootstepSoundComponents();
 
         // register eventlistener
-        game.EventManager.RegisterListener(MynosEventType.SCENE_CHANGED, OnSceneChanged);
+        game.EventManager.RegisterListener(MynosEventType.SceneChanged, OnSceneChanged);
     }
 
     public void FootCollided(FootstepSoundComponent footstepSoundComponent, Collider other)
@@ -31,7 +31,7 @@ public class FootstepSoundSystem : MynosSystem
                 ClipName = footstepSoundComponent.FootstepSound.name,
 
                 // always use sample sounds
-                SoundType = MynosSoundType.SAMPLE,
+                SoundType = MynosSoundType.Effect,
 
                 Volume = 1.0f,
                 Loop = false
@@ -40,12 +40,12 @@ public class FootstepSoundSystem : MynosSystem
             if (footstepSoundComponent.EntityId > -1)
             {
                 soundData.EntityId = footstepSoundComponent.EntityId;
-                Game.EventManager.QueueEvent(MynosActionType.PLAY_ENTITY_SOUND, soundData);
+                Game.EventManager.QueueEvent(MynosActionType.PlaySoundAtEntity, soundData);
             }
             else
             {
                 soundData.Position = footstepSoundComponent.gameObject.transform.position.ToMynosVector();
-                Game.EventManager.QueueEvent(MynosActionType.PLAY_POSITIONAL_SOUND, soundData);
+                Game.EventManager.QueueEvent(MynosActionType.PlaySoundAtPosition, soundData);
             }
             
         } 

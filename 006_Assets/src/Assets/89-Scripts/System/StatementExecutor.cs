@@ -133,15 +133,15 @@ namespace Zallelia.Mynos.Triggers
             }
             foreach (var action in actionBlock.Actions)
             {
-                if (action.IsActionOfType(MynosActionType.DelayAction))
+                if (action.IsActionOfType(MynosActionType.Wait))
                 {
                     action.Delay = (float)action.EventData;
                 }
-                else if (action.IsActionOfType(MynosActionType.SpeakText) || action.IsActionOfType(MynosActionType.SpeakTextAndWait))
+                else if (action.IsActionOfType(MynosActionType.SpeakText) || action.IsActionOfType(MynosActionType.SpeakText))
                 {
                     action.Delay = StatementExecutor.DelayOfSpeakText(action, game);
                 }
-                else if (action.IsActionOfType(MynosActionType.PlayAnimation) || action.IsActionOfType(MynosActionType.PlayAnimationLoop))
+                else if (action.IsActionOfType(MynosActionType.PlayAnimation) || action.IsActionOfType(MynosActionType.CrossFadeAnimation))
                 {
                     action.Delay = StatementExecutor.DelayOfAnimation(action, game);
                 }
@@ -150,7 +150,7 @@ namespace Zallelia.Mynos.Triggers
                     action.Delay = StatementExecutor.DelayOfFadeAction(action, game);
                 }
                 action.EventSource = sourceName;
-                if (action.IsActionOfType(MynosActionType.PlayAnimationLoop))
+                if (action.IsActionOfType(MynosActionType.CrossFadeAnimation))
                 {
                     game.EventManager.FireDelayed(delay - ((AnimationData)action.EventData).FadeLength, action);
                 }

@@ -47,7 +47,7 @@ namespace Zallelia.Mynos.Triggers
             // add a statement that announces the trigger execution
             StatementActionBlock statement = new StatementActionBlock();
             statement.ActionBlock = new ActionBlock();
-            statement.ActionBlock.AddAction(new MynosEvent(MynosEventType.TriggerExecuted, this.TriggerData.Name));
+            statement.ActionBlock.AddAction(new MynosEvent(MynosEventType.TriggerFinished, this.TriggerData.Name));
 
             this.TriggerData.Statements.Add(statement);
         }

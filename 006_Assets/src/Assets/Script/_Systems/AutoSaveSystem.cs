@@ -23,10 +23,10 @@ public class AutoSaveSystem : MynosSystem
 	{
 		base.InitSystem(game);
 		
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_NEW_GAME, 					new EventManager.EventDelegate(OnStartTimer));
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_SAVEGAME_LOADED, 			new EventManager.EventDelegate(OnStartTimer));
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_PAUSE_GAME, 		new EventManager.EventDelegate(OnPauseTimer));
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_CONTINUE_GAME, 		new EventManager.EventDelegate(OnContinueTimer));
+		Game.EventManager.RegisterListener(MynosEventType.NewGameStarted, 					new EventManager.EventDelegate(OnStartTimer));
+		Game.EventManager.RegisterListener(MynosEventType.SavegameLoaded, 			new EventManager.EventDelegate(OnStartTimer));
+		Game.EventManager.RegisterListener(MynosActionType.PauseGame, 		new EventManager.EventDelegate(OnPauseTimer));
+		Game.EventManager.RegisterListener(MynosActionType.PauseGame, 		new EventManager.EventDelegate(OnContinueTimer));
 	}
 	
 	public override void UpdateSystem(float dt)
@@ -63,10 +63,10 @@ public class AutoSaveSystem : MynosSystem
 	private void SaveGame(string savegameName)
 	{
 		savegameName = DateTime.Now.ToString("yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SAVEGAMESTATE, savegameName, "AutoSaveSystem.SaveGame");
+		Game.EventManager.QueueEvent(MynosActionType.SaveGame, savegameName, "AutoSaveSystem.SaveGame");
 
 		string screenshotFilename = SavegameSystem.PathToSavegames + savegameName + ".png";
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SAVESCREENSHOT, screenshotFilename, "AutoSaveSystem.SaveGame");
+		Game.EventManager.QueueEvent(MynosActionType.TakeScreenshot, screenshotFilename, "AutoSaveSystem.SaveGame");
 		
 		string prevSaveName = PlayerPrefs.GetString(autoSaveStateKey);
 		if(!prevSaveName.Equals(string.Empty))
@@ -79,6 +79,6 @@ public class AutoSaveSystem : MynosSystem
 
 	private void DeleteGame(string savegameName)
 	{
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_DELETE_SAVEGAME, savegameName, "AutoSaveSystem.DeleteGame");
+		Game.EventManager.QueueEvent(MynosActionType.DeleteSavegame, savegameName, "AutoSaveSystem.DeleteGame");
 	}
 }

@@ -29,12 +29,12 @@ public class CharacterSwitchSystem : MynosSystem
 
 		InitVariables();
 
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_CHANGE_SCENE, new Zallelia.Mynos.EventManager.EventDelegate(this.OnChangeScene));
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_SWITCH_CHARACTERS, new Zallelia.Mynos.EventManager.EventDelegate(this.OnSwitchCharacters));
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_ENABLE_CHARACTER_SWITCH, new Zallelia.Mynos.EventManager.EventDelegate(this.OnEnableCharacterSwitch));
+		Game.EventManager.RegisterListener(MynosActionType.ChangeScene, new Zallelia.Mynos.EventManager.EventDelegate(this.OnChangeScene));
+		Game.EventManager.RegisterListener(MynosActionType.SwitchCharacter, new Zallelia.Mynos.EventManager.EventDelegate(this.OnSwitchCharacters));
+		Game.EventManager.RegisterListener(MynosActionType.EnableCharacterSwitch, new Zallelia.Mynos.EventManager.EventDelegate(this.OnEnableCharacterSwitch));
 		
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_NEW_GAME, new EventManager.EventDelegate(OnNewGameStarted));
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_SAVEGAME_LOADED, new EventManager.EventDelegate(OnSavegameLoaded));
+		Game.EventManager.RegisterListener(MynosEventType.NewGameStarted, new EventManager.EventDelegate(OnNewGameStarted));
+		Game.EventManager.RegisterListener(MynosEventType.SavegameLoaded, new EventManager.EventDelegate(OnSavegameLoaded));
 	}
 	
 	private void InitVariables()
@@ -54,9 +54,9 @@ public class CharacterSwitchSystem : MynosSystem
 		switchValue.VariableName = this.switchEnabledVariableName;
 		switchValue.VariableValue = this.switchEnabled;
 
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SET_STRING_VALUE, currentSceneJoe, "CharacterSwitchSystem.InitVariables");
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SET_STRING_VALUE, currentSceneChristine, "CharacterSwitchSystem.InitVariables");
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SET_BOOL_VALUE, switchValue, "CharacterSwitchSystem.InitVariables");
+		Game.EventManager.QueueEvent(MynosActionType.SetString, currentSceneJoe, "CharacterSwitchSystem.InitVariables");
+		Game.EventManager.QueueEvent(MynosActionType.SetString, currentSceneChristine, "CharacterSwitchSystem.InitVariables");
+		Game.EventManager.QueueEvent(MynosActionType.SetBool, switchValue, "CharacterSwitchSystem.InitVariables");
 	}
 
 	private void OnChangeScene(MynosEvent e)
@@ -76,7 +76,7 @@ public class CharacterSwitchSystem : MynosSystem
 		{
 			SwitchCharacter();
 			
-			Game.EventManager.QueueEvent(MynosEventType.EVENT_CHARACTERS_SWITCHED, null, "CharacterSwitchSystem.OnSwitchCharacters");
+			Game.EventManager.QueueEvent(MynosEventType.CharacterSwitched, null, "CharacterSwitchSystem.OnSwitchCharacters");
 		}
 	}
 
@@ -88,27 +88,27 @@ public class CharacterSwitchSystem : MynosSystem
 		sbad.VariableName = this.switchEnabledVariableName;
 		sbad.VariableValue = this.switchEnabled;
 		
-		Game.EventManager.QueueEvent(MynosActionType.EVENT_ACTION_SET_BOOL_VALUE, sbad, "CharacterSwitchSystem.OnEnableCharacterSwitch");
-		Game.EventManager.QueueEvent(MynosEventType.EVENT_CHARACTER_SWITCH_ENABLED, this.switchEnabled, "CharacterSwitchSystem.OnEnableCharacterSwitch");
+		Game.EventManager.QueueEvent(MynosActionType.SetBool, sbad, "CharacterSwitchSystem.OnEnableCharacterSwitch");
+		Game.EventManager.QueueEvent(MynosEventType.CharacterSwitchEnabled, this.switchEnabled, "CharacterSwitchSystem.OnEnableCharacterSwitch");
 	}
 	
 	private void SwitchCharacter()
 	{
-		string currentSceneName = Game.VariableSystem.GetStringValue(ReservedVariable.MAIN_SCENE.ToString());
+		string currentSceneName = Game.VariableSystem.GetStringValue(ReservedVariable.CurrentScene.ToString());
 		
 		if(((Component)Game).GetComponent<CharacterSystem>().MainCharacterId == JoeId)
 		{
 			Game.VariableSystem.SetStringValue("CurrentSceneJoe", Game.SystemManager.GetSystem<SceneSystem>().CurrentScene);
 							
-			Game.EventManager.FireImmediately(MynosActionType.EVENT_ACTION_SET_ID, ChristineId, "CharacterSwitchSystem.SwitchCharacter");
-			Game.EventManager.FireImmediately(MynosActionType.EVENT_ACTION_CHANGE_SCENE, Game.VariableSystem.GetStringValue("CurrentSceneChristine"), "CharacterSwitchSystem.SwitchCharacter");
+			Game.EventManager.FireImmediately(MynosActionType.SetMainCharacter, ChristineId, "CharacterSwitchSystem.SwitchCharacter");
+			Game.EventManager.FireImmediately(MynosActionType.ChangeScene, Game.VariableSystem.GetStringValue("CurrentSceneChristine"), "CharacterSwitchSystem.SwitchCharacter");
 		}
 		else
 		{
 			Game.VariableSystem.SetStringValue("CurrentSceneChristine", Game.SystemManager.GetSystem<SceneSystem>().CurrentScene);
 			
-			Game.EventManager.FireImmediately(MynosActionType.EVENT_ACTION_SET_ID, JoeId, "CharacterSwitchSystem.SwitchCharacter");
-			Game.EventManager.FireImmediately(MynosActionType.EVENT_ACTION_CHANGE_SCENE, Game.VariableSystem.GetStringValue("CurrentSceneJoe"), "CharacterSwitchSystem.SwitchCharacter");
+			Game.EventManager.FireImmediately(MynosActionType.SetMainCharacter, JoeId, "CharacterSwitchSystem.SwitchCharacter");
+			Game.EventManager.FireImmediately(MynosActionType.ChangeScene, Game.VariableSystem.GetStringValue("CurrentSceneJoe"), "CharacterSwitchSystem.SwitchCharacter");
 		}
 		
 		this.justSwitched = true;

@@ -78,21 +78,21 @@ namespace Zallelia.Mynos.Systems.Scene
                 
                 switch ((MynosActionType) e.EventType)
                 {
-                    case MynosActionType.Appear:
-                    case MynosActionType.Disappear:
+                    case MynosActionType.ActivateEntity:
+                    case MynosActionType.DeactivateEntity:
                         entityId = (int)e.EventData;
                         if (!destroyedEntities.Contains(entityId))
                         {
                             entityActions.Dictionary.AddOrUpdate(entityId, e);
                         }
                         break;
-                    case MynosActionType.Destroy:
+                    case MynosActionType.DestroyEntity:
                         entityId = (int) e.EventData;
                         destroyedEntities.Add(entityId);
                         entityActions.Dictionary.AddOrUpdate(entityId, e);
                         break;
 
-                    case MynosActionType.SkipToPosition:
+                    case MynosActionType.SetPosition:
                         entityId = ((IEntityData)e.EventData).EntityId;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -100,7 +100,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
                     
-                    case MynosActionType.WalkToEntity:
+                    case MynosActionType.MoveTowardsEntity:
                         entityId = (e.EventData as IntIntData).FirstInt;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -108,7 +108,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
 
-                    case MynosActionType.SkipToRotation:
+                    case MynosActionType.SetRotation:
                         entityId = ((IEntityData)e.EventData).EntityId;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -116,7 +116,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
 
-                    case MynosActionType.ChangeHotspot:
+                    case MynosActionType.SetWalkToPoint:
                         entityId = ((IntIntData) e.EventData).FirstInt;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -124,7 +124,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
 
-                    case MynosActionType.ChangeLightState:
+                    case MynosActionType.SetLight:
                         entityId = ((LightData) e.EventData).EntityId;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -140,7 +140,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
                     
-                    case MynosActionType.AttachCameraToEntity:
+                    case MynosActionType.SnapSmartCamera:
                         entityId = (int)e.EventData;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -149,7 +149,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         break;
 
 // *** actions realized as variables ***                        
-                    case MynosActionType.SetDefaultIdleEntityId:
+                    case MynosActionType.SetIdleAnimation:
                         entityId = (e.EventData as SetIntActionData).VariableValue;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -157,7 +157,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         }
                         break;
 
-                    case MynosActionType.SetEntityIdleStance:
+                    case MynosActionType.ClearIdleAnimation:
                         entityId = (int)e.EventData;
                         if (!destroyedEntities.Contains(entityId))
                         {
@@ -168,7 +168,7 @@ namespace Zallelia.Mynos.Systems.Scene
 // *** attach and detach from entity ***                        
                         
                     case MynosActionType.AttachItemToEntity:
-                    case MynosActionType.DetachItemFromEntity:
+                    case MynosActionType.RemoveAttachedItems:
                         if (itemAttachActions.Contains(e))
                         {
                             itemAttachActions.Remove(e);

@@ -81,7 +81,7 @@ public class SceneSystem : MynosSystem
             counterToApplySceneChange--;
             if (counterToApplySceneChange == 0)
             {
-                Game.EventManager.QueueEvent(MynosEventType.EntitiesInSceneFullyInitialised, currentScene, "SceneSystem.UpdateSystem");
+                Game.EventManager.QueueEvent(MynosEventType.SceneChangeApplied, currentScene, "SceneSystem.UpdateSystem");
             }
         }
     }
@@ -120,10 +120,10 @@ public class SceneSystem : MynosSystem
                 continue;
             }
 
-            MynosActionType type = MynosActionType.Appear;
+            MynosActionType type = MynosActionType.ActivateEntity;
             if (!entity.activeSelf)
             {
-                type = MynosActionType.Disappear;
+                type = MynosActionType.DeactivateEntity;
             }
             MynosEvent appearDisappearHistory = new MynosEvent(type, entityId);
             appearDisappearHistory.EventSource = "SceneSystem.SaveMovedCharacterPositions";
@@ -155,7 +155,7 @@ public class SceneSystem : MynosSystem
             IntVector3FData posHistoryEventData = new IntVector3FData();
             posHistoryEventData.Int = realEntityId;
             posHistoryEventData.Vector3F = new Zallelia.Mynos.Math.Vector3F(pos.x, pos.y, pos.z);
-            MynosEvent posHistory = new MynosEvent(MynosActionType.SkipToPosition, posHistoryEventData);
+            MynosEvent posHistory = new MynosEvent(MynosActionType.SetPosition, posHistoryEventData);
             posHistory.EventSource = "SceneSystem.SaveMovedCharacterPositions";
             ActionHistory.AddAction(CurrentScene, posHistory);
             Debug.Log(posHistory.ToString());
@@ -163,7 +163,7 @@ public class SceneSystem : MynosSystem
             IntVector3FData rotHistoryEventData = new IntVector3FData();
             rotHistoryEventData.Int = realEntityId;
             rotHistoryEventData.Vector3F = new Zallelia.Mynos.Math.Vector3F(euler.x, euler.y, euler.z);
-            MynosEvent rotHistory = new MynosEvent(MynosActionType.SkipToRotation, rotHistoryEventData);
+            MynosEvent rotHistory = new MynosEvent(MynosActionType.SetRotation, rotHistoryEventData);
             rotHistory.EventSource = "SceneSystem.SaveMovedCharacterPositions";
             ActionHistory.AddAction(CurrentScene, rotHistory);
             Debug.Log(rotHistory.ToString());
@@ -181,18 +181,18 @@ public class SceneSystem : MynosSystem
         // Reset variable for camera
         if (Game != null)
         {
-            Game.EventManager.FireImmediately(MynosActionType.StopEntityDialog, null, "SceneSystem.OnLevelWasLoaded");
+            Game.EventManager.FireImmediately(MynosActionType.EndCurrentDialogue, null, "SceneSystem.OnLevelWasLoaded");
             SetStringActionData eventData = new SetStringActionData();
             eventData.VariableName = ReservedVariable.CurrentScene.ToString(); 
             eventData.VariableValue = CurrentScene;
             Game.EventManager.QueueEvent(MynosActionType.SetString, eventData, "SceneSystem.OnLevelWasLoaded");
                     
-            if (isLoadingSavegame || Game.VariableSystem.GetBoolValue(ReservedVariable.SetCameraPosition.ToString()))
+            if (isLoadingSavegame || Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
             {
                 SetBoolActionData eventSetCameraPosition = new SetBoolActionData();
-                eventSetCameraPosition.VariableName = ReservedVariable.SetCameraPosition.ToString();
+                eventSetCameraPosition.VariableName = ReservedVariable.GameLoaded.ToString();
                 eventSetCameraPosition.VariableValue = isLoadingSavegame;
-                Game.EventManager.QueueEvent(MynosActionType.SetIntVar, eventSetCameraPosition, "SceneSystem.OnLevelWasLoaded");
+                Game.EventManager.QueueEvent(MynosActionType.SetBool, eventSetCameraPosition, "SceneSystem.OnLevelWasLoaded");
             }
         }
 
@@ -202,7 +202,7 @@ public class SceneSystem : MynosSystem
             StatementExecutor.SetFilter(new AlcatrazTriggerOnLoadFilter());
             counterToResetFilter = 1;
 
-            MynosEvent sceneLoadLoad = new MynosEvent(MynosEventType.SceneLoaded, scene);
+            MynosEvent sceneLoadLoad = new MynosEvent(MynosEventType.SceneChanged, scene);
             sceneLoadLoad.EventSource = "SceneSystem.OnLevelWasLoaded (loading)";
             Game.EventManager.QueueEvent(sceneLoadLoad);
         }
@@ -231,11 +231,11 @@ public class SceneSystem : MynosSystem
         {
             if (!sceneVisited)
             {
-                Game.EventManager.QueueEvent(new MynosEvent(MynosEventType.SceneChange, scene));
+                Game.EventManager.QueueEvent(new MynosEvent(MynosEventType.EnteredSceneFirstTime, scene));
             }
             
             // Fires Alcatraz events
-            MynosEvent load = new MynosEvent(MynosEventType.SceneLoaded, scene);
+            MynosEvent load = new MynosEvent(MynosEventType.SceneChanged, scene);
             load.EventSource = "SceneSystem.OnLevelWasLoaded (normal)";
             Game.EventManager.QueueEvent(load);
         }
@@ -261,7 +261,7 @@ public class SceneSystem : MynosSystem
             }
         }
         
-        Game.EventManager.QueueEvent(MynosEventType.SceneChangeCompleted, null, "SceneSystem.LoadSceneHistory");
+        Game.EventManager.QueueEvent(MynosEventType.SceneHistoryApplied, null, "SceneSystem.LoadSceneHistory");
     }
 
     // *** EVENT HANDLING ***
@@ -275,7 +275,7 @@ public class SceneSystem : MynosSystem
         {
             isResettingScene = false;
         }
-        Game.EventManager.FireImmediately(MynosEventType.SceneChanging, null, "SceneSystem.ChangeScene");
+        Game.EventManager.FireImmediately(MynosEventType.SceneEnded, null, "SceneSystem.ChangeScene");
     }
 
     private void OnSceneAssetsLoaded(MynosEvent e)
@@ -292,7 +292,7 @@ public class SceneSystem : MynosSystem
     {
         isStartingNewGame = true;
         ActionHistory = new ActionHistory();
-        Game.EventManager.QueueEvent(MynosEventType.RequestLevelLoadForNewGame, null);
+        Game.EventManager.QueueEvent(MynosEventType.NewGameStarted, null);
     }
 
     private void OnResetScene(MynosEvent e)

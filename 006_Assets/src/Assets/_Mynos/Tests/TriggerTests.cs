@@ -51,7 +51,7 @@ namespace Zallelia.Mynos.Tests
         [UnitTest]
         public void TestConditionBoolTrue()
         {
-            var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.Variable } };
+            var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.UserVariable } };
             variableSystem.SetBoolValue("b", true);
 
             Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
@@ -60,7 +60,7 @@ namespace Zallelia.Mynos.Tests
         [UnitTest]
         public void TestConditionBoolFalse()
         {
-            var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.Variable } };
+            var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.UserVariable } };
             variableSystem.SetBoolValue("b", false);
 
             Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
@@ -72,8 +72,8 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionInt
                        {
                            Comparison = ComparisonTypeInt.Equal,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -92,8 +92,8 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionInt
                        {
                            Comparison = ComparisonTypeInt.NotEqual,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -111,9 +111,9 @@ namespace Zallelia.Mynos.Tests
         {
             var cond = new ConditionInt
                        {
-                           Comparison = ComparisonTypeInt.Greater,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           Comparison = ComparisonTypeInt.GreaterThan,
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -131,9 +131,9 @@ namespace Zallelia.Mynos.Tests
         {
             var cond = new ConditionInt
                        {
-                           Comparison = ComparisonTypeInt.Less,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           Comparison = ComparisonTypeInt.LessThan,
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -151,9 +151,9 @@ namespace Zallelia.Mynos.Tests
         {
             var cond = new ConditionInt
                        {
-                           Comparison = ComparisonTypeInt.GreaterOrEqual,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           Comparison = ComparisonTypeInt.GreaterEqual,
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -175,9 +175,9 @@ namespace Zallelia.Mynos.Tests
         {
             var cond = new ConditionInt
                        {
-                           Comparison = ComparisonTypeInt.LessOrEqual,
-                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.Variable }
+                           Comparison = ComparisonTypeInt.LessEqual,
+                           FirstValue = new ConditionValue { Value = "i", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "j", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetIntValue("i", 0);
@@ -242,8 +242,8 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionString
                        {
                            Comparison = ComparisonTypeString.Equal,
-                           FirstValue = new ConditionValue { Value = "s", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "t", ValueType = ConditionValueType.Variable }
+                           FirstValue = new ConditionValue { Value = "s", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "t", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetStringValue("s", "Hello");
@@ -262,8 +262,8 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionString
                        {
                            Comparison = ComparisonTypeString.NotEqual,
-                           FirstValue = new ConditionValue { Value = "s", ValueType = ConditionValueType.Variable },
-                           SecondValue = new ConditionValue { Value = "t", ValueType = ConditionValueType.Variable }
+                           FirstValue = new ConditionValue { Value = "s", ValueType = ConditionValueType.UserVariable },
+                           SecondValue = new ConditionValue { Value = "t", ValueType = ConditionValueType.UserVariable }
                        };
 
             variableSystem.SetStringValue("s", "Hello");
@@ -368,15 +368,15 @@ namespace Zallelia.Mynos.Tests
         {
             Condition cond = new ConditionInt
                              {
-                                 Comparison = ComparisonTypeInt.Less,
-                                 FirstValue = new ConditionValue { Value = "a", ValueType = ConditionValueType.Variable },
-                                 SecondValue = new ConditionValue { Value = "b", ValueType = ConditionValueType.Variable }
+                                 Comparison = ComparisonTypeInt.LessThan,
+                                 FirstValue = new ConditionValue { Value = "a", ValueType = ConditionValueType.UserVariable },
+                                 SecondValue = new ConditionValue { Value = "b", ValueType = ConditionValueType.UserVariable }
                              };
 
             var translate = new IntVector3FData { Vector3F = new Vector3F(1, 0, 0) };
             var actionBlock = new ActionBlock();
-            actionBlock.AddAction(new MynosEvent(MynosActionType.TranslateEntity, translate));
-            actionBlock.AddAction(new MynosEvent(MynosActionType.MathIncrementInt, "a"));
+            actionBlock.AddAction(new MynosEvent(MynosActionType.Translate, translate));
+            actionBlock.AddAction(new MynosEvent(MynosActionType.IncrementInt, "a"));
             var stmt = new StatementActionBlock { ActionBlock = actionBlock };
 
             var whStmt = new StatementWhile();
@@ -405,7 +405,7 @@ namespace Zallelia.Mynos.Tests
 
             var actionBlock = new ActionBlock();
 
-            actionBlock.AddAction(new MynosEvent(MynosActionType.TranslateEntity, translate1));
+            actionBlock.AddAction(new MynosEvent(MynosActionType.Translate, translate1));
 
             statementTranslate = new StatementActionBlock { ActionBlock = actionBlock };
         }

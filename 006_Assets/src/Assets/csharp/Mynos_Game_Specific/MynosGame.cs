@@ -430,14 +430,14 @@ public class MynosGame : MonoBehaviour, IGame
 		this.LogSystem = GetComponent<LogSystem>();
 		this.EntitySystem = GetComponent<EntitySystem>();
 
-		eventManager.RegisterListener(MynosActionType.MynosActionGamePause, OnPauseGame);
-		eventManager.RegisterListener(MynosActionType.MynosActionQuit, OnQuitGame);
-		eventManager.RegisterListener(MynosActionType.MynosActionStopCurrentActions, OnStopCurrentActions);
-		eventManager.RegisterListener(MynosActionType.MynosActionSkipCurrentActions, OnSkipCurrentActions);
-		eventManager.RegisterListener(MynosActionType.MynosActionSkipCurrentDialogue, OnSkipCurrentDialogue);
-		this.EventManager.RegisterListener(MynosActionType.MynosActionIgnoreAllInput, OnIgnoreAllInput);
+		eventManager.RegisterListener(MynosActionType.PauseGame, OnPauseGame);
+		eventManager.RegisterListener(MynosActionType.QuitGame, OnQuitGame);
+		eventManager.RegisterListener(MynosActionType.StopCurrentEvents, OnStopCurrentActions);
+		eventManager.RegisterListener(MynosActionType.SkipCurrentActions, OnSkipCurrentActions);
+		eventManager.RegisterListener(MynosActionType.SkipCurrentDialogue, OnSkipCurrentDialogue);
+		this.EventManager.RegisterListener(MynosActionType.IgnoreAllInput, OnIgnoreAllInput);
 
-		eventManager.RegisterSkippable(MynosActionType.MynosActionWait, OnSkipWait);
+		eventManager.RegisterSkippable(MynosActionType.Wait, OnSkipWait);
 
 		this.SystemLoader.InitDynamicSystems();
 
@@ -453,8 +453,8 @@ public class MynosGame : MonoBehaviour, IGame
 
 		this.SetLanguageDictionary();
 
-		this.EventManager.QueueEvent(new MynosEvent(MynosEventType.MynosEventInitSystemsDone));
-		eventManager.QueueEvent(new MynosEvent(MynosEventType.MynosEventGameStarted));
+		this.EventManager.QueueEvent(new MynosEvent(MynosEventType.GameInitializing));
+		eventManager.QueueEvent(new MynosEvent(MynosEventType.GameStarted));
 	}
 	
 	public T AddMynosSystem<T>() where T : MynosSystem
@@ -566,15 +566,15 @@ public class MynosGame : MonoBehaviour, IGame
 	{
 		pause = (bool)e.EventData;
 
-		VariableSystem.SetBoolValue(ReservedVariable.Paused.ToString(), pause);
+		VariableSystem.SetBoolValue(ReservedVariable.GamePaused.ToString(), pause);
 
 		if (pause)
 		{
-			eventManager.QueueEvent(new MynosEvent(MynosEventType.MynosEventGamePaused));
+			eventManager.QueueEvent(new MynosEvent(MynosEventType.GamePaused));
 		}
 		else
 		{
-			eventManager.QueueEvent(new MynosEvent(MynosEventType.MynosEventGameResumed));
+			eventManager.QueueEvent(new MynosEvent(MynosEventType.GameResumed));
 		}
 	}
 
@@ -589,7 +589,7 @@ public class MynosGame : MonoBehaviour, IGame
 	void OnStopCurrentActions(MynosEvent e)
 	{
 		GetComponent<CharacterSystem>().ResetClickedHotspot();
-		EventManager.QueueEvent(MynosActionType.MynosActionCharacterStop, GetComponent<CharacterSystem>().MainCharacterId, "MynosGame.OnStopCurrentActions");
+		EventManager.QueueEvent(MynosActionType.StopEntityMovement, GetComponent<CharacterSystem>().MainCharacterId, "MynosGame.OnStopCurrentActions");
 	}
 
 	void OnSkipCurrentActions(MynosEvent e)

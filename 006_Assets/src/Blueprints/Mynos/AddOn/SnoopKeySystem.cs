@@ -41,12 +41,12 @@ public class SnoopKeySystem : MynosSystem
 		
 		game.EventManager.RegisterListener (MynosActionType.ShowSnoopKeys, OnShowSnoopKeys);
 		game.EventManager.RegisterListener (MynosActionType.HideSnoopKeys, OnHideSnoopKeys);
-		game.EventManager.RegisterListener (MynosActionType.SnoopKeysActive, OnActivateSnoopKeys);
-		game.EventManager.RegisterListener (MynosActionType.HotspotSetActive, OnSetHotspotActive);
-		game.EventManager.RegisterListener (MynosActionType.MenuShowMainMenu, OnShowMenu);
-		game.EventManager.RegisterListener (MynosActionType.InventoryShow, OnShowInventory);
-		game.EventManager.RegisterListener (MynosEventType.SceneActivated, OnUpdateSnoopKeys);
-		game.EventManager.RegisterListener (MynosEventType.SceneDeactivated, OnUpdateSnoopKeys);
+		game.EventManager.RegisterListener (MynosActionType.ActivateSnoopKeys, OnActivateSnoopKeys);
+		game.EventManager.RegisterListener (MynosActionType.SetHotspotActive, OnSetHotspotActive);
+		game.EventManager.RegisterListener (MynosActionType.ShowMenu, OnShowMenu);
+		game.EventManager.RegisterListener (MynosActionType.ShowInventory, OnShowInventory);
+		game.EventManager.RegisterListener (MynosEventType.SceneChanged, OnUpdateSnoopKeys);
+		game.EventManager.RegisterListener (MynosEventType.SceneEnded, OnUpdateSnoopKeys);
 		
 		var settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem> ();
 		if (settingsSystem != null)
@@ -57,7 +57,7 @@ public class SnoopKeySystem : MynosSystem
 			{
 				userSettings = settingsSystem.GetDefaultSettings ();
 			}
-			Game.EventManager.QueueEvent (MynosActionType.SnoopKeysActive, userSettings.GetActivateSnoopKeys (), "SnoopKeySystem.InitSystem");
+			Game.EventManager.QueueEvent (MynosActionType.ActivateSnoopKeys, userSettings.GetActivateSnoopKeys (), "SnoopKeySystem.InitSystem");
 		}
 	}
 	

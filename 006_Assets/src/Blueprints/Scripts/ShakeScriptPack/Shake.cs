@@ -47,10 +47,10 @@ public class ShakeSystem : MynosSystem
         base.InitSystem(game);
 
         //Register shake-event
-        Game.EventManager.RegisterListener(MynosActionType.ShakeStart, OnShake);
+        Game.EventManager.RegisterListener(MynosActionType.StartShaking, OnShake);
 
         //Register shake-event
-        Game.EventManager.RegisterListener(MynosActionType.ShakeSetTimer, OnTimerSet);
+        Game.EventManager.RegisterListener(MynosActionType.SetShakeTimer, OnTimerSet);
 
         // Assign all shake-components.
 
@@ -108,7 +108,7 @@ public class ShakeSystem : MynosSystem
                     shakeData.SoundFileName = sc.ShakeSoundFile.name;
                 }
 
-                Game.EventManager.QueueEvent(MynosActionType.ShakeStart, shakeData);
+                Game.EventManager.QueueEvent(MynosActionType.StartShaking, shakeData);
             }
         }
     }

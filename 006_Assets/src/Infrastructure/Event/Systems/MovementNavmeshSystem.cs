@@ -39,7 +39,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
     public override void InitSystem(Zallelia.Mynos.IGame game)
     {
         base.InitSystem(game);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.CHANGE_PAUSE_STATUS, OnPauseGame);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PauseGame, OnPauseGame);
     }
 
     private void OnPauseGame(Zallelia.Mynos.MynosEvent e)
@@ -112,9 +112,9 @@ public class MovementNavmeshSystem : MovementBasicSystem
             {
                 agent.speed = WalkSpeed;
             }
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RELEASE_PLAY_STATIONARY_ANIM, entityId, "MovementNavmeshSystem.UpdateSystem");
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.ENTITY_REACHED_END_POINT, data, "MovementNavmeshSystem.UpdateSystem");
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.ENTITY_MOVEMENT_COMPLETED, entityId, "MovementNavmeshSystem.UpdateSystem");
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.PlayAnimationIdle, entityId, "MovementNavmeshSystem.UpdateSystem");
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.DestinationReached, data, "MovementNavmeshSystem.UpdateSystem");
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HasStopped, entityId, "MovementNavmeshSystem.UpdateSystem");
         }
 
         foreach (int entityId in removables)
@@ -199,7 +199,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
                 agent.Stop();
             }
 
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.RELEASE_PLAY_STATIONARY_ANIM, entityId,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.PlayAnimationIdle, entityId,
                 "MovementNavmeshSystem.StopMovingEntity");
         }
         if (movingNavmeshEntities.Contains(entityId))
@@ -219,7 +219,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
             if (agent != null)
             {
                 IntVector3FData data = new IntVector3FData(entityId, agent.destination.ToMynosVector());
-                Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SET_POSITION_AT_THIS_POINT, data,
+                Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SetPosition, data,
                     "MovementNavmeshSystem.OnSkipCutscene");
             } else
             {
@@ -254,11 +254,11 @@ public class MovementNavmeshSystem : MovementBasicSystem
         if (movingNavmeshEntities.Contains(data.Int))
         {
             movingNavmeshEntities.Remove(data.Int);
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SET_POSITION_AT_THIS_POINT, data,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SetPosition, data,
                 "MovementNavmeshSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.ENTITY_REACHED_END_POINT, data,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.DestinationReached, data,
                 "MovementNavmeshSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.ENTITY_MOVEMENT_COMPLETED, data.Int,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.HasStopped, data.Int,
                 "MovementNavmeshSystem.OnSkipMoveTo");
         }
         else
@@ -277,11 +277,11 @@ public class MovementNavmeshSystem : MovementBasicSystem
             movementData.Int = data.FirstInt;
             Vector3 pos = Game.EntitySystem.GetEntity(data.SecondInt).transform.position;
             movementData.Vector3F = new Zallelia.Mynos.Math.Vector3F(pos.x, pos.y, pos.z);
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SET_POSITION_AT_THIS_POINT, movementData,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosActionType.SetPosition, movementData,
                 "MovementNavmeshSystem.OnSkipMoveTowardsEntity");
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.ENTITY_REACHED_END_POINT, movementData,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.DestinationReached, movementData,
                 "MovementNavmeshSystem.OnSkipMoveTowardsEntity");
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.ENTITY_MOVEMENT_COMPLETED, movementData.Int,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.HasStopped, movementData.Int,
                 "MovementNavmeshSystem.OnSkipMoveTowardsEntity");
         }
         else
@@ -322,7 +322,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
 
         if (flatDist >= agent.stoppingDistance && flatDist < float.MaxValue)
         {
-            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.ENTITY_MOVEMENT_STARTED,
+            Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.IsMoving,
                     entityId, "MovementNavmeshSystem.MoveToByNavmesh");
             agent.destination = destination;
         }

@@ -21,13 +21,13 @@ public class MovieSystem : MynosSystem
     public override void InitSystem(Zallelia.Mynos.IGame game)
     {
         base.InitSystem(game);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PLAY_MOVIE, OnPlayMovie);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.STOP_MOVIE, OnStopMovie);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PAUSE_RESUME_MOVIE, OnPauseMovie);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PLAY_MOVIE_AT_ENTITY, OnPlayMovieAtEntity);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.STOP_MOVIE_AT_ENTITY, OnStopMovieAtEntity);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PAUSE_RESUME_MOVIE_AT_ENTITY, OnPauseMovieAtEntity);
-        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SCENE, OnSceneChange);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PlayMovie, OnPlayMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.StopMovie, OnStopMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PauseMovie, OnPauseMovie);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PlayMovieAtEntity, OnPlayMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.StopMovieAtEntity, OnStopMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.PauseMovieAtEntity, OnPauseMovieAtEntity);
+        game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ChangeScene, OnSceneChange);
 
         ISettingsSystem settingSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
         if (settingSystem != null)
@@ -36,7 +36,7 @@ public class MovieSystem : MynosSystem
             if (mynosGameSettings == null) mynosGameSettings = settingSystem.GetDefaultSettings();
 
             Game.EventManager.QueueEvent(
-                Zallelia.Mynos.MynosActionType.SET_BOOL_VAR,
+                Zallelia.Mynos.MynosActionType.SetBool,
                 new SetBoolActionData(MovieHDStateVarName, mynosGameSettings.GetVideoHD()),
                 "MovieSystem.InitSystem");
         }
@@ -49,13 +49,13 @@ public class MovieSystem : MynosSystem
         base.UpdateSystem(dt);
         if (movieTexture != null && !movieTexture.isPlaying)
         {
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
                 new SetIntActionData(
-                    ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+                    ReservedVariable.TriggeringMovieEntity + "", -1));
 
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
-                new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieTexture.name));
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString,
+                new SetStringActionData(ReservedVariable.TriggeringMovieName + "", movieTexture.name));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
         }
 
         foreach (MovieData currentMovie in playingEntities.Values)
@@ -63,14 +63,14 @@ public class MovieSystem : MynosSystem
             if (!currentMovie.Movie.isPlaying)
             {
                 removables.Add(currentMovie.PlayingEntityID);
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
                     new SetIntActionData(
-                        ReservedVariable.CurrentPlayingMovieEntity + "",
+                        ReservedVariable.TriggeringMovieEntity + "",
                         currentMovie.PlayingEntityID));
 
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
-                    new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", currentMovie.Name));
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString,
+                    new SetStringActionData(ReservedVariable.TriggeringMovieName + "", currentMovie.Name));
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
             }
         }
 
@@ -96,13 +96,13 @@ public class MovieSystem : MynosSystem
                 movieTexture.Play();
                 paused = false;
                 
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, 
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt, 
                     new SetIntActionData(
-                        ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+                        ReservedVariable.TriggeringMovieEntity + "", -1));
 
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
-                    new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieName));
-                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_STARTED);
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString,
+                    new SetStringActionData(ReservedVariable.TriggeringMovieName + "", movieName));
+                Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStarted);
             }
         }
         else
@@ -147,12 +147,12 @@ public class MovieSystem : MynosSystem
         movieData.Name = data.VariableName;
         movieData.Movie = entity.renderer.material.mainTexture as MovieTexture;
 
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR,
-            new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", movieData.PlayingEntityID));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
+            new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", movieData.PlayingEntityID));
 
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR,
-            new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieData.Name));
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_STARTED);
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString,
+            new SetStringActionData(ReservedVariable.TriggeringMovieName + "", movieData.Name));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStarted);
         
     }
 
@@ -242,7 +242,7 @@ public class MovieSystem : MynosSystem
             } 
             else if (!paused)
             {
-                Game.EventManager.FireImmediately(new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.STOP_MOVIE));
+                Game.EventManager.FireImmediately(new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.StopMovie));
             }
         }
     }
@@ -251,10 +251,10 @@ public class MovieSystem : MynosSystem
     {
         if (movieTexture != null)
         {
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", -1));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt, new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", -1));
 
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR, new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", movieTexture.name));
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString, new SetStringActionData(ReservedVariable.TriggeringMovieName + "", movieTexture.name));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
 
             movieTexture.Stop();
             movieTexture = null;
@@ -277,9 +277,9 @@ public class MovieSystem : MynosSystem
             return;
         }
 
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_INT_VAR, new SetIntActionData(ReservedVariable.CurrentPlayingMovieEntity + "", playingEntities[id].PlayingEntityID));
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SET_STRING_VAR, new SetStringActionData(ReservedVariable.CurrentPlayingMovie + "", playingEntities[id].Name));
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MOVIE_FINISHED);
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt, new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", playingEntities[id].PlayingEntityID));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString, new SetStringActionData(ReservedVariable.TriggeringMovieName + "", playingEntities[id].Name));
+        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
 
         playingEntities.Remove(id);
 

@@ -27,10 +27,10 @@ public class ObjectiveSystem : MynosSystem
     public override void InitSystem(Zallelia.Mynos.IGame game)
     {
         base.InitSystem(game);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ADD_OBJECTIVE, OnAddObjective);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.REMOVE_OBJECTIVE, OnRemoveObjective);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SET_OBJECTIVE_DONE, OnSetObjectiveDone);
-		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosEventType.SAVEGAME_LOADED, OnSavegameLoaded);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.AddObjective, OnAddObjective);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.RemoveObjective, OnRemoveObjective);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SetObjectiveDone, OnSetObjectiveDone);
+		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosEventType.SavegameLoaded, OnSavegameLoaded);
 
         FindMasterObjective();
     }

@@ -57,54 +57,54 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	{
 		base.InitSystem(game);
 		variableTable = new VariableTable();
-		Game.EventManager.RegisterListener(MynosEventType._EntityClickedEvent, OnEntityEvent);
-		Game.EventManager.RegisterListener(MynosEventType._EntityHoverEvent, OnEntityEvent);
-		Game.EventManager.RegisterListener(MynosEventType._EntityUnHoverEvent, OnEntityEvent);
-		Game.EventManager.RegisterListener(MynosEventType._ControlEntityReleaseActualEvent, OnMouseClick);
-		Game.EventManager.RegisterListener(MynosEventType._ControlMousePressActualEvent, OnMouseClick);
-		Game.EventManager.RegisterListener(MynosEventType._ControlClickActualEvent, OnMouseClick);
-		Game.EventManager.RegisterListener(MynosEventType._ControlMousePressHoldActualEvent, OnMouseClick);
-		Game.EventManager.RegisterListener(MynosEventType._ControlKeyPressEvent, OnKeyDown);
-		Game.EventManager.RegisterListener(MynosEventType._ControlMousePressMoveActualEvent, OnKeyDown);
-		Game.EventManager.RegisterListener(MynosEventType._ControlKeyReleaseEvent, OnKeyUp);
-		Game.EventManager.RegisterListener(MynosEventType._ControlMouseWheelUpActualEvent, OnMouseWheel);
-		Game.EventManager.RegisterListener(MynosEventType._ControlMouseWheelDownActualEvent, OnMouseWheel);
-		Game.EventManager.RegisterListener(MynosActionType._SetMainCharacterAction, OnSetMainCharacter);
-		Game.EventManager.RegisterListener(MynosEventType._DestinationReachedEvent, OnDestinationReached);
-		Game.EventManager.RegisterListener(MynosEventType._ActionAreaEnteredEvent, OnActionAreaEntered);
-		Game.EventManager.RegisterListener(MynosEventType._ActionAreaLeavedEvent, OnActionAreaLeaved);
-		Game.EventManager.RegisterListener(MynosEventType._DialogueStartedEvent, OnDialogueStarted);
-		Game.EventManager.RegisterListener(MynosEventType._DialogueEndedEvent, OnDialogueEnded);
-		Game.EventManager.RegisterListener(MynosEventType._DialogueLayerChangedEvent, OnDialogueLayerChanged);
-		Game.EventManager.RegisterListener(MynosEventType._DialogueOptionActivatedEvent, OnDialogueOptionActivated);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotClickedEvent, OnHotspotClicked);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotRightClickedEvent, OnHotspotClicked);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotDoubleClickedEvent, OnHotspotClicked);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotReachedEvent, OnHotspotReached);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotReachedRightClickedEvent, OnHotspotReached);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotReachedDoubleClickedEvent, OnHotspotReached);
-		Game.EventManager.RegisterListener(MynosEventType._HotspotHoverEvent, OnHotspotHovered);
-		Game.EventManager.RegisterListener(MynosEventType._LocalItemReachedEvent, OnLocalItemReached);
-		Game.EventManager.RegisterListener(MynosEventType._TimerElapsedEvent, OnTimerElapsed);
-		Game.EventManager.RegisterListener(MynosEventType._FollowerHitEvent, OnFollowerHit);
-		Game.EventManager.RegisterListener(MynosEventType._DecisionMadeEvent, OnDecisionMade);
-		Game.EventManager.RegisterListener(MynosEventType._AnimationDoneEvent, OnAnimationDone);
-		Game.EventManager.RegisterListener(MynosEventType._AnimatedSpriteEndedEvent, OnAnimatedSpriteEnded);
-		Game.EventManager.RegisterListener(MynosEventType._AnimationFrameReachedEvent, OnAnimationFrameReached);
-		Game.EventManager.RegisterListener(MynosActionType._StartNewGameAction, OnStartNewGame);
-		Game.EventManager.RegisterListener(MynosActionType._EnableUserInteractionAction, OnEnableUserInteraction);
-		Game.EventManager.RegisterListener(MynosActionType._DisableUserInteractionAction, OnDisableUserInteraction);
-		Game.EventManager.RegisterListener(MynosActionType._SetBoolAction, OnSetBool);
-		Game.EventManager.RegisterListener(MynosActionType._SetBoolByVariableAction, OnSetBoolByVariable);
-		Game.EventManager.RegisterListener(MynosActionType._SetIntAction, OnSetInt);
-		Game.EventManager.RegisterListener(MynosActionType._SetIntByVariableAction, OnSetIntByVariable);
-		Game.EventManager.RegisterListener(MynosActionType._SetStringAction, OnSetString);
-		Game.EventManager.RegisterListener(MynosActionType._SetStringByVariableAction, OnSetStringByVariable);
-		Game.EventManager.RegisterListener(MynosActionType._ToggleBoolAction, OnToggleBool);
-		Game.EventManager.RegisterListener(MynosActionType._IncrementIntAction, OnIncrementInt);
-		Game.EventManager.RegisterListener(MynosActionType._DecrementIntAction, OnDecrementInt);
-		Game.EventManager.RegisterListener(MynosActionType._SetRandomIntAction, OnSetRandomInt);
-		Game.EventManager.RegisterListener(MynosActionType._AskForVariableToExistAction, OnAskForVariableToExist);
+		Game.EventManager.RegisterListener(MynosEventType.LocalItemClicked, OnEntityEvent);
+		Game.EventManager.RegisterListener(MynosEventType.LocalItemHovered, OnEntityEvent);
+		Game.EventManager.RegisterListener(MynosEventType.LocalItemHovered, OnEntityEvent);
+		Game.EventManager.RegisterListener(MynosEventType.DoubleLeftMouseClick, OnMouseClick);
+		Game.EventManager.RegisterListener(MynosEventType.RightMouseClick, OnMouseClick);
+		Game.EventManager.RegisterListener(MynosEventType.LeftMouseClick, OnMouseClick);
+		Game.EventManager.RegisterListener(MynosEventType.MiddleMouseClick, OnMouseClick);
+		Game.EventManager.RegisterListener(MynosEventType.KeyDown, OnKeyDown);
+		Game.EventManager.RegisterListener(MynosEventType.KeyPressed, OnKeyDown);
+		Game.EventManager.RegisterListener(MynosEventType.KeyUp, OnKeyUp);
+		Game.EventManager.RegisterListener(MynosEventType.MouseWheelUp, OnMouseWheel);
+		Game.EventManager.RegisterListener(MynosEventType.MouseWheelDown, OnMouseWheel);
+		Game.EventManager.RegisterListener(MynosActionType.SetMainCharacter, OnSetMainCharacter);
+		Game.EventManager.RegisterListener(MynosEventType.DestinationReached, OnDestinationReached);
+		Game.EventManager.RegisterListener(MynosEventType.ActionAreaEntered, OnActionAreaEntered);
+		Game.EventManager.RegisterListener(MynosEventType.ActionAreaLeaved, OnActionAreaLeaved);
+		Game.EventManager.RegisterListener(MynosEventType.DialogueStarted, OnDialogueStarted);
+		Game.EventManager.RegisterListener(MynosEventType.DialogueEnded, OnDialogueEnded);
+		Game.EventManager.RegisterListener(MynosEventType.DialogueLayerChanged, OnDialogueLayerChanged);
+		Game.EventManager.RegisterListener(MynosEventType.DialogueOptionActivated, OnDialogueOptionActivated);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotClicked, OnHotspotClicked);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotClickedSecondary, OnHotspotClicked);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotClickedWithItem, OnHotspotClicked);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotReached, OnHotspotReached);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotReachedSecondary, OnHotspotReached);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotReachedWithItem, OnHotspotReached);
+		Game.EventManager.RegisterListener(MynosEventType.HotspotHovered, OnHotspotHovered);
+		Game.EventManager.RegisterListener(MynosEventType.LocalItemReached, OnLocalItemReached);
+		Game.EventManager.RegisterListener(MynosEventType.TimerElapsed, OnTimerElapsed);
+		Game.EventManager.RegisterListener(MynosEventType.FollowerHit, OnFollowerHit);
+		Game.EventManager.RegisterListener(MynosEventType.DecisionMade, OnDecisionMade);
+		Game.EventManager.RegisterListener(MynosEventType.AnimationDone, OnAnimationDone);
+		Game.EventManager.RegisterListener(MynosEventType.AnimatedSpriteEnded, OnAnimatedSpriteEnded);
+		Game.EventManager.RegisterListener(MynosEventType.AnimationFrameReached, OnAnimationFrameReached);
+		Game.EventManager.RegisterListener(MynosActionType.StartNewGame, OnStartNewGame);
+		Game.EventManager.RegisterListener(MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
+		Game.EventManager.RegisterListener(MynosActionType.DisableUserInteraction, OnDisableUserInteraction);
+		Game.EventManager.RegisterListener(MynosActionType.SetBool, OnSetBool);
+		Game.EventManager.RegisterListener(MynosActionType.SetBoolByVariable, OnSetBoolByVariable);
+		Game.EventManager.RegisterListener(MynosActionType.SetInt, OnSetInt);
+		Game.EventManager.RegisterListener(MynosActionType.SetIntByVariable, OnSetIntByVariable);
+		Game.EventManager.RegisterListener(MynosActionType.SetString, OnSetString);
+		Game.EventManager.RegisterListener(MynosActionType.SetStringByVariable, OnSetStringByVariable);
+		Game.EventManager.RegisterListener(MynosActionType.ToggleBool, OnToggleBool);
+		Game.EventManager.RegisterListener(MynosActionType.IncrementInt, OnIncrementInt);
+		Game.EventManager.RegisterListener(MynosActionType.DecrementInt, OnDecrementInt);
+		Game.EventManager.RegisterListener(MynosActionType.SetRandomInt, OnSetRandomInt);
+		Game.EventManager.RegisterListener(MynosActionType.AskForVariableToExist, OnAskForVariableToExist);
 		InitReservedVariables();
 	}
 
@@ -126,8 +126,8 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	public void SetBoolValue(string variableName, bool value)
 	{
 		variableTable.SetBoolValue(variableName, value);
-		variableTable.SetStringValue(ReservedVariable._LastChangedBoolVar.ToString(), variableName);
-		Game.EventManager.QueueEvent(MynosEventType._BoolVariableChangedEvent, new SetBoolActionData() { VariableName = variableName, VariableValue = value });
+		variableTable.SetStringValue(ReservedVariable.TriggeringBool.ToString(), variableName);
+		Game.EventManager.QueueEvent(MynosEventType.BoolVariableValueChanged, new SetBoolActionData() { VariableName = variableName, VariableValue = value });
 	}
 
 	public void SetBoolValueByVariable(string variableToSet, string variableToRead)
@@ -159,8 +159,8 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	public void SetIntValue(string variableName, int value)
 	{
 		variableTable.SetIntValue(variableName, value);
-		variableTable.SetStringValue(ReservedVariable._LastChangedIntVar.ToString(), variableName);
-		Game.EventManager.QueueEvent(MynosEventType._IntegerVariableChangedEvent, new SetIntActionData() { VariableName = variableName, VariableValue = value });
+		variableTable.SetStringValue(ReservedVariable.TriggeringInt.ToString(), variableName);
+		Game.EventManager.QueueEvent(MynosEventType.IntVariableValueChanged, new SetIntActionData() { VariableName = variableName, VariableValue = value });
 	}
 
 	public void SetIntValueByVariable(string variableToSet, string variableToRead)
@@ -192,8 +192,8 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	public void SetStringValue(string variableName, string value)
 	{
 		variableTable.SetStringValue(variableName, value);
-		variableTable.SetStringValue(ReservedVariable._LastChangedStringVar.ToString(), variableName);
-		Game.EventManager.QueueEvent(MynosEventType._StringVariableChangedEvent, new SetStringActionData() { VariableName = variableName, VariableValue = value });
+		variableTable.SetStringValue(ReservedVariable.TriggeringString.ToString(), variableName);
+		Game.EventManager.QueueEvent(MynosEventType.StringVariableValueChanged, new SetStringActionData() { VariableName = variableName, VariableValue = value });
 	}
 
 	public void SetStringValueByVariable(string variableToSet, string variableToRead)
@@ -241,14 +241,14 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	#region Event Callbacks ===================================
 	private void OnEntityEvent(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._EntityId.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.TriggeringEntity.ToString(), (int)e.EventData);
 	}
 
 	private void OnMouseClick(MynosEvent e)
 	{
 		var mouseClickData = (MouseClickData)e.EventData;
-		SetIntValue(ReservedVariable._MousePositionX.ToString(), (int)mouseClickData.ScreenPosition.X);
-		SetIntValue(ReservedVariable._MousePositionY.ToString(), (int)mouseClickData.ScreenPosition.Y);
+		SetIntValue(ReservedVariable.MouseClickX.ToString(), (int)mouseClickData.ScreenPosition.X);
+		SetIntValue(ReservedVariable.MouseClickY.ToString(), (int)mouseClickData.ScreenPosition.Y);
 	}
 
 	private void OnKeyDown(MynosEvent e)
@@ -259,31 +259,31 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			// left shift
 			case KeyCode.LeftShift:
 			case KeyCode.RightShift:
-				SetBoolValue(ReservedVariable._ShiftIsHeld.ToString(), true);
+				SetBoolValue(ReservedVariable.ShiftPressed.ToString(), true);
 				break;
 			// left control
 			case KeyCode.LeftControl:
 			case KeyCode.RightControl:
-				SetBoolValue(ReservedVariable._ControlIsHeld.ToString(), true);
+				SetBoolValue(ReservedVariable.ControlPressed.ToString(), true);
 				break;
 			// left alt
 			case KeyCode.LeftAlt:
 			case KeyCode.RightAlt:
-				SetBoolValue(ReservedVariable._AltIsHeld.ToString(), true);
+				SetBoolValue(ReservedVariable.AltPressed.ToString(), true);
 				break;
 			// command key
 			case KeyCode.LeftCommand:
 			case KeyCode.RightCommand:
-				SetBoolValue(ReservedVariable._CommandIsHeld.ToString(), true);
+				SetBoolValue(ReservedVariable.ApplePressed.ToString(), true);
 				break;
 			// windows key
 			case KeyCode.LeftWindows:
 			case KeyCode.RightWindows:
-				SetBoolValue(ReservedVariable._AppleIsHeld.ToString(), true);
+				SetBoolValue(ReservedVariable.WindowsPressed.ToString(), true);
 				break;
 			// general key
 			default:
-				SetStringValue(ReservedVariable._HotkeyPressed.ToString(), e.EventData.ToString());
+				SetStringValue(ReservedVariable.PressedKey.ToString(), e.EventData.ToString());
 				break;
 		}
 	}
@@ -296,106 +296,106 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			// left shift
 			case KeyCode.LeftShift:
 			case KeyCode.RightShift:
-				SetBoolValue(ReservedVariable._ShiftIsHeld.ToString(), false);
+				SetBoolValue(ReservedVariable.ShiftPressed.ToString(), false);
 				break;
 			// left control
 			case KeyCode.LeftControl:
 			case KeyCode.RightControl:
-				SetBoolValue(ReservedVariable._ControlIsHeld.ToString(), false);
+				SetBoolValue(ReservedVariable.ControlPressed.ToString(), false);
 				break;
 			// left alt
 			case KeyCode.LeftAlt:
 			case KeyCode.RightAlt:
-				SetBoolValue(ReservedVariable._AltIsHeld.ToString(), false);
+				SetBoolValue(ReservedVariable.AltPressed.ToString(), false);
 				break;
 			// command key
 			case KeyCode.LeftCommand:
 			case KeyCode.RightCommand:
-				SetBoolValue(ReservedVariable._CommandIsHeld.ToString(), false);
+				SetBoolValue(ReservedVariable.ApplePressed.ToString(), false);
 				break;
 			// windows key
 			case KeyCode.LeftWindows:
 			case KeyCode.RightWindows:
-				SetBoolValue(ReservedVariable._AppleIsHeld.ToString(), false);
+				SetBoolValue(ReservedVariable.WindowsPressed.ToString(), false);
 				break;
 			// general key
 			default:
-				SetStringValue(ReservedVariable._HotkeyPressed.ToString(), string.Empty);
-				SetStringValue(ReservedVariable._HotkeyReleased.ToString(), e.EventData.ToString());
+				SetStringValue(ReservedVariable.PressedKey.ToString(), string.Empty);
+				SetStringValue(ReservedVariable.ReleasedKey.ToString(), e.EventData.ToString());
 				break;
 		}
 	}
 
 	private void OnMouseWheel(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._MouseWheelDirection.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.MouseWheelDelta.ToString(), (int)e.EventData);
 	}
 
 	private void OnSetMainCharacter(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._LastSetMainCharacterId.ToString(), (int)e.EventData);
-		Game.EventManager.QueueEvent(MynosEventType._MainCharacterChangedEvent, (int)e.EventData, "VariableSystem.OnSetMainCharacter");
+		SetIntValue(ReservedVariable.MainCharacter.ToString(), (int)e.EventData);
+		Game.EventManager.QueueEvent(MynosEventType.MainCharacterChanged, (int)e.EventData, "VariableSystem.OnSetMainCharacter");
 	}
 
 	private void OnDestinationReached(MynosEvent e)
 	{
 		var intVector3FData = (IntVector3FData)e.EventData;
-		SetIntValue(ReservedVariable._EntityId.ToString(), intVector3FData.Int);
+		SetIntValue(ReservedVariable.TriggeringEntity.ToString(), intVector3FData.Int);
 	}
 
 	private void OnActionAreaEntered(MynosEvent e)
 	{
 		var intIntData = (IntIntData)e.EventData;
-		SetIntValue(ReservedVariable._ActionAreaType.ToString(), intIntData.FirstInt);
-		SetIntValue(ReservedVariable._EntityId.ToString(), intIntData.SecondInt);
-		SetBoolValue(ReservedVariable._HotspotIsHovered.ToString(), true);
+		SetIntValue(ReservedVariable.TriggeringActionArea.ToString(), intIntData.FirstInt);
+		SetIntValue(ReservedVariable.TriggeringEntity.ToString(), intIntData.SecondInt);
+		SetBoolValue(ReservedVariable.InsideActionArea.ToString(), true);
 	}
 
 	private void OnActionAreaLeaved(MynosEvent e)
 	{
-		SetBoolValue(ReservedVariable._HotspotIsHovered.ToString(), false);
+		SetBoolValue(ReservedVariable.InsideActionArea.ToString(), false);
 	}
 
 	private void OnDialogueStarted(MynosEvent e)
 	{
 		var dialogueEventData = (DialogueEventData)e.EventData;
-		SetStringValue(ReservedVariable._CurrentDialogue.ToString(), dialogueEventData.DialogueName);
-		SetIntValue(ReservedVariable._CurrentDialogueLayer.ToString(), dialogueEventData.DialogueLayer);
+		SetStringValue(ReservedVariable.CurrentDialogue.ToString(), dialogueEventData.DialogueName);
+		SetIntValue(ReservedVariable.CurrentDialogueLayer.ToString(), dialogueEventData.DialogueLayer);
 	}
 
 	private void OnDialogueEnded(MynosEvent e)
 	{
-		SetStringValue(ReservedVariable._CurrentDialogue.ToString(), string.Empty);
-		SetStringValue(ReservedVariable._LastFinishedDialogue.ToString(), (string)e.EventData);
+		SetStringValue(ReservedVariable.CurrentDialogue.ToString(), string.Empty);
+		SetStringValue(ReservedVariable.TriggeringDialogue.ToString(), (string)e.EventData);
 	}
 
 	private void OnDialogueLayerChanged(MynosEvent e)
 	{
 		var dialogueEventData = (DialogueEventData)e.EventData;
-		SetIntValue(ReservedVariable._CurrentDialogueLayer.ToString(), dialogueEventData.DialogueLayer);
+		SetIntValue(ReservedVariable.CurrentDialogueLayer.ToString(), dialogueEventData.DialogueLayer);
 	}
 
 	private void OnDialogueOptionActivated(MynosEvent e)
 	{
 		var dialogueEventData = (DialogueEventData)e.EventData;
-		SetIntValue(ReservedVariable._DialogueOption.ToString(), dialogueEventData.DialogueOption);
+		SetIntValue(ReservedVariable.TriggeringDialogueOption.ToString(), dialogueEventData.DialogueOption);
 	}
 
 	private void OnHotspotClicked(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._HotspotId.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.TriggeringHotspot.ToString(), (int)e.EventData);
 	}
 
 	private void OnHotspotReached(MynosEvent e)
 	{
 		var intIntData = (IntIntData)e.EventData;
-		SetIntValue(ReservedVariable._EntityId.ToString(), intIntData.FirstInt);
-		SetIntValue(ReservedVariable._HotspotId.ToString(), intIntData.SecondInt);
+		SetIntValue(ReservedVariable.TriggeringEntity.ToString(), intIntData.FirstInt);
+		SetIntValue(ReservedVariable.TriggeringHotspot.ToString(), intIntData.SecondInt);
 	}
 
 	private void OnHotspotHovered(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._HotspotId.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.TriggeringHotspot.ToString(), (int)e.EventData);
 	}
 
 	private void OnLocalItemReached(MynosEvent e)
@@ -413,7 +413,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			walkToPointActionData.SecondInt = pointId;
 			Vector3F EngineVector3FZero = new Vector3F(0, 0, 0);
 			walkToPointActionData.Vector3F = EngineVector3FZero;
-			Game.EventManager.FireImmediately(MynosActionType._WalkToPointAction, walkToPointActionData);
+			Game.EventManager.FireImmediately(MynosActionType.RotateTheSameAsId, walkToPointActionData);
 		}
 	}
 
@@ -474,38 +474,38 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	private void OnTimerElapsed(MynosEvent e)
 	{
 		var timerName = (string)e.EventData;
-		SetStringValue(ReservedVariable._LastElapsedTimer.ToString(), timerName);
+		SetStringValue(ReservedVariable.TriggeringTimer.ToString(), timerName);
 	}
 
 	private void OnFollowerHit(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._HotspotId.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.TriggeringHotspot.ToString(), (int)e.EventData);
 	}
 
 	private void OnDecisionMade(MynosEvent e)
 	{
 		var setIntActionData = (SetIntActionData)e.EventData;
-		SetStringValue(ReservedVariable._LastDecisionMade.ToString(), setIntActionData.VariableName);
+		SetStringValue(ReservedVariable.TriggeringDecision.ToString(), setIntActionData.VariableName);
 	}
 
 	private void OnAnimationDone(MynosEvent e)
 	{
 		var setIntActionData = (SetIntActionData)e.EventData;
-		SetIntValue(ReservedVariable._LastFrameCount.ToString(), setIntActionData.VariableValue);
-		SetStringValue(ReservedVariable._CurrentAnimation.ToString(), setIntActionData.VariableName);
+		SetIntValue(ReservedVariable.TriggeringAnimationEntityID.ToString(), setIntActionData.VariableValue);
+		SetStringValue(ReservedVariable.TriggeringAnimationName.ToString(), setIntActionData.VariableName);
 	}
 
 	private void OnAnimatedSpriteEnded(MynosEvent e)
 	{
-		SetIntValue(ReservedVariable._EntityId.ToString(), (int)e.EventData);
+		SetIntValue(ReservedVariable.TriggeringEntity.ToString(), (int)e.EventData);
 	}
 
 	private void OnAnimationFrameReached(MynosEvent e)
 	{
 		var setRandomActionData = (SetRandomIntActionData)e.EventData;
-		SetIntValue(ReservedVariable._LastFrameCount.ToString(), setRandomActionData.MaximumValue);
-		SetIntValue(ReservedVariable._LastRandomNumber.ToString(), setRandomActionData.MinimumValue);
-		SetStringValue(ReservedVariable._CurrentAnimation.ToString(), setRandomActionData.VariableName);
+		SetIntValue(ReservedVariable.TriggeringAnimationEntityID.ToString(), setRandomActionData.MaximumValue);
+		SetIntValue(ReservedVariable.TriggeringFrame.ToString(), setRandomActionData.MinimumValue);
+		SetStringValue(ReservedVariable.TriggeringAnimationName.ToString(), setRandomActionData.VariableName);
 	}
 
 	private void OnStartNewGame(MynosEvent e)
@@ -516,12 +516,12 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 
 	private void OnEnableUserInteraction(MynosEvent e)
 	{
-		SetBoolValue(ReservedVariable._UserInteractionIsEnabled.ToString(), true);
+		SetBoolValue(ReservedVariable.UserInteractionEnabled.ToString(), true);
 	}
 
 	private void OnDisableUserInteraction(MynosEvent e)
 	{
-		SetBoolValue(ReservedVariable._UserInteractionIsEnabled.ToString(), false);
+		SetBoolValue(ReservedVariable.UserInteractionEnabled.ToString(), false);
 	}
 
 	private void OnSetRandomInt(MynosEvent e)
@@ -545,8 +545,8 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 		var variableExists = variableTable.BoolVariableDictionary.ContainsKey(variableName) ||
 							 variableTable.IntVariableDictionary.ContainsKey(variableName) ||
 							 variableTable.StringVariableDictionary.ContainsKey(variableName);
-		Game.EventManager.FireImmediately(MynosActionType._SetBoolAction, new SetBoolActionData(
-			ReservedVariable._DoesVariableExist.ToString(),
+		Game.EventManager.FireImmediately(MynosActionType.SetBool, new SetBoolActionData(
+			ReservedVariable.AskedVariableExists.ToString(),
 			variableExists
 			), "VariableSystem.OnAskForVariableToExist");
 

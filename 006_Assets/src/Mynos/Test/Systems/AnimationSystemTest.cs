@@ -15,7 +15,7 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestPlayAnimation()
 		{
-			const MynosActionType animationActionType = MynosActionType._PlayAnimationAction;
+			const MynosActionType animationActionType = MynosActionType.PlayAnimation;
 			var eventData = new AnimationData()
 								{
 									EntityId = TestCharacterId,
@@ -32,7 +32,7 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestPlayAnimationFast()
 		{
-			const MynosActionType animationActionType = MynosActionType._PlayAnimationAction;
+			const MynosActionType animationActionType = MynosActionType.PlayAnimation;
 			var eventData = new AnimationData()
 								{
 									EntityId = TestCharacterId,
@@ -50,7 +50,7 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestLoopAnimation()
 		{
-			const MynosActionType animationActionType = MynosActionType._PlayAnimationAction;
+			const MynosActionType animationActionType = MynosActionType.PlayAnimation;
 			var eventData = new AnimationData()
 								{
 									EntityId = TestCharacterId,

@@ -9,7 +9,7 @@ namespace Zallelia.Mynos.Tests
 		{
 			const int mainCharacterId = 1;
 
-			Game.EventManager.FireImmediately(new MynosEvent(MynosActionType._SetMainCharacterAction, mainCharacterId));
+			Game.EventManager.FireImmediately(new MynosEvent(MynosActionType.SetMainCharacter, mainCharacterId));
 			var characterSystem = Game.SystemManager.GetSystem(typeof(CharacterSystem)) as CharacterSystem;
 
 			Assert.Equal(mainCharacterId, characterSystem.MainCharacterId);

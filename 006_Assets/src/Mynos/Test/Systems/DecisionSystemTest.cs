@@ -22,7 +22,7 @@ namespace Zallelia.Mynos.Tests
 				VariableName = decisionName,
 				VariableValue = decisionValue
 			};
-			Game.EventManager.FireImmediately(MynosActionType._MakeDecisionAction, setDecisionActionData);
+			Game.EventManager.FireImmediately(MynosActionType.MakeDecision, setDecisionActionData);
 			Game.EventManager.ProcessEvents();
 
 			Assert.NotNull(Game.VariableSystem);

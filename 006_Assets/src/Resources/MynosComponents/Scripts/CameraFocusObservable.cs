@@ -24,10 +24,10 @@ public class CameraFocusObservable : MonoObservable {
 	void Start() {
 		game = GameObject.Find("GamePrefab").GetComponent<MynosGame>();
 		if(game != null) {
-			game.EventManager.RegisterListener((MynosActionType)MynosMouseClickActionType.MouseClicked, UpdateOnEvent);
+			game.EventManager.RegisterListener(MynosEventType.LeftMouseClick, UpdateOnEvent);
 			game.EventManager.RegisterListener(MynosEventType.InteractionInfoUpdated, UpdateOnEvent);
 			game.EventManager.RegisterListener(MynosEventType.DialogueStarted, OnDialogueStarted);
-			game.EventManager.RegisterListener(MynosEventType.DialogueDataEnded, OnDialogueEnded);
+			game.EventManager.RegisterListener(MynosEventType.DialogueEnded, OnDialogueEnded);
 		}
 		lastFramePosition = this.transform.position;
 	}
@@ -68,10 +68,10 @@ public class CameraFocusObservable : MonoObservable {
 			observers.Clear();
 		}
 		if(game != null) {
-			game.EventManager.RemoveListener((MynosActionType)MynosMouseClickActionType.MouseClicked, UpdateOnEvent);
+			game.EventManager.RemoveListener(MynosEventType.LeftMouseClick, UpdateOnEvent);
 			game.EventManager.RemoveListener(MynosEventType.InteractionInfoUpdated, UpdateOnEvent);
 			game.EventManager.RemoveListener(MynosEventType.DialogueStarted, OnDialogueStarted);
-			game.EventManager.RemoveListener(MynosEventType.DialogueDataEnded, OnDialogueEnded);
+			game.EventManager.RemoveListener(MynosEventType.DialogueEnded, OnDialogueEnded);
 		}
 	}
 

@@ -29,7 +29,7 @@ public class CharacterObservable : MonoObservable {
 		agent = this.gameObject.GetComponentInChildren<NavMeshAgent>();
 		game = GameObject.Find("GamePrefab").GetComponent<MynosGame>();
 		if(game != null) {
-			game.EventManager.RegisterListener((MynosActionType)MynosMouseClickActionType.MouseClicked, UpdateOnEvent);
+			game.EventManager.RegisterListener(MynosEventType.LeftMouseClick, UpdateOnEvent);
 			game.EventManager.RegisterListener(MynosEventType.InteractionInfoUpdated, UpdateOnEvent);
 		}
 	}
@@ -50,7 +50,7 @@ public class CharacterObservable : MonoObservable {
 			observers.Clear();
 		}
 		if(game != null) {
-			game.EventManager.RemoveListener((MynosActionType)MynosMouseClickActionType.MouseClicked, UpdateOnEvent);
+			game.EventManager.RemoveListener(MynosEventType.LeftMouseClick, UpdateOnEvent);
 			game.EventManager.RemoveListener(MynosEventType.InteractionInfoUpdated, UpdateOnEvent);
 		}
 	}

@@ -63,7 +63,7 @@ public class GraphicsSystem : MynosSystem
         ShadowDistance = QualitySettings.shadowDistance;
         ShadowProjection = QualitySettings.shadowProjection;
 
-        Game.EventManager.RegisterListener(MynosActionType.SetFullscreenMode, OnSetFullScreenMode);
+        Game.EventManager.RegisterListener(MynosActionType.SetFullScreenMode, OnSetFullScreenMode);
         Game.EventManager.RegisterListener(MynosActionType.SetResolution, OnSetResolution);
         Game.EventManager.RegisterListener(MynosActionType.SetPixelLightCount, OnSetPixelLightCount);
         Game.EventManager.RegisterListener(MynosActionType.SetAnisotropicFiltering, OnSetAnisotropicFiltering);
@@ -179,7 +179,7 @@ public class GraphicsSystem : MynosSystem
             Height = ResolutionHeight,
             RefreshRate = ResolutionRefreshRate,
         };
-        Game.EventManager.QueueEvent(MynosActionType.SetFullscreenMode, FullScreenMode);
+        Game.EventManager.QueueEvent(MynosActionType.SetFullScreenMode, FullScreenMode);
         Game.EventManager.QueueEvent(MynosActionType.SetResolution, resData);
         Game.EventManager.QueueEvent(MynosActionType.SetPixelLightCount, PixelLightCount);
         Game.EventManager.QueueEvent(MynosActionType.SetAnisotropicFiltering, AnisotropicFiltering);

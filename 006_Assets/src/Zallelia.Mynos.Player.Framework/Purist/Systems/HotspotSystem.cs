@@ -7,7 +7,7 @@ public class HotspotSystem : MynosSystem
     public override void InitSystem(IGame game)
     {
         base.InitSystem(game);
-        Game.EventManager.RegisterListener(MynosActionType.WalkToPoint, OnSetWalkToPoint);
+        Game.EventManager.RegisterListener(MynosActionType.SetWalkToPoint, OnSetWalkToPoint);
         Game.EventManager.RegisterListener(MynosActionType.SetHotspotReachable , OnSetHotspotReachable);
     }
 

@@ -12,12 +12,12 @@ public class ActionAreaSystem : MynosSystem {
     //Methods
     public void ActionAreaEntered( int actionAreaId, int entityId ) {
         IntIntData data = new IntIntData( actionAreaId, entityId );
-        Game.EventManager.QueueEvent( MynosEventType.ActionAreaEnter, data );
+        Game.EventManager.QueueEvent( MynosEventType.ActionAreaEntered, data );
     }
 
 
     public void ActionAreaLeaved() {
-        Game.EventManager.QueueEvent( MynosEventType.ActionAreaLeave );
+        Game.EventManager.QueueEvent( MynosEventType.ActionAreaLeaved );
     }
 
 

@@ -121,7 +121,7 @@ public class SavegameSystem : MynosSystem
             {
                 PlayerPrefs.SetString(KeyLastSavegame, string.Empty);
             }
-            Game.EventManager.QueueEvent(MynosEventType.DeleteSavegameFinished, savegameName, "SavegameSystem.OnDeleteSavegame");
+            Game.EventManager.QueueEvent(MynosEventType.SavegameDeleted, savegameName, "SavegameSystem.OnDeleteSavegame");
         }
         else
         {
@@ -201,7 +201,7 @@ public class SavegameSystem : MynosSystem
             // set last saved game
             PlayerPrefs.SetString(KeyLastSavegame, savegameName);
 
-            Game.EventManager.QueueEvent(MynosEventType.SaveGameFinished, savegameName, "SavegameSystem.SaveGame");
+            Game.EventManager.QueueEvent(MynosEventType.GameSaved, savegameName, "SavegameSystem.SaveGame");
         }
         catch (Exception ex)
         {
@@ -264,7 +264,7 @@ public class SavegameSystem : MynosSystem
             {
                 // load current scene
                 string currentScene = savegame.VariableTable.GetStringValue(ReservedVariable.CurrentScene.ToString());
-                Game.EventManager.QueueEvent(MynosActionType.LoadScene, currentScene, "SavegameSystem.LoadGame");
+                Game.EventManager.QueueEvent(MynosActionType.ChangeScene, currentScene, "SavegameSystem.LoadGame");
             }
             catch (ArgumentException)
             {
@@ -274,7 +274,7 @@ public class SavegameSystem : MynosSystem
             try
             {
                 //restore the current main characer
-                int currentMainCharacterID = savegame.VariableTable.GetIntValue(ReservedVariable.CurrentMainCharacterID.ToString());
+                int currentMainCharacterID = savegame.VariableTable.GetIntValue(ReservedVariable.MainCharacter.ToString());
                 Game.EventManager.QueueEvent(MynosActionType.SetMainCharacter, currentMainCharacterID, "SavegameSystem.LoadGame");
             }
             catch (ArgumentException)
@@ -291,7 +291,7 @@ public class SavegameSystem : MynosSystem
             timerSystem.PausedTimers = savegame.PausedTimers;
             inventorySystem.Inventorys = savegame.Inventorys;
 
-            Game.EventManager.QueueEvent(MynosEventType.LoadGameFinished, savegameName, "SavegameSystem.LoadGame");
+            Game.EventManager.QueueEvent(MynosEventType.SavegameLoaded, savegameName, "SavegameSystem.LoadGame");
 
         }
         catch (Exception ex)

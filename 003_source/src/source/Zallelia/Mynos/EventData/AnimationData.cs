@@ -5,9 +5,9 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.OverlayAnimateEntity)]
-	[ActionDataType(MynosActionType.QueueAnimateEntity)]
-	[ActionDataType(MynosActionType.LinearAnimateEntity)]
+	[ActionDataType(MynosActionType.CrossFadeAnimation)]
+	[ActionDataType(MynosActionType.PlayAnimationQueued)]
+	[ActionDataType(MynosActionType.PlayAnimation)]
 	public class AnimationData : IEntityData
 	{
 		#region Public Methods and Constructors

@@ -5,8 +5,8 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.OpenDialogue)]
-	[ActionDataType(MynosActionType.SelectDialogueOption)]
+	[ActionDataType(MynosActionType.StartDialogue)]
+	[ActionDataType(MynosActionType.ActivateDialogueOption)]
 	public class DialogueEventData
 	{
 		public DialogueEventData()

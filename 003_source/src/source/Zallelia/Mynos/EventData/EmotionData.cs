@@ -6,7 +6,7 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.Emotion)]
+	[ActionDataType(MynosActionType.SetEmotion)]
 	public class EmotionData : IEntityData
 	{
 		public EmotionData()

@@ -5,7 +5,7 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.FadeOutSoundPlaylist)]
+	[ActionDataType(MynosActionType.FadeOutSound)]
 	public class FadeOutSoundData
 	{
 		public FadeOutSoundData()

@@ -5,7 +5,7 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.PlayGesture)]
+	[ActionDataType(MynosActionType.ShowGesture)]
 	public class GestureData : AnimationData
 	{
 		#region Public Types

@@ -15,10 +15,10 @@ namespace Zallelia.Mynos.EventData
 	
 	[ActionDataType(MynosActionType.ActivateVisualNodeAttachments)]
 	[ActionDataType(MynosActionType.DeactivateVisualNodeAttachments)]	
-	[ActionDataType(MynosActionType.MoveEntityRelative)]
-	[ActionDataType(MynosActionType.MoveEntity)]	
+	[ActionDataType(MynosActionType.Translate)]
+	[ActionDataType(MynosActionType.SetPosition)]	
 	[ActionDataType(MynosActionType.LookAtEntityRelative)]
-	[ActionDataType(MynosActionType.LookAtEntity)]
+	[ActionDataType(MynosActionType.SetRotation)]
 	public class IntVector3FData : IEntityData
 	{	
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.SetPointLightParameters)]
+	[ActionDataType(MynosActionType.SetLight)]
 	public class LightData : IEntityData
 	{
 		public int EntityId

@@ -5,7 +5,7 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.ChangeNativeResolution)]
+	[ActionDataType(MynosActionType.SetResolution)]
 	public class ResolutionData
 	{
 		public int Width

@@ -6,7 +6,7 @@ namespace Zallelia.Mynos.EventData
 
 	[Serializable]
 	[ActionDataType(MynosActionType.SetDialogueVariable)]
-	[ActionDataType(MynosActionType.SetDialogueVariableExplicitly)]
+	[ActionDataType(MynosActionType.SetDialogueVariable)]
 	public class SetDialogueVariableData
 	{
 		public SetDialogueVariableData()

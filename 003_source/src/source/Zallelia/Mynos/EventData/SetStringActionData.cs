@@ -7,7 +7,7 @@ namespace Zallelia.Mynos.EventData
 	[Serializable]
 
 	[ActionDataType(MynosActionType.SetString)]
-	[ActionDataType(MynosActionType.LoadLevel)]
+	[ActionDataType(MynosActionType.ChangeScene)]
 	public class SetStringActionData
 	{
 		

@@ -5,8 +5,8 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.ShakyCam)]
-	[ActionDataType(MynosActionType.Shake)]
+	[ActionDataType(MynosActionType.SetShakeTimer)]
+	[ActionDataType(MynosActionType.StartShaking)]
 	public class ShakeData : IEntityData
 	{
 		public ShakeData()

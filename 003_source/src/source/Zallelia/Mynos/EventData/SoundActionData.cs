@@ -6,12 +6,12 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Math;
 
 	[Serializable]
-	[ActionDataType(MynosActionType.PlaySound2D)]
-	[ActionDataType(MynosActionType.PlaySound3D)]
-	[ActionDataType(MynosActionType.PauseSound2D)]
-	[ActionDataType(MynosActionType.PauseSound3D)]
-	[ActionDataType(MynosActionType.StopSound2D)]
-	[ActionDataType(MynosActionType.StopSound3D)]
+	[ActionDataType(MynosActionType.Play2DSound)]
+	[ActionDataType(MynosActionType.PlaySoundAtPosition)]
+	[ActionDataType(MynosActionType.PauseSound)]
+	[ActionDataType(MynosActionType.PauseSound)]
+	[ActionDataType(MynosActionType.StopSound)]
+	[ActionDataType(MynosActionType.StopSound)]
 	public class SoundActionData : IEntityData
 	{
 		public SoundActionData()
@@ -20,7 +20,7 @@ namespace Zallelia.Mynos.EventData
 			Volume = 1f;
 			Alive = false;
 			FadeTime = 0f;
-			SoundType = MynosSoundType.None;
+			SoundType = MynosSoundType.Overall;
 		}
 
 		public string ClipName

@@ -6,11 +6,11 @@ namespace Zallelia.Mynos.EventData
 	using Zallelia.Mynos.Attributes;
 	
 	[Serializable]
-	[ActionDataType(MynosActionType.PlaySpeechSound)]
-	[ActionDataType(MynosActionType.DisplaySpeechText)]
-	[ActionDataType(MynosActionType.DisplayTextAtEntityPosition)]
-	[ActionDataType(MynosActionType.PlaySoundAndDisplayText)]
-	[ActionDataType(MynosActionType.PlaySoundAsSpeech)]
+	[ActionDataType(MynosActionType.SpeakText)]
+	[ActionDataType(MynosActionType.SpeakText)]
+	[ActionDataType(MynosActionType.SpeakText)]
+	[ActionDataType(MynosActionType.SpeakText)]
+	[ActionDataType(MynosActionType.SpeakTextLipSynced)]
 	public class SpeechActionData : IEntityData
 	{
 		#region Public Methods and Constructors

@@ -10,9 +10,9 @@ namespace Zallelia.Mynos.EventData
 	/// </summary>
 	[Serializable]	
 	[ActionDataType(MynosActionType.SetText)]
-	[ActionDataType(MynosActionType.DisplaySubtitle)]
+	[ActionDataType(MynosActionType.ShowText)]
 	[ActionDataType(MynosActionType.TextFlashWhite)]
-	[ActionDataType(MynosActionType.DisplayTextAtEntity)]
+	[ActionDataType(MynosActionType.ShowTextAtEntity)]
 	public class TextActionData : IEntityData
 	{		
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Zallelia.Mynos.EventData
 
 	[Serializable]
 
-	[ActionDataType(MynosActionType.StartTimer)]
+	[ActionDataType(MynosActionType.AddTimer)]
 	public class TimerData
 	{	
 		private int randomDuration;

@@ -14,9 +14,9 @@ internal class AnimatedSpriteSystem : MynosSystem {
     public override void InitSystem(IGame game) {
         base.InitSystem(game);
 
-        Game.EventManager.RegisterListener(MynosActionType.ShowSprite, OnShowSprite);
-        Game.EventManager.RegisterListener(MynosActionType.PauseSprite, OnPauseSprite);
-        Game.EventManager.RegisterListener(MynosActionType.SceneChange, OnSceneChange);
+        Game.EventManager.RegisterListener(MynosActionType.ShowAnimatedSprite, OnShowSprite);
+        Game.EventManager.RegisterListener(MynosActionType.PauseAnimatedSprite, OnPauseSprite);
+        Game.EventManager.RegisterListener(MynosActionType.ChangeScene, OnSceneChange);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ internal class AnimatedSpriteSystem : MynosSystem {
             AnimatedSpriteComponent spriteComponent = entry.Value.GetComponent<AnimatedSpriteComponent>();
             if (UpdateSpriteData(spriteComponent) && !spriteComponent.LoopAnimation) {
                 finishedSprites.Add(entry.Key, spriteComponent);
-                Game.EventManager.QueueEvent(MynosEventType.SpriteAnimationFinished, spriteComponent.gameObject.GetComponent<EntityComponent>().EntityId, "AnimatedSpriteSystem.UpdateVisibleSprites");
+                Game.EventManager.QueueEvent(MynosEventType.AnimatedSpriteEnded, spriteComponent.gameObject.GetComponent<EntityComponent>().EntityId, "AnimatedSpriteSystem.UpdateVisibleSprites");
             }
         }
         foreach (KeyValuePair<int, AnimatedSpriteComponent> entry in finishedSprites) {

@@ -77,8 +77,8 @@ public class GuiInfoBox : MonoBehaviour
     private void OnVisibilityButtonClick()
     {
         if (!mover.IsMoving() &&
-            !game.VariableSystem.GetBoolValue(Zallelia.Mynos.Triggers.ReservedVariable.TalkView.ToString()) &&
-            !game.VariableSystem.GetBoolValue(Zallelia.Mynos.Triggers.ReservedVariable.InventoryView.ToString()))
+            !game.VariableSystem.GetBoolValue(Zallelia.Mynos.Triggers.ReservedVariable.DialogueOpen.ToString()) &&
+            !game.VariableSystem.GetBoolValue(Zallelia.Mynos.Triggers.ReservedVariable.InventoryOpen.ToString()))
         {
             if (mover.IsFadedIn)
             {

@@ -65,7 +65,7 @@ public class TextSystem : MynosSystem
     {
         GUI.depth = 100;
 
-        if(!Game.VariableSystem.GetBoolValue(ReservedVariable.game_cutscene.ToString()))
+        if(!Game.VariableSystem.GetBoolValue(ReservedVariable.CutsceneActive.ToString()))
         {
             List<DisplayedText> toRemove = new List<DisplayedText>();
             var heightOffset = 0f;
@@ -212,29 +212,29 @@ public class TextSystem : MynosSystem
     {
         base.InitSystem(game);
 
-        Game.EventManager.RegisterListener(MynosActionType.EA_ShowText, OnShowText);
-        Game.EventManager.RegisterListener(MynosActionType.EA_ShowTextById, OnShowTextById);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SpeakText, OnSpeakText);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SkipSpeakText, OnSpeakText);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SpeakTextById, OnSpeakTextById);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SpeakTextAtPosition, OnSpeakTextAtPosition);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SpeakTextByIdAtPosition, OnSpeakTextByIdAtPosition);
-        Game.EventManager.RegisterListener(MynosActionType.EA_DisplaySubtitles, OnDisplaySubtitles);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SkipCutscene, OnSkipCutscene);
-        Game.EventManager.RegisterListener(MynosActionType.EA_FreezeTextMessages, OnFreezeTextMessages);
-        Game.EventManager.RegisterListener(MynosActionType.EA_ShowCursorText, OnShowCursorText);
-        Game.EventManager.RegisterListener(MynosActionType.EA_RemoveCursorText, OnRemoveCursorText);
-        Game.EventManager.RegisterListener(MynosActionType.EA_ShowBuildVersion, OnShowBuildVersion);
-        Game.EventManager.RegisterListener(MynosActionType.EA_ShowGameVersion, OnShowGameVersion);
-        Game.EventManager.RegisterListener(MynosActionType.EA_ChangeScene, OnChangeScene);
-        Game.EventManager.RegisterListener(MynosEventType.ET_SceneChanged, OnSceneChanged);
-        Game.EventManager.RegisterListener(MynosActionType.EA_SkipCurrentDialogue, OnSkipCurrentDialogue);
-        Game.EventManager.RegisterListener(MynosEventType.ET_ShowingCurrentDialogue, OnDialogueShowing);
-        Game.EventManager.RegisterSkippable(MynosActionType.EA_SpeakText, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.EA_SpeakTextById, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.EA_SpeakTextAtPosition, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.EA_SpeakTextByIdAtPosition, OnSkipSpeakText);
-        Game.EventManager.RegisterSkippable(MynosActionType.EA_SkipSpeakText, OnSkipSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.ShowText, OnShowText);
+        Game.EventManager.RegisterListener(MynosActionType.ShowTextById, OnShowTextById);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakText, OnSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextLipSynced, OnSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextById, OnSpeakTextById);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextAtPosition, OnSpeakTextAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextByIdAtPosition, OnSpeakTextByIdAtPosition);
+        Game.EventManager.RegisterListener(MynosActionType.DisplaySubtitles, OnDisplaySubtitles);
+        Game.EventManager.RegisterListener(MynosActionType.SkipCutscene, OnSkipCutscene);
+        Game.EventManager.RegisterListener(MynosActionType.FreezeTextMessages, OnFreezeTextMessages);
+        Game.EventManager.RegisterListener(MynosActionType.ShowCursorText, OnShowCursorText);
+        Game.EventManager.RegisterListener(MynosActionType.RemoveCursorText, OnRemoveCursorText);
+        Game.EventManager.RegisterListener(MynosActionType.ShowBuildVersion, OnShowBuildVersion);
+        Game.EventManager.RegisterListener(MynosActionType.ShowGameVersion, OnShowGameVersion);
+        Game.EventManager.RegisterListener(MynosActionType.ChangeScene, OnChangeScene);
+        Game.EventManager.RegisterListener(MynosEventType.SceneChanged, OnSceneChanged);
+        Game.EventManager.RegisterListener(MynosActionType.SkipCurrentDialogue, OnSkipCurrentDialogue);
+        Game.EventManager.RegisterListener(MynosEventType.DialogueShowing, OnDialogueShowing);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakText, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextById, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextAtPosition, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextByIdAtPosition, OnSkipSpeakText);
+        Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextLipSynced, OnSkipSpeakText);
 
 
         ISettingsSystem settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
@@ -606,7 +606,7 @@ public class TextSystem : MynosSystem
             eventData.Int = text.EntityID;
             eventData.Bool = text.IdleAfterSpeakText;
             
-            Game.EventManager.QueueEvent(MynosEventType.ET_SpeakingTextAborted, eventData, "TextSystem.OnGUI");
+            Game.EventManager.QueueEvent(MynosEventType.SpeakTextStopped, eventData, "TextSystem.OnGUI");
         }
 
         displayedTexts.Clear();

@@ -136,9 +136,9 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
                     if (delta == pos)
                     {
                         stoppedEntities.Add(entityId);
-                        Game.EventManager.QueueEvent(MynosActionType.StopMovingAnimationAction, entityId, "MovementBasicSystem.UpdateSystem");
-                        Game.EventManager.QueueEvent(MynosEventType.EntityFinishedMoving, new IntVector3FData(entityId, destination), "MovementBasicSystem.UpdateSystem");
-                        Game.EventManager.QueueEvent(MynosEventType.AutoSaveIfAllowed, entityId, "MovementBasicSystem.UpdateSystem");
+                        Game.EventManager.QueueEvent(MynosActionType.PlayAnimationIdle, entityId, "MovementBasicSystem.UpdateSystem");
+                        Game.EventManager.QueueEvent(MynosEventType.DestinationReached, new IntVector3FData(entityId, destination), "MovementBasicSystem.UpdateSystem");
+                        Game.EventManager.QueueEvent(MynosEventType.HasStopped, entityId, "MovementBasicSystem.UpdateSystem");
                     }
 
                     currentMovingEntityT.position = newPos;
@@ -282,13 +282,13 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
                 string[] arr = { "idle", "run", "walk", "walk", "walk" };
                 if (!CheckIfAnimationIsOtherThan(entityId, arr))
                 {
-                    Game.EventManager.FireImmediately(MynosActionType.StopMovingAnimationAction,
+                    Game.EventManager.FireImmediately(MynosActionType.PlayAnimationIdle,
                                                                     entityId, "MovementBasicSystem.OnRotateToFinished");
                 }
             }
             catch
             {
-                Game.EventManager.FireImmediately(MynosActionType.StopMovingAnimationAction,
+                Game.EventManager.FireImmediately(MynosActionType.PlayAnimationIdle,
                                                                 entityId, "MovementBasicSystem.OnRotateToFinished");
             }
         }
@@ -325,14 +325,14 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
     {
         var speed = (float)e.EventData;
         walkSpeed = speed;
-        Game.EventManager.QueueEvent(MynosEventType.LabelUpdated, walkSpeed, "MovementBasicSystem.OnSetCharacterWalkSpeed");
+        Game.EventManager.QueueEvent(MynosEventType.CharacterMovementSpeedChanged, walkSpeed, "MovementBasicSystem.OnSetCharacterWalkSpeed");
     }
 
     private void OnSetCharacterRunSpeed(MynosEvent e)
     {
         var speed = (float)e.EventData;
         runSpeed = speed;
-        Game.EventManager.QueueEvent(MynosEventType.LabelUpdated, runSpeed, "MovementBasicSystem.OnSetCharacterRunSpeed");
+        Game.EventManager.QueueEvent(MynosEventType.CharacterMovementSpeedChanged, runSpeed, "MovementBasicSystem.OnSetCharacterRunSpeed");
     }
 
     /// <summary>
@@ -376,7 +376,7 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
     private void OnRootCharacterInPlace(MynosEvent e)
     {
-        StopMovingEntity((Game.VariableSystem.GetIntValue(ReservedVariable.CurrentCharacterId.ToString())));
+        StopMovingEntity((Game.VariableSystem.GetIntValue(ReservedVariable.MainCharacter.ToString())));
     }
 
     protected virtual void OnSkipMoveTo(MynosEvent e)
@@ -386,8 +386,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         if (movingEntities.ContainsKey(id))
         {
             Game.EventManager.FireImmediately(MynosActionType.SetPosition, test, "MovementBasicSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(MynosEventType.EntityFinishedMoving, test, "MovementBasicSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(MynosEventType.AutoSaveIfAllowed, id, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, test, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosEventType.HasStopped, id, "MovementBasicSystem.OnSkipMoveTo");
         }
     }
 
@@ -401,8 +401,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             d.Int = id;
             d.Vector3F = movingEntities[id].Vector3F;
             Game.EventManager.FireImmediately(MynosActionType.SetPosition, d, "MovementBasicSystem.OnSkipMoveToWithoutNav");
-            Game.EventManager.FireImmediately(MynosEventType.EntityFinishedMoving, d, "MovementBasicSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(MynosEventType.AutoSaveIfAllowed, id, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, d, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosEventType.HasStopped, id, "MovementBasicSystem.OnSkipMoveTo");
         }
     }
 
@@ -416,8 +416,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             d.Int = id;
             d.Vector3F = movingEntities[id].Vector3F;
             Game.EventManager.FireImmediately(MynosActionType.SetPosition, d, "MovementBasicSystem.OnSkipMoveTowardsEntity");
-            Game.EventManager.FireImmediately(MynosEventType.EntityFinishedMoving, d, "MovementBasicSystem.OnSkipMoveTowardsEntity");
-            Game.EventManager.FireImmediately(MynosEventType.AutoSaveIfAllowed, id, "MovementBasicSystem.OnSkipMoveTowardsEntity");
+            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, d, "MovementBasicSystem.OnSkipMoveTowardsEntity");
+            Game.EventManager.FireImmediately(MynosEventType.HasStopped, id, "MovementBasicSystem.OnSkipMoveTowardsEntity");
         }
     }
 
@@ -431,8 +431,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             d.Int = id;
             d.Vector3F = movingEntities[id].Vector3F;
             Game.EventManager.FireImmediately(MynosActionType.SetPosition, d, "MovementBasicSystem.OnSkipMoveTowardsEntityWithoutNav");
-            Game.EventManager.FireImmediately(MynosEventType.EntityFinishedMoving, d, "MovementBasicSystem.OnSkipMoveTowardsEntityWithoutNav");
-            Game.EventManager.FireImmediately(MynosEventType.AutoSaveIfAllowed, id, "MovementBasicSystem.OnSkipMoveTowardsEntityWithoutNav");
+            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, d, "MovementBasicSystem.OnSkipMoveTowardsEntityWithoutNav");
+            Game.EventManager.FireImmediately(MynosEventType.HasStopped, id, "MovementBasicSystem.OnSkipMoveTowardsEntityWithoutNav");
         }
     }
 
@@ -498,7 +498,7 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
         float mvedDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
         if (mvedDist >= .01f) // no need to play a step animation for something that doesn't move
-            Game.EventManager.QueueEvent(MynosEventType.StartMovementEffects, id, "MovementBasicSystem.MoveEntity");
+            Game.EventManager.QueueEvent(MynosEventType.IsMoving, id, "MovementBasicSystem.MoveEntity");
         Quaternion lookRotation = Quaternion.LookRotation(destination.ToUnityVector() - currentEntity.transform.position, currentEntity.transform.up);
         var data = new IntVector3FData();
         data.Int = id;
@@ -512,7 +512,7 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         if (movingEntities.ContainsKey(id))
         {
             movingEntities.Remove(id);
-            Game.EventManager.FireImmediately(MynosActionType.StopMovingAnimationAction, id,
+            Game.EventManager.FireImmediately(MynosActionType.PlayAnimationIdle, id,
                                                             "MovementBasicSystem.StopMovingEntity");
         }
         if (movingEntitiesStartPositions.ContainsKey(id))

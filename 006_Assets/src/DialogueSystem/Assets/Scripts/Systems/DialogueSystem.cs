@@ -162,7 +162,7 @@ public class DialogueSystem : MynosSystem
 
         Game.EventManager.RegisterListener(MynosActionType.StartDialogue, OnStartDialogue);
 
-        Game.EventManager.RegisterListener(MynosActionType.EndDialogue, OnEndCurrentDialogue);
+        Game.EventManager.RegisterListener(MynosActionType.EndCurrentDialogue, OnEndCurrentDialogue);
 
         Game.EventManager.RegisterListener(MynosActionType.ChangeDialogueLayer, OnChangeDialogueLayer);
 
@@ -371,11 +371,11 @@ public class DialogueSystem : MynosSystem
 
         if (enabled)
         {
-            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionStateChanged, data);
+            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionEnabled / DialogueOptionDisabled, data);
         }
         else
         {
-            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionStateChanged, data);
+            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionEnabled / DialogueOptionDisabled, data);
         }
     }
 
@@ -553,7 +553,7 @@ public class DialogueSystem : MynosSystem
                     String.Format(
                         "Tried to change layer of dialogue {0} to {1}, but that dialogue hasn't got that many layers. Ending dialogue.",
                         CurrentDialogue.Name, layer));
-                Game.EventManager.QueueEvent(MynosActionType.EndDialogue, null, "DialogueSystem.ChangeDialogueLayer");
+                Game.EventManager.QueueEvent(MynosActionType.EndCurrentDialogue, null, "DialogueSystem.ChangeDialogueLayer");
             }
         }
         else
@@ -580,7 +580,7 @@ public class DialogueSystem : MynosSystem
             DialogueLayer = CurrentDialogue.CurrentLayer,
             DialogueOption = option
         };
-        Game.EventManager.QueueEvent(MynosEventType.DialogueOptionSelected, data,"DialogueSystem.ChooseDialogueOption");
+        Game.EventManager.QueueEvent(MynosEventType.DialogueOptionActivated, data,"DialogueSystem.ChooseDialogueOption");
     }
 
     /// <summary>

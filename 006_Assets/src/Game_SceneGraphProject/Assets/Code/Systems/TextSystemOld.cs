@@ -160,10 +160,10 @@ public class TextSystemOld : MynosSystem
 
 		Game.EventManager.RegisterListener(MynosActionType.ShowText, OnShowText);
 		Game.EventManager.RegisterListener(MynosActionType.ShowTextById, OnShowTextById);
-		Game.EventManager.RegisterListener(MynosActionType.Speak, OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.SpeakUninterruptible, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakText, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextLipSynced, OnSpeakText);
 		Game.EventManager.RegisterListener(MynosActionType.SpeakTextById, OnSpeakTextById);
-		Game.EventManager.RegisterListener(MynosActionType.SpeakAtPosition, OnSpeakTextAtPosition);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextAtPosition, OnSpeakTextAtPosition);
 		Game.EventManager.RegisterListener(MynosActionType.SpeakTextByIdAtPosition, OnSpeakTextByIdAtPosition);
 		Game.EventManager.RegisterListener(MynosActionType.DisplaySubtitles, OnDisplaySubtitles);
 		Game.EventManager.RegisterListener(MynosActionType.SkipCutscene, OnSkipCutscene);
@@ -176,11 +176,11 @@ public class TextSystemOld : MynosSystem
 
 		Game.EventManager.RegisterSkippable(MynosActionType.ShowText, OnSkipShowText);
 		Game.EventManager.RegisterSkippable(MynosActionType.ShowTextById, OnSkipShowText);
-		Game.EventManager.RegisterSkippable(MynosActionType.Speak, OnSkipSpeakText);
+		Game.EventManager.RegisterSkippable(MynosActionType.SpeakText, OnSkipSpeakText);
 		Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextById, OnSkipSpeakText);
-		Game.EventManager.RegisterSkippable(MynosActionType.SpeakAtPosition, OnSkipSpeakText);
+		Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextAtPosition, OnSkipSpeakText);
 		Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextByIdAtPosition, OnSkipSpeakText);
-		Game.EventManager.RegisterSkippable(MynosActionType.SpeakUninterruptible, OnSkipSpeakText);
+		Game.EventManager.RegisterSkippable(MynosActionType.SpeakTextLipSynced, OnSkipSpeakText);
 	}
 
 	public override void UpdateSystem(float dt)

@@ -89,7 +89,7 @@ public class TimerSystem : MynosSystem
 			timer.Value.TimeRemaining -= dt;
 			while (timer.Value.TimeRemaining <= 0f && !removeTimers.Contains(timer.Key))
 			{
-				Game.EventManager.QueueEvent(MynosEventType.CheckTimer, timer.Value.Name);
+				Game.EventManager.QueueEvent(MynosEventType.TimerElapsed, timer.Value.Name);
 
 				// Update elapse count
 				timer.Value.ElapseCountActual++;

@@ -53,7 +53,7 @@ namespace Zallelia.Mynos.Triggers
                         }
                     }
                     break;
-                case ConditionValueType.InternalVariable:
+                case ConditionValueType.DialogueVariable:
                     {
                         var dialogueSystem = game.SystemManager.GetSystem<global::DialogueSystem>();
 
@@ -86,7 +86,7 @@ namespace Zallelia.Mynos.Triggers
             int leftValue;
             int rightValue;
 
-            if (condition.FirstValue.ValueType == ConditionValueType.InternalVariable || condition.SecondValue.ValueType == ConditionValueType.InternalVariable)
+            if (condition.FirstValue.ValueType == ConditionValueType.DialogueVariable || condition.SecondValue.ValueType == ConditionValueType.DialogueVariable)
             {
                 throw new InvalidOperationException("Internal dialogue variables have to be boolean variables.");
             }
@@ -124,7 +124,7 @@ namespace Zallelia.Mynos.Triggers
                         return leftValue <= rightValue;
                     case ComparisonTypeInt.LessThan:
                         return leftValue < rightValue;
-                    case ComparisonTypeInt.Unequal:
+                    case ComparisonTypeInt.NotEqual:
                         return leftValue != rightValue;
                     default:
                         throw new InvalidOperationException("Unknown comparison type encoutered.");
@@ -146,7 +146,7 @@ namespace Zallelia.Mynos.Triggers
 
         public static bool Evaluate(IGame game, ConditionString condition)
         {
-            if (condition.FirstValue.ValueType == ConditionValueType.InternalVariable || condition.SecondValue.ValueType == ConditionValueType.InternalVariable)
+            if (condition.FirstValue.ValueType == ConditionValueType.DialogueVariable || condition.SecondValue.ValueType == ConditionValueType.DialogueVariable)
             {
                 throw new InvalidOperationException("Internal dialogue variables have to be boolean variables.");
             }
@@ -161,7 +161,7 @@ namespace Zallelia.Mynos.Triggers
                 {
                     case ComparisonTypeString.Equal:
                         return firstValue.Equals(secondValue);
-                    case ComparisonTypeString.Unequal:
+                    case ComparisonTypeString.NotEqual:
                         return !firstValue.Equals(secondValue);
                     default:
                         throw new InvalidOperationException("Unknown comparison type encountered.");

@@ -16,7 +16,7 @@ public class AlcatrazTriggerOnLoadFilter : ITriggerFilter {
 		ActionBlock newBlock = new ActionBlock();
 
 		foreach(MynosEvent mEvent in blockToFilter.Actions) {
-			if(!mEvent.IsActionOfType(MynosActionType.StartVideo) && !mEvent.IsActionOfType(MynosActionType.WaitUntilClicked)) {
+			if(!mEvent.IsActionOfType(MynosActionType.PlayMovie) && !mEvent.IsActionOfType(MynosActionType.WaitUntilClicked)) {
 				if(mEvent.IsActionOfType(MynosActionType.FadeIn) || mEvent.IsActionOfType(MynosActionType.FadeOut)) {
 					FloatBoolData data = mEvent.EventData as FloatBoolData;
 					data.Bool = false;

@@ -94,8 +94,8 @@ public class InputSystem : MynosSystem
 		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
 		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.IgnoreAllInput, this.OnIgnoreAllInput);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowMenu, this.OnShowMenu);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.HideMenu, this.OnShowMenu);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.RegisterKeyPressedEvents, OnKeyPressedEvent);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowMenu, this.OnShowMenu);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.EnableKeyPressedEvent, OnKeyPressedEvent);
 
 		var settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
 
@@ -204,21 +204,21 @@ public class InputSystem : MynosSystem
 								hoveredHotspot = hotspotComponent;
 								if (Game.EqualLanguage())
 								{
-									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, textcomponent.Text);
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.ShowCursorText, textcomponent.Text);
 								}
 								else
 								{
-									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, Game.LanguageMessage(textcomponent.Id));
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.ShowCursorText, Game.LanguageMessage(textcomponent.Id));
 								}
 								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotHovered, hotspotComponent.EntityId);
 							}
 							else
 							{
-								if (variableSystem.GetIntValue(ReservedVariable.s_cur_hotspot.ToString()) != -1)
+								if (variableSystem.GetIntValue(ReservedVariable.TriggeringHotspot.ToString()) != -1)
 								{
 									hoveredHotspot = null;
 
-									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RemoveCursorText);
 									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotHovered, -1);
 								}
 								
@@ -242,18 +242,18 @@ public class InputSystem : MynosSystem
 								hoveredLocalItem = localItemComponent;
 								if (Game.EqualLanguage())
 								{
-									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, textcomponent.Text);
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.ShowCursorText, textcomponent.Text);
 								}
 								else
 								{
-									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetCursorInteractionText, Game.LanguageMessage(textcomponent.Id));
+									Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.ShowCursorText, Game.LanguageMessage(textcomponent.Id));
 								}
 								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemHovered, localItemComponent.EntityId);
 							}
 							else
 							{
 								hoveredLocalItem = null;
-								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RemoveCursorText);
 							}
 						}
 					}	
@@ -262,13 +262,13 @@ public class InputSystem : MynosSystem
 				{
 					if (hoveredHotspot != null)
 					{
-						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RemoveCursorText);
 
 						hoveredHotspot = null;
 					}
 					else if (hoveredLocalItem != null)
 					{
-						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RemoveCursorText);
 
 						hoveredLocalItem = null;
 					}
@@ -276,14 +276,14 @@ public class InputSystem : MynosSystem
 					mouseClickData.WorldPosition = Input.mousePosition.ToMynosVector();
 				}
 
-				var currInvItem = variableSystem.GetStringValue(ReservedVariable.s_cur_item.ToString());
-				var curLocalItem = variableSystem.GetIntValue(ReservedVariable.s_cur_local_item.ToString());
+				var currInvItem = variableSystem.GetStringValue(ReservedVariable.ItemActive.ToString());
+				var curLocalItem = variableSystem.GetIntValue(ReservedVariable.LocalItemClicked.ToString());
 
 				if ((Input.GetMouseButtonDown(0) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && ReverseMouseButtons) || (Input.GetMouseButtonDown(1) && !ReverseMouseButtons && !Game.UseTwoClickCursor) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons && !Game.UseTwoClickCursor))
 				{
 					if (this.timeLastLeftClick <= DoubleClickTime && Input.mousePosition.Equals(positionLastLeftClick))
 					{
-						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftDoubleClick, mouseClickData);
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.DoubleLeftMouseClick, mouseClickData);
 						positionLastLeftClick = new Vector3();
 					}
 					else
@@ -292,40 +292,40 @@ public class InputSystem : MynosSystem
 						{
 							if (hoveredHotspot != null)
 							{
-								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotUsed, hoveredHotspot.EntityId);
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotClicked, hoveredHotspot.EntityId);
 							}
 							else if (hoveredLocalItem != null)
 							{
-								variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
-								variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), hoveredLocalItem.EntityId);
-								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsed, hoveredLocalItem.EntityId);
+								variableSystem.SetIntValue(ReservedVariable.ItemActive.ToString(), -1);
+								variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), hoveredLocalItem.EntityId);
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemClicked, hoveredLocalItem.EntityId);
 							}
 							else
 							{
-								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+								Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftMouseClick, mouseClickData);
 							}
 						}
 						else if (hoveredHotspot != null && !currInvItem.Equals("None"))
 						{
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.InventoryItemUsedOnHotspot, hoveredHotspot.EntityId);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotClickedWithItem, hoveredHotspot.EntityId);
 						}
 						else if (hoveredHotspot != null && !curLocalItem.Equals(-1))
 						{
-							var usedLocalItem = variableSystem.GetIntValue(ReservedVariable.s_cur_local_item.ToString());
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsedOnHotspot, usedLocalItem);
+							var usedLocalItem = variableSystem.GetIntValue(ReservedVariable.LocalItemClicked.ToString());
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotClickedWithLocalItem, usedLocalItem);
 						}
 						else if (hoveredLocalItem != null)
 						{
-							variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
-							variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), hoveredLocalItem.EntityId);
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemUsed, hoveredLocalItem.EntityId);
+							variableSystem.SetIntValue(ReservedVariable.ItemActive.ToString(), -1);
+							variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), hoveredLocalItem.EntityId);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemClicked, hoveredLocalItem.EntityId);
 						}
 						else if (hoveredLocalItem == null && !curLocalItem.Equals(-1))
 						{
-							variableSystem.SetIntValue(ReservedVariable.s_cur_local_item.ToString(), -1);
-							variableSystem.SetIntValue(ReservedVariable.s_selected_item.ToString(), -1);
+							variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), -1);
+							variableSystem.SetIntValue(ReservedVariable.ItemActive.ToString(), -1);
 
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftMouseClick, mouseClickData);
 						}
 
 						positionLastLeftClick = Input.mousePosition;
@@ -340,24 +340,24 @@ public class InputSystem : MynosSystem
 					{
 						if (hoveredHotspot != null && Game.UseTwoClickCursor)
 						{
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotActionUsed, hoveredHotspot.EntityId);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.HotspotClickedSecondary, hoveredHotspot.EntityId);
 						}
 						else
 						{
-							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightMouseClick, mouseClickData);
 						}
 					}
 					else
 					{
-                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.CancelSelectedInventoryItem);
-                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.ResetActiveItem);
+                        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightMouseClick, mouseClickData);
 					}
 				}
 
 				//Middle click
 				if (Input.GetMouseButtonDown(2))
 				{
-					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleClick, mouseClickData);
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleMouseClick, mouseClickData);
 				}
 			}
 			else
@@ -371,12 +371,12 @@ public class InputSystem : MynosSystem
 				{
 					if (this.timeLastLeftClick <= DoubleClickTime && Input.mousePosition.Equals(positionLastLeftClick))
 					{
-						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftDoubleClick, mouseClickData);
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.DoubleLeftMouseClick, mouseClickData);
 						positionLastLeftClick = new Vector3();
 					}
 					else
 					{
-						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftClick, mouseClickData);
+						Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftMouseClick, mouseClickData);
 						positionLastLeftClick = Input.mousePosition;
 						this.timeLastLeftClick = 0;
 					}
@@ -384,13 +384,13 @@ public class InputSystem : MynosSystem
 				}
 				if ((Input.GetMouseButtonDown(1) && !ReverseMouseButtons) || (Input.GetMouseButtonDown(0) && ReverseMouseButtons))
 				{
-					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightClick, mouseClickData);
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.RightMouseClick, mouseClickData);
 				}
 
 				//Middle click
 				if (Input.GetMouseButtonDown(2))
 				{
-					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleClick, mouseClickData);
+					Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MiddleMouseClick, mouseClickData);
 				}
 			}
 
@@ -421,12 +421,12 @@ public class InputSystem : MynosSystem
 			if (scroll < 0)
 			{
 
-				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelScrollDown, (int)Mathf.Abs(scroll));
+				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelDown, (int)Mathf.Abs(scroll));
 			}
 			else if (scroll > 0)
 			{
 
-				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelScrollUp, (int)scroll);
+				Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MouseWheelUp, (int)scroll);
 			}
 		}
 	}
@@ -458,7 +458,7 @@ public class InputSystem : MynosSystem
 		this.hotspotActive = (bool)e.EventData;
 		if (!this.hotspotActive)
 		{
-			Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.HideCursorText);
+			Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.RemoveCursorText);
 			this.hoveredHotspot = null;
 		}
 	}

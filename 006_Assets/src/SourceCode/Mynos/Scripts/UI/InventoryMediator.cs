@@ -79,7 +79,7 @@ public class InventoryMediator : InventoryComponent
 	/// </summary>
 	public override void Open()
 	{
-		if(!game.VariableSystem.GetBoolValue(ReservedVariable.INV_LOCKED.ToString()))
+		if(!game.VariableSystem.GetBoolValue(ReservedVariable.InventoryOpen.ToString()))
 		{
 			BuildInventory();
 			StopAllCoroutines();
@@ -98,7 +98,7 @@ public class InventoryMediator : InventoryComponent
 	{
 		// Close() gets called when the scene is restarted.
 		// At that time, "game" is already null.
-		if(game != null && game.VariableSystem.GetBoolValue(ReservedVariable.INV_LOCKED.ToString()))
+		if(game != null && game.VariableSystem.GetBoolValue(ReservedVariable.InventoryOpen.ToString()))
 		{
 			PlaySound(FadeOutSound);
 			
@@ -190,7 +190,7 @@ public class InventoryMediator : InventoryComponent
 		if(game.GetComponent<CharacterSystem>().MainCharacterId != joeId
 			&& !game.Pause)
 		{
-			game.EventManager.QueueEvent(MynosActionType.CHANGE_MAIN_CHAR_NOW);
+			game.EventManager.QueueEvent(MynosActionType.SwitchCharacter);
 		}
 	}
 	
@@ -199,7 +199,7 @@ public class InventoryMediator : InventoryComponent
 		if(game.GetComponent<CharacterSystem>().MainCharacterId != christineId
 			&& !game.Pause)
 		{
-			game.EventManager.QueueEvent(MynosActionType.CHANGE_MAIN_CHAR_NOW);
+			game.EventManager.QueueEvent(MynosActionType.SwitchCharacter);
 		}
 	}
 	
@@ -229,32 +229,32 @@ public class InventoryMediator : InventoryComponent
 	{
 		if(!game.Pause)
 		{
-			game.EventManager.QueueEvent(new MynosEvent(MynosActionType.INVENTORY_SHOW_HELP, true));
+			game.EventManager.QueueEvent(new MynosEvent(MynosActionType.ShowInventoryHelp, true));
 		}
 	}
 	
 	private void OnClickOpenMenu()
 	{
-		game.EventManager.QueueEvent(MynosActionType.INV_FADEOUT, false, "InventoryMediator.OnClickOpenMenu");
-		game.StartCoroutine(OpenMenuDelayed(MynosActionType.INVENTORY_OPENMENU));
+		game.EventManager.QueueEvent(MynosActionType.ShowInventory, false, "InventoryMediator.OnClickOpenMenu");
+		game.StartCoroutine(OpenMenuDelayed(MynosActionType.ShowMenu));
 	}
 	
 	private void OnClickOpenMenuOptions()
 	{
-		game.EventManager.QueueEvent(MynosActionType.INV_FADEOUT, false, "InventoryMediator.OnClickOpenMenu");
-		game.StartCoroutine(OpenMenuDelayed(MynosActionType.INVENTORY_OPTIONSMENU));
+		game.EventManager.QueueEvent(MynosActionType.ShowInventory, false, "InventoryMediator.OnClickOpenMenu");
+		game.StartCoroutine(OpenMenuDelayed(MynosActionType.ShowMenuOptions));
 	}
 	
 	private void OnClickOpenMenuLoadSave()
 	{
-		game.EventManager.QueueEvent(MynosActionType.INV_FADEOUT, false, "InventoryMediator.OnClickOpenMenu");
-		game.StartCoroutine(OpenMenuDelayed(MynosActionType.INVENTORY_LOADSAVEMENU));
+		game.EventManager.QueueEvent(MynosActionType.ShowInventory, false, "InventoryMediator.OnClickOpenMenu");
+		game.StartCoroutine(OpenMenuDelayed(MynosActionType.ShowMenuLoadSave));
 	}
 	
 	private IEnumerator OpenMenuDelayed(MynosActionType menuAction)
 	{
 		float waitTime = 1.0f;
-		game.EventManager.FireImmediately(MynosActionType.MENU_SWITCH_LOCK, true, "InventoryMediator.OpenMenuDelayed");
+		game.EventManager.FireImmediately(MynosActionType.LockInventory, true, "InventoryMediator.OpenMenuDelayed");
 		
 		while(waitTime > 0)
 		{
@@ -262,7 +262,7 @@ public class InventoryMediator : InventoryComponent
 			yield return null;
 		}
 		
-		game.EventManager.FireImmediately(MynosActionType.MENU_SWITCH_LOCK, false, "InventoryMediator.OpenMenuDelayed");
+		game.EventManager.FireImmediately(MynosActionType.LockInventory, false, "InventoryMediator.OpenMenuDelayed");
 		game.EventManager.QueueEvent(menuAction, true, "InventoryMediator.OnClickOpenMenu");
 	}
 	
@@ -279,20 +279,20 @@ public class InventoryMediator : InventoryComponent
 		{
 			if(!folderTexture.IsHovered() && hoveredOnce && !folderFader.IsMoving())
 			{
-				game.EventManager.QueueEvent(MynosActionType.INV_FADEOUT, false, "InventoryMediator.OnUpdate");
+				game.EventManager.QueueEvent(MynosActionType.ShowInventory, false, "InventoryMediator.OnUpdate");
 			} 
 			if(!hoveredOnce && folderTexture.IsHovered())
 			{
 				hoveredOnce = true;
 			}
-			if(game.SystemManager.GetSystem<VariableSystem>().GetBoolValue(ReservedVariable.INV_LOCKED.ToString()))
+			if(game.SystemManager.GetSystem<VariableSystem>().GetBoolValue(ReservedVariable.InventoryOpen.ToString()))
 			{
 				if((Input.GetMouseButtonDown(1)
 					&& !game.SystemManager.GetSystem<InputSystem>().ReverseMouseButtons)
 					||(Input.GetMouseButtonDown(0)
 					&& game.SystemManager.GetSystem<InputSystem>().ReverseMouseButtons))
 				{
-					game.EventManager.FireImmediately(MynosActionType.COMB_CONT_OPENED, null, "InventoryMediator.OnUpdate");
+					game.EventManager.FireImmediately(MynosActionType.CombContOpened, null, "InventoryMediator.OnUpdate");
 				}
 			}
 		}
@@ -435,38 +435,38 @@ public class InventoryMediator : InventoryComponent
 					{
 						if (!game.Pause)
 						{
-							if (game.VariableSystem.GetStringValue(ReservedVariable.INVENTORY.ToString()).Equals("None"))
+							if (game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals("None"))
 							{
 								// No item active
-								game.VariableSystem.SetStringValue(ReservedVariable.INVENTORY.ToString(), itemName);
+								game.VariableSystem.SetStringValue(ReservedVariable.ItemActive.ToString(), itemName);
 								PlaySound(ItemClickedSound);
 							}
-							else if (game.VariableSystem.GetStringValue(ReservedVariable.INVENTORY.ToString()).Equals(itemName))
+							else if (game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals(itemName))
 							{
 								// Item already activated
-								game.VariableSystem.SetStringValue(ReservedVariable.INVENTORY.ToString(), "None");
-								game.VariableSystem.SetStringValue (ReservedVariable.INVENTORY_USED.ToString(), "None");
+								game.VariableSystem.SetStringValue(ReservedVariable.ItemActive.ToString(), "None");
+								game.VariableSystem.SetStringValue (ReservedVariable.ItemToCombine.ToString(), "None");
 							
-								if (game.VariableSystem.GetStringValue(ReservedVariable.INVENTORY.ToString()).Equals("None"))
+								if (game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals("None"))
 								{
 									SetStringActionData cursorTextData = new SetStringActionData();
 									cursorTextData.VariableName = defaultItemHoverCursorPrimary;
 									cursorTextData.VariableValue = defaultItemHoverCursorSecondary;
-									game.EventManager.QueueEvent(MynosActionType.INVENTORY_CURSOR_TEXT, cursorTextData, "InventoryMediator.ReArrangeItems");
+									game.EventManager.QueueEvent(MynosActionType.ForceCursorTexture, cursorTextData, "InventoryMediator.ReArrangeItems");
 								}
 							}
 							else
 							{
 								// Other item activated
-								game.VariableSystem.SetStringValue (ReservedVariable.INVENTORY_USED.ToString(), itemName);
-								game.EventManager.QueueEvent(MynosEventType.COMB_CONT, null, "InventoryMediator.ReArrangeItems");
+								game.VariableSystem.SetStringValue (ReservedVariable.ItemToCombine.ToString(), itemName);
+								game.EventManager.QueueEvent(MynosEventType.ItemCombined, null, "InventoryMediator.ReArrangeItems");
 							}
 						}
 					});
 					
 					inventoryItem.GetComponent<GuiButton>().SetOnRightClickAction(() =>
 					{
-						if(game.VariableSystem.GetStringValue(ReservedVariable.INVENTORY.ToString()).Equals("None") && !game.Pause)
+						if(game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals("None") && !game.Pause)
 						{
 							SpeakItemText (itemName);
 						}
@@ -496,7 +496,7 @@ public class InventoryMediator : InventoryComponent
 					
 					if (!cursorText.Equals(string.Empty))
 					{
-						game.EventManager.QueueEvent(MynosActionType.CURSOR_LABEL, cursorText, "InventoryMediator.ReArrangeItems");
+						game.EventManager.QueueEvent(MynosActionType.ShowCursorText, cursorText, "InventoryMediator.ReArrangeItems");
 					}
 					else
 					{
@@ -504,20 +504,20 @@ public class InventoryMediator : InventoryComponent
 						return;
 					}
 					
-					if (game.VariableSystem.GetStringValue(ReservedVariable.INVENTORY.ToString()).Equals("None") 
+					if (game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals("None") 
 							&& game.GetComponent<CharacterSystem>().MainCharacterId == currentActiveInvID)
 					{
 						SetStringActionData cursorTextData = new SetStringActionData();
 						cursorTextData.VariableName = defaultItemHoverCursorPrimary;
 						cursorTextData.VariableValue = defaultItemHoverCursorSecondary;
-						game.EventManager.QueueEvent(MynosActionType.INVENTORY_CURSOR_TEXT, cursorTextData, "InventoryMediator.ReArrangeItems");
+						game.EventManager.QueueEvent(MynosActionType.ForceCursorTexture, cursorTextData, "InventoryMediator.ReArrangeItems");
 					}
 				});
 				
 				inventoryItem.GetComponent<GuiButton>().SetOnLoseHoverAction(() =>
 				{
-					game.EventManager.QueueEvent(MynosActionType.HIDE_CURSOR_LABEL, null, "InventoryMediator.ReArrangeItems");
-					game.EventManager.QueueEvent(MynosActionType.COLOR_DEFAULT, null, "InventoryMediator.ReArrangeItems");
+					game.EventManager.QueueEvent(MynosActionType.RemoveCursorText, null, "InventoryMediator.ReArrangeItems");
+					game.EventManager.QueueEvent(MynosActionType.ReleaseCursorTexture, null, "InventoryMediator.ReArrangeItems");
 				});
 			}
 		}
@@ -548,7 +548,7 @@ public class InventoryMediator : InventoryComponent
 			yield return null;
 		}
 			
-		game.EventManager.QueueEvent(MynosActionType.INVENTORY_CLOSED, gameObject.GetComponent<EntityComponent>().EntityId, "InventoryMediator.ExitInventory");
+		game.EventManager.QueueEvent(MynosActionType.DeactivateEntity, gameObject.GetComponent<EntityComponent>().EntityId, "InventoryMediator.ExitInventory");
 	}
 
 	/// <summary>
@@ -569,7 +569,7 @@ public class InventoryMediator : InventoryComponent
 			soundData.ClipName = clip.name;
 			soundData.Volume = inventoryVolume;
 			soundData.Loop = false;
-			game.EventManager.QueueEvent(MynosActionType.SND_PLAY, soundData, "InventoryMediator.PlaySound");
+			game.EventManager.QueueEvent(MynosActionType.Play2DSound, soundData, "InventoryMediator.PlaySound");
 		}
 	}
 	
@@ -622,13 +622,13 @@ public class InventoryMediator : InventoryComponent
 			
 			StatementActionBlock failStmt = new StatementActionBlock();
 			failStmt.SourceName = "InventoryMediator.SpeakItemText";
-			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.UI_BLOCK_INTERRUPTION, true));
+			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, true));
 			foreach(var action in actions)
 			{
-				MynosEvent event01 = new MynosEvent(MynosActionType.SPEECH_PLAY, action);
+				MynosEvent event01 = new MynosEvent(MynosActionType.SpeakTextById, action);
 				failStmt.ActionBlock.AddAction(event01);
 			}
-			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.UI_BLOCK_INTERRUPTION, false));
+			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, false));
 							
 			if(failStmt.ActionBlock.ActionCount > 0)
 			{

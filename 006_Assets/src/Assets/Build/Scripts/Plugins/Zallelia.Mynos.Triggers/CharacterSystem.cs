@@ -65,15 +65,15 @@ public class CharacterSystem : MynosSystem
     public override void InitSystem(IGame game)
     {
         base.InitSystem(game);
-        Game.EventManager.RegisterListener(MynosEventType.MainCharacterSwitched, OnMainCharacterSwitched);
+        Game.EventManager.RegisterListener(MynosEventType.MainCharacterChanged, OnMainCharacterSwitched);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClicked, OnHotspotClicked);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClickedSecondary, OnHotSpotClickedSecondary);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClickedWithItem, OnHotspotClickedWithItem);
-        Game.EventManager.RegisterListener(MynosEventType.FirstHotspotReached, OnHotspotReached);
-        Game.EventManager.RegisterListener(MynosEventType.SecondHotspotReached, OnHotspotReached);
-        Game.EventManager.RegisterListener(MynosEventType.CommonHotspotReached, OnHotspotReached);
+        Game.EventManager.RegisterListener(MynosEventType.HotspotReached, OnHotspotReached);
+        Game.EventManager.RegisterListener(MynosEventType.HotspotReachedSecondary, OnHotspotReached);
+        Game.EventManager.RegisterListener(MynosEventType.HotspotReachedWithItem, OnHotspotReached);
 
-        Game.EventManager.RegisterListener(MynosEventType.MouseLeftClick, OnLeftMouseClick);
+        Game.EventManager.RegisterListener(MynosEventType.LeftMouseClick, OnLeftMouseClick);
         Game.EventManager.RegisterListener(MynosEventType.LocalItemClicked, OnLocalItemClicked);
 
         Game.EventManager.RegisterListener(MynosEventType.DestinationReached, OnDestinationReached);
@@ -102,7 +102,7 @@ public class CharacterSystem : MynosSystem
         this.lastHotspotClickWasSecondary = false;
         lastHotspotWasClickedWithItem = false;
         localItemClicked = false;
-        HandleSpecialItemsClick(e, MynosEventType.FirstHotspotReached);
+        HandleSpecialItemsClick(e, MynosEventType.HotspotReached);
     }
 
     private void OnLocalItemClicked(MynosEvent e)
@@ -117,14 +117,14 @@ public class CharacterSystem : MynosSystem
     {
         this.lastHotspotClickWasSecondary = true;
         this.lastHotspotWasClickedWithItem = false;
-        HandleSpecialItemsClick(e, MynosEventType.SecondHotspotReached);
+        HandleSpecialItemsClick(e, MynosEventType.HotspotReachedSecondary);
     }
 
     private void OnHotspotClickedWithItem(MynosEvent e)
     {
         this.lastHotspotClickWasSecondary = false;
         this.lastHotspotWasClickedWithItem = true;
-        HandleSpecialItemsClick(e, MynosEventType.CommonHotspotReached);
+        HandleSpecialItemsClick(e, MynosEventType.HotspotReachedWithItem);
     }
 
     private void OnHotspotReached(MynosEvent e)
@@ -132,7 +132,7 @@ public class CharacterSystem : MynosSystem
         var data = (IntIntData)e.EventData;
         if (Game.HotspotReached)
         {
-            Game.EventManager.QueueEvent(MynosActionType.SetAnimationIdle, null);
+            Game.EventManager.QueueEvent(MynosActionType.PlayAnimationIdle, null);
         }
 
         GameObject hotspot = Game.EntitySystem.GetEntity(data.SecondInt);
@@ -151,7 +151,7 @@ public class CharacterSystem : MynosSystem
             rotatedEvent.SecondInt = walkToPointEntityId;
 
             rotatedEvent.Vector3F = new Vector3F(0, 0, 0);
-            Game.EventManager.FireImmediately(MynosActionType.AutomaticRotateCharacterOnHotspotReached, rotatedEvent, "CharacterSystem.OnHotspotReached");
+            Game.EventManager.FireImmediately(MynosActionType.RotateTheSameAsId, rotatedEvent, "CharacterSystem.OnHotspotReached");
         }
     }
 
@@ -198,7 +198,7 @@ public class CharacterSystem : MynosSystem
                 if (hotspot.HasWalkToPoint())
                 {
                     data.Vector3F = hotspot.WalkToPoint.transform.position.ToMynosVector();
-                    Game.EventManager.QueueEvent(MynosActionType.ProcessMouseLeftClickForMovement, data, "CharacterSystem.HandleSpecialItemsClick");
+                    Game.EventManager.QueueEvent(MynosActionType.MoveTo, data, "CharacterSystem.HandleSpecialItemsClick");
                 }
                 else
                 {
@@ -211,7 +211,7 @@ public class CharacterSystem : MynosSystem
                 if (itemHotspot != null && itemHotspot.HasWalkToPoint())
                 {
                     data.Vector3F = itemHotspot.WalkToPoint.transform.position.ToMynosVector();
-                    Game.EventManager.QueueEvent(MynosActionType.ProcessMouseLeftClickForMovement, data, "CharacterSystem.HandleSpecialItemsClick");
+                    Game.EventManager.QueueEvent(MynosActionType.MoveTo, data, "CharacterSystem.HandleSpecialItemsClick");
                 }
             }
         }
@@ -229,20 +229,20 @@ public class CharacterSystem : MynosSystem
             {
                 if (this.lastHotspotWasClickedWithItem)
                 {
-                    Game.EventManager.QueueEvent(MynosEventType.CommonHotspotReached, specialData, "CharacterSystem.OnDestinationReached");
+                    Game.EventManager.QueueEvent(MynosEventType.HotspotReachedWithItem, specialData, "CharacterSystem.OnDestinationReached");
                 }
                 else if (localItemClicked)
                 {
-                    Game.GetComponent<VariableSystem>().SetIntValue(ReservedVariable.CurrentLocalItem.ToString(), this.clickedLocalItem);
+                    Game.GetComponent<VariableSystem>().SetIntValue(ReservedVariable.LocalItemReached.ToString(), this.clickedLocalItem);
                     Game.EventManager.QueueEvent(MynosEventType.LocalItemReached, localItemData);
                 }
                 else if (Game.UseTwoClickCursor && this.lastHotspotClickWasSecondary)
                 {
-                    Game.EventManager.QueueEvent(MynosEventType.SecondHotspotReached, specialData, "CharacterSystem.OnDestinationReached");
+                    Game.EventManager.QueueEvent(MynosEventType.HotspotReachedSecondary, specialData, "CharacterSystem.OnDestinationReached");
                 }
                 else
                 {
-                    Game.EventManager.QueueEvent(MynosEventType.FirstHotspotReached, specialData, "CharacterSystem.OnDestinationReached");
+                    Game.EventManager.QueueEvent(MynosEventType.HotspotReached, specialData, "CharacterSystem.OnDestinationReached");
                 }
                 //reset the current hotspot at entity
                 this.clickedItem = -1;
@@ -260,7 +260,7 @@ public class CharacterSystem : MynosSystem
                     var currentData = new IntIntData(currentEntity, currentItem);
                     Game.GetComponent<VariableSystem>().SetIntValue(ReservedVariable.CurrentEntity.ToString(), -1);
                     Game.GetComponent<VariableSystem>().SetIntValue(ReservedVariable.CurrentItem.ToString(), -1);
-                    Game.EventManager.QueueEvent(MynosEventType.DestinationForEntitySystem, currentData);
+                    Game.EventManager.QueueEvent(MynosEventType.DestinationForEntityReached, currentData);
                 }
             }
         }
@@ -336,11 +336,11 @@ public class CharacterSystem : MynosSystem
             var movement = new IntVector3FData(MainCharacterId, data.WorldPosition);
             if (moveCharacterInstant)
             {
-                Game.EventManager.QueueEvent(MynosActionType.MoveCharacterImmediately, movement, "CharacterSystem.ProcessMovementEvent");
+                Game.EventManager.QueueEvent(MynosActionType.SetPosition, movement, "CharacterSystem.ProcessMovementEvent");
             }
             else
             {
-                Game.EventManager.QueueEvent(MynosActionType.ProcessMouseLeftClickForMovement, movement, "CharacterSystem.ProcessMovementEvent");
+                Game.EventManager.QueueEvent(MynosActionType.MoveTo, movement, "CharacterSystem.ProcessMovementEvent");
             }
         }
     }
@@ -358,19 +358,19 @@ public class CharacterSystem : MynosSystem
     {
         this.characterRootedInPlace = true;
 
-        Game.VariableSystem.SetBoolValue(ReservedVariable.CharacterIsRootedInPlace.ToString(), true);
+        Game.VariableSystem.SetBoolValue(ReservedVariable.CharacterRooted.ToString(), true);
     }
 
     private void OnUnrootCharacter(MynosEvent e)
     {
         this.characterRootedInPlace = false;
 
-        Game.VariableSystem.SetBoolValue(ReservedVariable.CharacterIsRootedInPlace.ToString(), false);
+        Game.VariableSystem.SetBoolValue(ReservedVariable.CharacterRooted.ToString(), false);
     }
 
     private void OnSavegameLoaded(MynosEvent e)
     {
-        this.characterRootedInPlace = Game.VariableSystem.GetBoolValue(ReservedVariable.CharacterIsRootedInPlace.ToString());
+        this.characterRootedInPlace = Game.VariableSystem.GetBoolValue(ReservedVariable.CharacterRooted.ToString());
     }
     #endregion eventlisteners
 }

@@ -15,10 +15,10 @@ class MenuSystem : MynosSystem
     public override void InitSystem(IGame game)
     {
         base.InitSystem(game);
-        Game.EventManager.RegisterListener(MynosActionType.SHOW_MENU, OnShowMenu);
-        Game.EventManager.RegisterListener(MynosActionType.SHOW_MENU_LOAD_SAVE, OnShowMenuLoadSave);
-        Game.EventManager.RegisterListener(MynosActionType.SHOW_MENU_OPTIONS, OnShowMenuOptions);
-        Game.VariableSystem.SetBoolValue(ReservedVariable.BOOL_MENU.ToString(), false);
+        Game.EventManager.RegisterListener(MynosActionType.ShowMenu, OnShowMenu);
+        Game.EventManager.RegisterListener(MynosActionType.ShowMenuLoadSave, OnShowMenuLoadSave);
+        Game.EventManager.RegisterListener(MynosActionType.ShowMenuOptions, OnShowMenuOptions);
+        Game.VariableSystem.SetBoolValue(ReservedVariable.MenuOpen.ToString(), false);
     }
 
     void OnShowMenu(MynosEvent e)
@@ -57,10 +57,10 @@ class MenuSystem : MynosSystem
             {
                 call();
                 SetBoolActionData d = new SetBoolActionData();
-                d.VariableName = ReservedVariable.BOOL_MENU.ToString();
+                d.VariableName = ReservedVariable.MenuOpen.ToString();
                 d.VariableValue = menuOpenAfterCall;
-                Game.EventManager.FireImmediately(MynosActionType.SET_BOOL, d, "MenuSystem.ChangeMenuState");
-                Game.EventManager.QueueEvent(MynosEventType.MENU, menuOpenAfterCall, "MenuSystem.ChangeMenuState");
+                Game.EventManager.FireImmediately(MynosActionType.SetBool, d, "MenuSystem.ChangeMenuState");
+                Game.EventManager.QueueEvent(MynosEventType.MenuShowing, menuOpenAfterCall, "MenuSystem.ChangeMenuState");
             }
             else
             {
@@ -73,7 +73,7 @@ class MenuSystem : MynosSystem
     {
         menuVisualization.gameObject.SetActive(true);
         menuVisualization.Open();
-        Game.EventManager.QueueEvent(MynosActionType.DONE, null, "MenuSystem.ShowMenu");
+        Game.EventManager.QueueEvent(MynosActionType.DisableUserInteraction, null, "MenuSystem.ShowMenu");
     }
 
     void HideMenu()
@@ -85,14 +85,14 @@ class MenuSystem : MynosSystem
     {
         menuVisualization.gameObject.SetActive(true);
         menuVisualization.OpenLoadSave();
-        Game.EventManager.QueueEvent(MynosActionType.DONE, null, "MenuSystem.ShowLoadSave");
+        Game.EventManager.QueueEvent(MynosActionType.DisableUserInteraction, null, "MenuSystem.ShowLoadSave");
     }
 
     void ShowOptions()
     {
         menuVisualization.gameObject.SetActive(true);
         menuVisualization.OpenOptions();
-        Game.EventManager.QueueEvent(MynosActionType.DONE, null, "MenuSystem.ShowOptions");
+        Game.EventManager.QueueEvent(MynosActionType.DisableUserInteraction, null, "MenuSystem.ShowOptions");
     }
 
 }

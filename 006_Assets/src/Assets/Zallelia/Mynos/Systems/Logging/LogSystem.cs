@@ -60,7 +60,7 @@ public class LogSystem : MynosSystem
             Debug(e.ToString());
         else if (e.EventType is MynosEventType)
         {
-            if ((MynosEventType)e.EventType == MynosEventType.ON_STARTED)
+            if ((MynosEventType)e.EventType == MynosEventType.GameStarted)
             {
                 gameStarted = true;
                 Debug(e.ToString());

@@ -84,13 +84,13 @@ internal class CursorSystem : MynosSystem
 		animatedSpriteSystem = Game.GetComponent<AnimatedSpriteSystem>();
 
 		Game.EventManager.RegisterListener(MynosActionType.ReverseMouseButtons, OnReverseMouseButtons);
-		Game.EventManager.RegisterListener(MynosActionType.SwitchCursorVisibility, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosEventType.HideCursor, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosEventType.ShowCursor, OnSwitchVisibility);
+		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
+		Game.EventManager.RegisterListener(MynosEventType.MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
+		Game.EventManager.RegisterListener(MynosEventType.MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
 		Game.EventManager.RegisterListener(MynosActionType.DisableUserInteraction, OnDisableUserInteraction);
 		Game.EventManager.RegisterListener(MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
 		Game.EventManager.RegisterListener(MynosEventType.MenuShowing, OnShowMenu);
-		Game.EventManager.RegisterListener(MynosEventType.MenuClosed, OnShowMenu);
+		Game.EventManager.RegisterListener(MynosEventType.MenuShowing, OnShowMenu);
 		Game.EventManager.RegisterListener(MynosEventType.DialogueShowing, OnDialogueShowing);
         Game.EventManager.RegisterListener(MynosActionType.LockInventory, OnLockInventory);
 		Game.EventManager.RegisterListener(MynosActionType.ChangeScene, OnChangeScene);
@@ -128,7 +128,7 @@ internal class CursorSystem : MynosSystem
 	private void OnDisableUserInteraction(Zallelia.Mynos.MynosEvent e)
 	{
 		userInteractionEnabled = false;
-		Game.EventManager.QueueEvent(MynosActionType.StopEvaluatingRules);
+		Game.EventManager.QueueEvent(MynosActionType.StopCurrentEvents);
 	}
 	
 	private void OnEnableUserInteraction(Zallelia.Mynos.MynosEvent e)
@@ -141,7 +141,7 @@ internal class CursorSystem : MynosSystem
 		isShowingMainMenu = (bool)e.EventData;
 		if (isShowingMainMenu)
 		{
-			Game.EventManager.QueueEvent(MynosEventType.ChangedItem, -1);
+			Game.EventManager.QueueEvent(MynosEventType.MynosActionType.ResetActiveItem, -1);
 		}
     }
 
@@ -150,7 +150,7 @@ internal class CursorSystem : MynosSystem
 		isShowingDialogueOptions = (bool)e.EventData;
 		if (isShowingDialogueOptions)
 		{
-			Game.EventManager.QueueEvent(MynosEventType.ChangedItem, -1);
+			Game.EventManager.QueueEvent(MynosEventType.MynosActionType.ResetActiveItem, -1);
 		}
 
 	}
@@ -209,7 +209,7 @@ internal class CursorSystem : MynosSystem
 		{		
 			if (!isLoadingLevel)
 			{
-				if (variableSystem.GetStringValue(ReservedVariable.SelectedItem.ToString()).Equals("None"))
+				if (variableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()).Equals("None"))
 				{
 					if (Game.UseTwoClickCursor)
 					{
@@ -316,7 +316,7 @@ internal class CursorSystem : MynosSystem
                 graphics.TryGetValue(inputSystem.HoveredLocalItem.Action.ToString(), out texture);
             }
 			
-			if (inputSystem.HoveredLocalItem.Action == LocalItemActionType.Look || texture == null)
+			if (inputSystem.HoveredLocalItem.Action == LocalItemActionType.View || texture == null)
 			{
 				primary = Game.CursorTexture;
 			}
@@ -413,7 +413,7 @@ internal class CursorSystem : MynosSystem
 	
 	private void DrawItemCursor()
 	{
-		string item = variableSystem.GetStringValue(ReservedVariable.SelectedItem.ToString());
+		string item = variableSystem.GetStringValue(ReservedVariable.ItemActive.ToString());
 		LoadItemTexture(item);
 		if (inputSystem.HoveredHotspot != null)
 		{			

@@ -33,7 +33,7 @@ public class DecisionSystem : MynosSystem
         SetIntActionData data = (SetIntActionData)e.EventData;
         if (data.VariableName.StartsWith(DecisionVariablePrefix))
         {
-            Game.EventManager.QueueEvent(MynosEventType.DecisionEvent, data);
+            Game.EventManager.QueueEvent(MynosEventType.DecisionMade, data);
         }
     }
 }

@@ -25,9 +25,9 @@ public class AssetBundleSystem : MynosSystem, IAssetSystem
 	{
 		base.InitSystem(game);
 		
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_CHANGE_SCENE, new EventManager.EventDelegate(OnChangeScene));
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_SCENE_CHANGED, new EventManager.EventDelegate(OnSceneChanged));
-		Game.EventManager.RegisterListener(MynosEventType.EVENT_CHANGED_SELECTED_VOICE_LANGUAGE, new EventManager.EventDelegate(this.OnVoiceLanguageChanged));
+		Game.EventManager.RegisterListener(MynosActionType.ChangeScene, new EventManager.EventDelegate(OnChangeScene));
+		Game.EventManager.RegisterListener(MynosEventType.SceneChanged, new EventManager.EventDelegate(OnSceneChanged));
+		Game.EventManager.RegisterListener(MynosEventType.VoiceLanguageChanged, new EventManager.EventDelegate(this.OnVoiceLanguageChanged));
 		
 		LoadGlobalBundles();
 	}
@@ -155,7 +155,7 @@ public class AssetBundleSystem : MynosSystem, IAssetSystem
 			LoadSceneStuffWithDependencies(sceneName);
 		}
 
-		Game.EventManager.QueueEvent(MynosEventType.EVENT_SCENE_CHANGING, sceneName, "AssetBundleSystem.OnChangeScene");
+		Game.EventManager.QueueEvent(MynosEventType.SceneAssetsLoaded, sceneName, "AssetBundleSystem.OnChangeScene");
 	}
 	
 	private void LoadSceneStuffWithDependencies(string sceneName)
@@ -223,7 +223,7 @@ public class AssetBundleSystem : MynosSystem, IAssetSystem
 			lastSceneToLoad = sceneName;
 		}
 		
-		Game.EventManager.QueueEvent(MynosEventType.EVENT_SCENE_CHANGE_COMPLETE, null, "AssetBundleSystem.OnSceneChanged");
+		Game.EventManager.QueueEvent(MynosEventType.SceneAssetsReleased, null, "AssetBundleSystem.OnSceneChanged");
 	}
 
 	private bool isGlobalBundle(string bundleName)

@@ -89,8 +89,8 @@ public class CreditsSystem : MynosSystem
 		background = assetSystem.LoadAssetByName("Menu/Credits/BG") as Texture;
 
 		// register action listener
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_SHOW_CREDITS, new EventManager.EventDelegate(OnShowCredits));
-		Game.EventManager.RegisterListener(MynosActionType.EVENT_ACTION_STOP_CREDITS, new EventManager.EventDelegate(OnStopCredits));
+		Game.EventManager.RegisterListener(MynosActionType.ShowCredits, new EventManager.EventDelegate(OnShowCredits));
+		Game.EventManager.RegisterListener(MynosActionType.StopCredits, new EventManager.EventDelegate(OnStopCredits));
 	}
 	
 	public override void UpdateSystem(float dt)
@@ -107,7 +107,7 @@ public class CreditsSystem : MynosSystem
 			if(creditPos <= (-creditLines.Count * lheight))
 			{
 				isShowing = false;
-				Game.EventManager.QueueEvent(MynosEventType.EVENT_TRIGGER_CREDITS_HAVE_FINISHED, null, "CreditSystem.UpdateSystem");
+				Game.EventManager.QueueEvent(MynosEventType.CreditsStopped, null, "CreditSystem.UpdateSystem");
 			}
 		}
 	}
@@ -152,7 +152,7 @@ public class CreditsSystem : MynosSystem
 	{
 		isShowing = true;
 		
-		isMainMenu = Game.VariableSystem.GetBoolValue(ReservedVariable.IS_MENU_SCENE.ToString());
+		isMainMenu = Game.VariableSystem.GetBoolValue(ReservedVariable.MainMenuSceneActive.ToString());
 
 		creditPos = Screen.height;
 		
@@ -167,12 +167,12 @@ public class CreditsSystem : MynosSystem
 			creditLines.Add(newLine);
 		}
 		
-		Game.EventManager.FireImmediately(MynosEventType.EVENT_CREDITS_HAVE_STARTED, null, "CreditsSystem.OnShowCredits");
+		Game.EventManager.FireImmediately(MynosEventType.CreditsStarted, null, "CreditsSystem.OnShowCredits");
 	}
 	
 	private void OnStopCredits(MynosEvent e)
 	{
 		isShowing = false;
-		Game.EventManager.FireImmediately(MynosEventType.EVENT_TRIGGER_CREDITS_HAVE_FINISHED, null, "CreditsSystem.OnStopCredits");
+		Game.EventManager.FireImmediately(MynosEventType.CreditsStopped, null, "CreditsSystem.OnStopCredits");
 	}
 }

@@ -1,5 +1,4 @@
 using Zallelia.Mynos.Collections;
-using Zallelia.Mynos.Services;
 
 namespace Zallelia.Mynos
 {

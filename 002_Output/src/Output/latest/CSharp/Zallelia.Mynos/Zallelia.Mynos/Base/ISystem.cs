@@ -1,4 +1,3 @@
-using Zallelia.Mynos.Services;
 
 namespace Zallelia.Mynos
 {

@@ -4,7 +4,7 @@ using Zallelia.Mynos.Attributes;
 namespace Zallelia.Mynos.EventData
 {
 	[Serializable]
-	[ActionDataType(MynosActionType.ADD_ACHIEVEMENT)]
+	[ActionDataType(MynosActionType.AddAchievement)]
 	public class AchievementData
 	{
 		public AchievementData ()

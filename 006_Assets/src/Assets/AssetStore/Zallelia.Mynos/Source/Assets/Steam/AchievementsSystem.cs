@@ -10,7 +10,7 @@ public class AchievementsSystem : MynosSystem
 	public override void InitSystem(IGame game)
 	{
 		base.InitSystem(game);
-		Game.EventManager.RegisterListener(MynosActionType.ADD_ACHIEVEMENT, OnAddAchievement);
+		Game.EventManager.RegisterListener(MynosActionType.AddAchievement, OnAddAchievement);
 	}
 
 	public void OnAddAchievement(MynosEvent e)

@@ -23,8 +23,8 @@ public class SteamAchievementSystem : MynosSystem
 		}
 		
 		//Register myself to listen when an achivemnt should be obtained
-		Game.EventManager.RegisterListener(MynosActionType.ADD_ACHIEVEMENT, OnAchievementObtained);
-		Game.EventManager.RegisterListener(MynosActionType.CLEAR_ACHIEVEMENTS, OnClearAchievements);
+		Game.EventManager.RegisterListener(MynosActionType.AddAchievement, OnAchievementObtained);
+		Game.EventManager.RegisterListener(MynosActionType.ClearAchievements, OnClearAchievements);
 	}
 
 	public override void UpdateSystem(float dt)

@@ -16,17 +16,17 @@ public class LocalItemInteractionSystem : MynosSystem
 
         variableSystem = ((Component)Game).GetComponent<VariableSystem>();
 
-        Game.EventManager.RegisterListener(MynosActionType.SET_WALK_TO_POINT, OnSetWalkToPoint);
-        Game.EventManager.RegisterListener(MynosActionType.SET_LOCAL_ITEM_REACHABLE, OnSetLocalItemReachable);
-        Game.EventManager.RegisterListener(MynosActionType.PICK_UP_LOCAL_ITEM, OnPickUpLocalItem);
-        Game.EventManager.RegisterListener(MynosActionType.SET_LOCAL_ITEM_HOTSPOT_INTERACTION, OnSetLocalItemHotspotInteraction);
+        Game.EventManager.RegisterListener(MynosActionType.SetLocalItemWalkToPoint, OnSetWalkToPoint);
+        Game.EventManager.RegisterListener(MynosActionType.SetLocalItemReachable, OnSetLocalItemReachable);
+        Game.EventManager.RegisterListener(MynosActionType.PickUpLocalItem, OnPickUpLocalItem);
+        Game.EventManager.RegisterListener(MynosActionType.SetLocalItemHotSpotInteraction, OnSetLocalItemHotspotInteraction);
 
 
-        variableSystem.SetIntValue(ReservedVariable.INT_ACTIVE_LOCAL_ITEM.ToString(), variableEmptyValue);
-        variableSystem.SetIntValue(ReservedVariable.INT_TARGETED_LOCAL_ITEM.ToString(), variableEmptyValue);
-        variableSystem.SetIntValue(ReservedVariable.INT_TARGETED_HOTSPOT.ToString(), variableEmptyValue);
-        variableSystem.SetIntValue(ReservedVariable.INT_ACTIVE_HOTSPOT.ToString(), variableEmptyValue);
-        variableSystem.SetIntValue(ReservedVariable.INT_LOCAL_ITEM_HOTSPOT_INTERACTION.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemPicked.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemMatchingHotspot.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.TriggeringHotspot.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemToBeUsed.ToString(), variableEmptyValue);
     }
 
     private void OnSetWalkToPoint(MynosEvent e)
@@ -48,7 +48,7 @@ public class LocalItemInteractionSystem : MynosSystem
     private void OnSetLocalItemHotspotInteraction(MynosEvent e)
     {
         int localItem = (int)e.EventData;
-        variableSystem.SetIntValue(ReservedVariable.INT_LOCAL_ITEM_HOTSPOT_INTERACTION.ToString(), localItem);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemToBeUsed.ToString(), localItem);
     }
 
     private void OnPickUpLocalItem(MynosEvent e)
@@ -57,13 +57,13 @@ public class LocalItemInteractionSystem : MynosSystem
         int itemID = data.FirstInt;
         LocalItemComponent item = Game.EntitySystem.GetMynosComponent<LocalItemComponent>(itemID);
         targetHotSpot = data.SecondInt;
-        variableSystem.SetIntValue(ReservedVariable.INT_TARGETED_LOCAL_ITEM.ToString(), item.EntityId);
-        variableSystem.SetIntValue(ReservedVariable.INT_TARGETED_HOTSPOT.ToString(), targetHotSpot);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemPicked.ToString(), item.EntityId);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemMatchingHotspot.ToString(), targetHotSpot);
 
 
-        Game.EventManager.QueueEvent(MynosEventType.ON_START_PICK_UP_LOCAL_ITEM);
+        Game.EventManager.QueueEvent(MynosEventType.LocalItemPickedUp);
 
         // Reset  value
-        variableSystem.SetIntValue(ReservedVariable.INT_ACTIVE_LOCAL_ITEM.ToString(), variableEmptyValue);
+        variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), variableEmptyValue);
     }
 }

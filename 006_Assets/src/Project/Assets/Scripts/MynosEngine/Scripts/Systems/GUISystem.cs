@@ -104,7 +104,7 @@ public class SubtitleSystem : MynosSystem
                     textData.Text = currentSubtitleData.Text;
                     textData.TextId = currentSubtitleData.TextId;
 
-                    Zallelia.Mynos.MynosEvent textEvent = new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.DisplayText, textData);
+                    Zallelia.Mynos.MynosEvent textEvent = new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.ShowText, textData);
                     Game.EventManager.QueueEvent(textEvent);
                     ++currentMovieSubtitleIndex;
 

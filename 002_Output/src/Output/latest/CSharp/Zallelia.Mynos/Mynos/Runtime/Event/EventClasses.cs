@@ -22,6 +22,7 @@ namespace Zallelia.Mynos
 		CreditsStopped,
 
 		DecisionMade,
+		DestinationForEntityReached,
 		DestinationReached,
 
 		DialogueEnded,
@@ -41,6 +42,7 @@ namespace Zallelia.Mynos
 
 		FadeInEnd,
 		FadeOutEnd,
+		FloatVariableValueChanged,
 		FollowerHit,
 
 		GameInitializing,
@@ -60,9 +62,11 @@ namespace Zallelia.Mynos
 		HotspotReachedWithItem,
 		HotspotReachedWithLocalItem,
 
+		InteractionInfoUpdated,
 		IntVariableValueChanged,
 		InventoryShowing,
 		IsMoving,
+		ItemAdded,
 		ItemCombined,
 
 		KeyDown,
@@ -87,6 +91,8 @@ namespace Zallelia.Mynos
 		NewGameStarted,
 		ObstacleDetected,
 
+		PuzzleCompleted,
+		QuestProgressChanged,
 		RightMouseClick,
 		RotateToFinished,
 
@@ -100,6 +106,8 @@ namespace Zallelia.Mynos
 		SceneHistoryApplied,
 		ScreenshotDeleted,
 		ScreenshotTaken,
+		ScrollDialogueDown,
+		ScrollDialogueUp,
 		SpeakTextStarted,
 		SpeakTextStopped,
 		StringVariableValueChanged,

@@ -15,16 +15,16 @@ class AnimationCheckingSystem : MynosSystem
 	{
 		base.InitSystem(game);
 
-		Game.EventManager.RegisterListener(MynosActionType.PLAY_CHARACTER_ANIMATION, OnPlayAnimation);
-		Game.EventManager.RegisterListener(MynosActionType.PLAY_CHARACTERS_IDLE_ANIMATION, OnPlayAnimationIdle);
-		Game.EventManager.RegisterListener(MynosActionType.SET_CAMERA_ANIMATION, OnPlayAnimation);
+		Game.EventManager.RegisterListener(MynosActionType.PlayAnimation, OnPlayAnimation);
+		Game.EventManager.RegisterListener(MynosActionType.PlayAnimationIdle, OnPlayAnimationIdle);
+		Game.EventManager.RegisterListener(MynosActionType.PlayCameraAnimation, OnPlayAnimation);
 
-		Game.EventManager.RegisterListener(MynosActionType.SPEAK_TEXT, OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.SET_TALKING_TO_MARK_TEXT, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakText, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextAtPosition, OnSpeakText);
 
 		//subtitles
-		Game.EventManager.RegisterListener(MynosActionType.SPEAK_SUBTITLE, OnSpeakText);
-		Game.EventManager.RegisterListener(MynosActionType.SPEAK_SUBTITLE_AND_TRIGGER_AFTER_SPEAK, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextById, OnSpeakText);
+		Game.EventManager.RegisterListener(MynosActionType.SpeakTextByIdAtPosition, OnSpeakText);
 		
 	}
 
@@ -48,7 +48,7 @@ class AnimationCheckingSystem : MynosSystem
 
 					
 					if (idleAnimation != null) {
-						Game.EventManager.FireImmediately(MynosActionType.PLAY_CHARACTERS_IDLE_ANIMATION, id, "AnimationCheckingSystem.Update");
+						Game.EventManager.FireImmediately(MynosActionType.PlayAnimationIdle, id, "AnimationCheckingSystem.Update");
 						triedLastFrame.Add(anim);
 					} else {
 						removeList.Add(anim);

@@ -552,20 +552,20 @@ public class MenuMediator : MenuComponent
 		PlaySound(FadeOutSound);
 		currentWallMover.FadeOut();
 		currentIronBarsMover.FadeOut();
-		game.EventManager.QueueEvent(MynosActionType.ACTION_ALLOW_INPUT, null, "MenuMediator.ExitMenu");
+		game.EventManager.QueueEvent(MynosActionType.EnableUserInteraction, null, "MenuMediator.ExitMenu");
 
 		while(currentWallMover.IsMoving() || currentIronBarsMover.IsMoving())
 		{
 			yield return null;
 		}
 
-		game.EventManager.QueueEvent(MynosActionType.ACTION_DISABLE_ENTITY, gameObject.GetComponent<EntityComponent>().EntityId, "MenuMediator.ExitMenu");
+		game.EventManager.QueueEvent(MynosActionType.DeactivateEntity, gameObject.GetComponent<EntityComponent>().EntityId, "MenuMediator.ExitMenu");
 	}
 	
 	private IEnumerator ExitMenuAndQuickload()
 	{
 		yield return StartCoroutine(ExitMenu());
-		game.EventManager.QueueEvent(MynosActionType.ACTION_QUICKLOAD, null, "MenuMediator.ExitMenuAndQuickload");
+		game.EventManager.QueueEvent(MynosActionType.QuickLoad, null, "MenuMediator.ExitMenuAndQuickload");
 	}
 	
 	#region MainActions
@@ -578,7 +578,7 @@ public class MenuMediator : MenuComponent
 		}
 		else
 		{
-			game.EventManager.QueueEvent(MynosActionType.MENU_QUICKSAVE, false, "MenuMediator.ActionContinue");
+			game.EventManager.QueueEvent(MynosActionType.ShowMenu, false, "MenuMediator.ActionContinue");
 		}
 	}
 	
@@ -845,8 +845,8 @@ public class MenuMediator : MenuComponent
 		PlaySound(FadeInSound,menuVolume*0.5f);
 		creditsOpen = true;
 		
-		game.EventManager.QueueEvent(MynosActionType.ACTION_STARTNEWCREDITS, null, "MenuMediator.SwitchToCredits");
-		game.EventManager.RegisterListener(MynosEventType.CREDITS_STOPPED, OnCreditsStopped);
+		game.EventManager.QueueEvent(MynosActionType.ShowCredits, null, "MenuMediator.SwitchToCredits");
+		game.EventManager.RegisterListener(MynosEventType.CreditsStopped, OnCreditsStopped);
 	}
 	
 	private void OnCreditsStopped(MynosEvent e)
@@ -864,8 +864,8 @@ public class MenuMediator : MenuComponent
 	{
 		creditsOpen = false;
 		
-		game.EventManager.QueueEvent(MynosActionType.ACTION_ALLOW_INPUT, null, "MenuMediator.SwitchToMainMenuFromCredits");
-		game.EventManager.RemoveListener(MynosEventType.CREDITS_STOPPED, OnCreditsStopped);
+		game.EventManager.QueueEvent(MynosActionType.EnableUserInteraction, null, "MenuMediator.SwitchToMainMenuFromCredits");
+		game.EventManager.RemoveListener(MynosEventType.CreditsStopped, OnCreditsStopped);
 		
 		currentWallMover = wallMainMover;
 		currentIronBarsMover = ironBarsMainMover;
@@ -1046,7 +1046,7 @@ public class MenuMediator : MenuComponent
 				DeleteGamesave(false);
 			}
 			
-			game.EventManager.QueueEvent(MynosActionType.ACTION_SAVEGAME, savegamePath);
+			game.EventManager.QueueEvent(MynosActionType.SaveGame, savegamePath);
 			
 			string tempPath = SavegameSystem.PathToSavegames + tempScreenshotName + ".png";
 			string picturePath = SavegameSystem.PathToSavegames + savegamePath + ".png";
@@ -1068,8 +1068,8 @@ public class MenuMediator : MenuComponent
 	{
 		if(lastClickedSavestate != null)
 		{
-			game.EventManager.QueueEvent(MynosActionType.ACTION_LOADGAME, lastClickedSavestate, "MenuMediator.LoadGamesave");
-			game.EventManager.QueueEvent(MynosActionType.MENU_QUICKSAVE, false, "MenuMediator.LoadGamesave");
+			game.EventManager.QueueEvent(MynosActionType.LoadGame, lastClickedSavestate, "MenuMediator.LoadGamesave");
+			game.EventManager.QueueEvent(MynosActionType.ShowMenu, false, "MenuMediator.LoadGamesave");
 		}
 	}
 	
@@ -1077,7 +1077,7 @@ public class MenuMediator : MenuComponent
 	{
 		if(lastClickedSavestate != null)
 		{
-			game.EventManager.QueueEvent(MynosActionType.ACTION_DELETESAVEGAME, lastClickedSavestate);
+			game.EventManager.QueueEvent(MynosActionType.DeleteSavegame, lastClickedSavestate);
 			if(rebuildWhenFinished)
 			{
 				RebuildLoadSaveScreen(currentSavestateRow, true, true, false, true);
@@ -1106,7 +1106,7 @@ public class MenuMediator : MenuComponent
 		sound.Volume = volume;
 		sound.Loop = false;
 		//Named this event as it is not fired immediately
-		game.EventManager.QueueEvent(MynosActionType.EVENT_PLAY_SOUND, sound, "MenuMediator.PlaySound");
+		game.EventManager.QueueEvent(MynosActionType.Play2DSound, sound, "MenuMediator.PlaySound");
 	}
 	
 	private void ResetOptions()
@@ -1133,29 +1133,29 @@ public class MenuMediator : MenuComponent
 	    this.optionData = ReadCurrentMenuSettings();
 		if(!this.optionData.Language.Equals(this.game.SelectedLanguage))
 		{
-			this.game.EventManager.FireImmediately(MynosActionType.ACTION_SETLANGUAGE, this.optionData.Language, "MenuMediator.SaveOptions");
+			this.game.EventManager.FireImmediately(MynosActionType.SetLanguage, this.optionData.Language, "MenuMediator.SaveOptions");
 		}
 		if(!this.optionData.VoiceLanguage.Equals(this.game.VoiceLanguage))
 		{
-			this.game.EventManager.FireImmediately(MynosActionType.SET_VOICE_LANGUAGE, this.optionData.VoiceLanguage, "MenuMediator.SaveOptions");
+			this.game.EventManager.FireImmediately(MynosActionType.SetVoiceLanguage, this.optionData.VoiceLanguage, "MenuMediator.SaveOptions");
 		}
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_VOICEAUDIOLEVEL, this.optionData.VolumeVoice, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_EFFECTAUDIOLEVEL, this.optionData.VolumeEffect, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_MASTERAUDIOLEVEL, this.optionData.VolumeMusic, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.SET_OVERALL_VOLUME, this.optionData.VolumeOverall, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_USE_VSYNC, this.optionData.GetVSyncEnabled() ? 1 : 0, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_DISPLAYCHANGE, this.optionData.GetFullscreen(), "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_QUALITYCHANGE, this.optionData.QualitySetting, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_ANTIALIASINGCHANGE, this.optionData.AntiAliasing, "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_VIDEOHD, new SetBoolActionData("VideoHD", this.optionData.GetVideoHD()), "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetSpeechVolume, this.optionData.VolumeVoice, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetEffectVolume, this.optionData.VolumeEffect, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetMusicVolume, this.optionData.VolumeMusic, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetOverallVolume, this.optionData.VolumeOverall, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetVsyncCount, this.optionData.GetVSyncEnabled() ? 1 : 0, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetFullScreenMode, this.optionData.GetFullscreen(), "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetQualityLevel, this.optionData.QualitySetting, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetAntiAliasing, this.optionData.AntiAliasing, "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetBool, new SetBoolActionData("VideoHD", this.optionData.GetVideoHD()), "MenuMediator.SaveOptions");
 		ResolutionData options = new ResolutionData();
 		options.Width = this.optionData.XResolution;
 		options.Height = this.optionData.YResolution;
 		options.RefreshRate = this.optionData.Refreshrate;
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_RESOLUTIONCHANGE, options);
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_REVERSEMOUSEBUTTONS, this.optionData.GetInvertMouseButtons(), "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_SUBTITLE, this.optionData.GetShowSubtitles(), "MenuMediator.SaveOptions");
-		this.game.EventManager.FireImmediately(MynosActionType.ACTION_ACTIVATE_SNOOP_KEYS, this.optionData.GetActivateSnoopKeys(), "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.SetResolution, options);
+		this.game.EventManager.FireImmediately(MynosActionType.ReverseMouseButtons, this.optionData.GetInvertMouseButtons(), "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.DisplaySubtitles, this.optionData.GetShowSubtitles(), "MenuMediator.SaveOptions");
+		this.game.EventManager.FireImmediately(MynosActionType.ActivateSnoopKeys, this.optionData.GetActivateSnoopKeys(), "MenuMediator.SaveOptions");
 		
 		ISettingsSystem settingsSystem = this.game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
 		if(settingsSystem != null)
@@ -1737,7 +1737,7 @@ public class MenuMediator : MenuComponent
 		SetLockForMain(false);
 		
 		Destroy(dialogGO);
-		game.EventManager.QueueEvent(MynosActionType.ACTION_NEWGAME, null);
+		game.EventManager.QueueEvent(MynosActionType.StartNewGame, null);
 	}
 	
 	private void ActionMainExitOk()
