@@ -25,18 +25,18 @@ namespace Zallelia.Mynos
 		private readonly Queue<MynosEvent> queue = new Queue<MynosEvent>();
 		private readonly List<Scheduled> delayed = new List<Scheduled>();
 		private readonly List<Scheduled> running = new List<Scheduled>();
-		private readonly Dictionary<string, float> eventTimes = new Dictionary<string, float>();
+		private readonly Dictionary<object, double> eventTimes = new Dictionary<object, double>();
 		private float shortenedInSkip;
 
 		/// <summary>When set, the time spent in the listeners of each event type is summed in EventTimes.</summary>
 		public bool Profiling { get; set; }
 
-		public Dictionary<string, float> EventTimes
+		public Dictionary<object, double> EventTimes
 		{
 			get { return this.eventTimes; }
 		}
 
-		public float TotalEventTime { get; private set; }
+		public double TotalEventTime { get; private set; }
 
 		#region listeners
 		public void RegisterListener(object eventType, EventDelegate listener)
@@ -222,13 +222,12 @@ namespace Zallelia.Mynos
 				}
 			}
 
-			if (watch != null)
+			if (watch != null && e.EventType != null)
 			{
-				float seconds = (float)watch.Elapsed.TotalSeconds;
-				string key = Convert.ToString(e.EventType);
-				float sum;
-				this.eventTimes.TryGetValue(key, out sum);
-				this.eventTimes[key] = sum + seconds;
+				double seconds = watch.Elapsed.TotalSeconds;
+				double sum;
+				this.eventTimes.TryGetValue(e.EventType, out sum);
+				this.eventTimes[e.EventType] = sum + seconds;
 				this.TotalEventTime += seconds;
 			}
 		}
@@ -241,7 +240,7 @@ namespace Zallelia.Mynos
 			}
 			catch (Exception ex)
 			{
-				System.Console.Error.WriteLine(string.Format("Error handling {0}: {1}", e, ex));
+				UnityEngine.Debug.LogError(string.Format("Error handling {0}: {1}", e, ex));
 			}
 		}
 		#endregion

@@ -109,7 +109,7 @@ namespace Zallelia.Mynos.Tests
 			
 			Assert.True(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
 			Game.EventManager.FireImmediately(MynosActionType.EnableDialogueOption, dialogueEventData);
-			Assert.False(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
+			Assert.True(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
 		}
 		
 		[UnitTest]
@@ -123,9 +123,9 @@ namespace Zallelia.Mynos.Tests
 			};
 			
 			Game.EventManager.FireImmediately(MynosActionType.EnableDialogueOption, dialogueEventData);
-			Assert.False(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
-			Game.EventManager.FireImmediately(MynosActionType.DisableDialogueOption, dialogueEventData);
 			Assert.True(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
+			Game.EventManager.FireImmediately(MynosActionType.DisableDialogueOption, dialogueEventData);
+			Assert.False(dialogueSystem.OptionIsEnabled(dialogue.Name, 0, 0));
 		}
 		
 		[UnitTest]

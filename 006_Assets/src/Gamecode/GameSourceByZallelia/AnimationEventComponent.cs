@@ -1,7 +1,6 @@
 using System;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Variables;
 using UnityEngine;
 using log4net;
 

@@ -463,7 +463,7 @@ public class DialogueViewSystem : MynosSystem
             GameObject optionButton = AlcatrazGuiCreator.CreateButton(
                             startPosX + Screen.height*0.125f, 17-i*5.2f, 1.2f, true, false, false,
                             22f, 1f, 4.5f, 24f, 1000, 0, 4.5f,
-                            text);
+                            text, null, null, null);
 
             optionButton.name = option.Text;
 

@@ -114,7 +114,7 @@ public class FollowerSystem : MynosSystem
 
 			CharacterSystem characterSystem = Game.SystemManager.GetSystem<CharacterSystem>();
 
-			Entity mainChar = Game.EntitySystem.GetEntity(characterSystem.MainCharacterId);
+			GameObject mainChar = Game.EntitySystem.GetEntity(characterSystem.MainCharacterId);
 			NavMeshAgent characterAgent = mainChar.GetComponent<NavMeshAgent>();
 
             NavMeshAgent followerAgent = follower.GetComponentInChildren<NavMeshAgent>();
@@ -157,7 +157,7 @@ public class FollowerSystem : MynosSystem
 
 			CharacterSystem characterSystem = Game.SystemManager.GetSystem<CharacterSystem>();
 
-			Entity mainChar = Game.EntitySystem.GetEntity(characterSystem.MainCharacterId);
+			GameObject mainChar = Game.EntitySystem.GetEntity(characterSystem.MainCharacterId);
 			NavMeshAgent characterAgent = mainChar.GetComponent<NavMeshAgent>();
 
             var followerAgent = unalertMovingFollower.GetComponentInChildren<NavMeshAgent>();

@@ -4,7 +4,6 @@ using Zallelia.Mynos;
 using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.Dialogues;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Systems.Menu;
 using Zallelia.Mynos.Systems.Scene;
 
 namespace Zallelia.Mynos.Systems.Savegames

@@ -5,7 +5,6 @@ using Zallelia.Mynos;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.EventData;
 
-using Zallelia.Mynos.Util.Json;
 
 public class CharacterSwitchSystem : MynosSystem
 {

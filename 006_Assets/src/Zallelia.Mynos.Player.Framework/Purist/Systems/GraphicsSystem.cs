@@ -1,7 +1,5 @@
 using Zallelia.Mynos;
-using Zallelia.Mynos.Dialogues.SpeechBubbles;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Game;
 using UnityEngine;
 using Zallelia.Utilities;
 

@@ -1,6 +1,5 @@
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Game;
 
 public class HotspotSystem : MynosSystem
 {

@@ -4,11 +4,8 @@ using System.IO;
 using UnityEngine;
 
 using Zallelia.Mynos;
-using Zallelia.Mynos.ActionManagement;
 using Zallelia.Mynos.Extensions;
-using Zallelia.Mynos.Systems.Dialogues;
 using Zallelia.Mynos.Systems.Scene;
-using Zallelia.Mynos.Systems.Menu;
 using Zallelia.Mynos.Systems.Savegames;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.Util;

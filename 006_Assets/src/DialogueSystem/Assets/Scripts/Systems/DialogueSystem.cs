@@ -371,11 +371,11 @@ public class DialogueSystem : MynosSystem
 
         if (enabled)
         {
-            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionEnabled / DialogueOptionDisabled, data);
+            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionEnabled, data);
         }
         else
         {
-            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionEnabled / DialogueOptionDisabled, data);
+            Game.EventManager.QueueEvent(MynosEventType.DialogueOptionDisabled, data);
         }
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Extensions;
-using Zallelia.Mynos.Logging;
 using UnityEngine;
 
 public class TextSystemOld : MynosSystem

@@ -18,13 +18,13 @@ public class AdvancedMovementSystem : MovementNavmeshSystem
             script.Agent = (script.gameObject.GetComponent<NavMeshAgent>());
             if (script.Agent == null)
             {
-                Debug.LogError("Please assign a nav mesh agent component to the GameObject " + script.transform.name + " for the advanced animation system to work properly");
+                UnityEngine.Debug.LogError("Please assign a nav mesh agent component to the GameObject " + script.transform.name + " for the advanced animation system to work properly");
                 script.enabled = false;
                 break;
             }
             if(!script.Agent.enabled)
             {
-                Debug.LogWarning("The Nav Mesh Agent Component has to be enabled for this system to work");
+                UnityEngine.Debug.LogWarning("The Nav Mesh Agent Component has to be enabled for this system to work");
                 script.enabled = false;
                 break;
             }

@@ -85,8 +85,8 @@ internal class CursorSystem : MynosSystem
 
 		Game.EventManager.RegisterListener(MynosActionType.ReverseMouseButtons, OnReverseMouseButtons);
 		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosEventType.MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosEventType.MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
+		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
+		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
 		Game.EventManager.RegisterListener(MynosActionType.DisableUserInteraction, OnDisableUserInteraction);
 		Game.EventManager.RegisterListener(MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
 		Game.EventManager.RegisterListener(MynosEventType.MenuShowing, OnShowMenu);
@@ -141,7 +141,7 @@ internal class CursorSystem : MynosSystem
 		isShowingMainMenu = (bool)e.EventData;
 		if (isShowingMainMenu)
 		{
-			Game.EventManager.QueueEvent(MynosEventType.MynosActionType.ResetActiveItem, -1);
+			Game.EventManager.QueueEvent(MynosActionType.ResetActiveItem, -1);
 		}
     }
 
@@ -150,7 +150,7 @@ internal class CursorSystem : MynosSystem
 		isShowingDialogueOptions = (bool)e.EventData;
 		if (isShowingDialogueOptions)
 		{
-			Game.EventManager.QueueEvent(MynosEventType.MynosActionType.ResetActiveItem, -1);
+			Game.EventManager.QueueEvent(MynosActionType.ResetActiveItem, -1);
 		}
 
 	}
