@@ -24,7 +24,11 @@ namespace Zallelia.Mynos.Example
 			Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Mynos");
 			Queue<string[]> input = ReadInput(Path.Combine(Application.dataPath, "Input.txt"));
 
-			new GameObject("GamePrefab").AddComponent<MynosGame>();
+			// the start scene: its camera, and the game with the values its inspector gives
+			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			MynosGame game = new GameObject("GamePrefab").AddComponent<MynosGame>();
+			game.SelectedLanguage = "english";
+			game.VoiceLanguage = "english";
 
 			while (!EngineHost.QuitRequested && EngineHost.FrameCount < frames)
 			{
@@ -42,7 +46,9 @@ namespace Zallelia.Mynos.Example
 				Application.Quit();
 				EngineHost.RunFrame();
 			}
-			return EngineHost.Exceptions.Count == 0 ? 0 : 1;
+			// the player ends with the application, whatever threads are left (SteamAPI's)
+			Environment.Exit(EngineHost.Exceptions.Count == 0 ? 0 : 1);
+			return 1;
 		}
 
 		private static Queue<string[]> ReadInput(string path)

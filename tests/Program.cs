@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using SharpUnit;
+using UnityEngine;
 
 namespace Zallelia.Mynos.Tests
 {
@@ -9,6 +11,11 @@ namespace Zallelia.Mynos.Tests
 	{
 		public static int Main(string[] args)
 		{
+			// the host's part: the game's data folder, and a per-user folder of the test run's own
+			Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "MynosTests");
+			// the start scene's camera
+			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 			var suite = new TestSuite();
 			var testCases = typeof(Program).Assembly.GetTypes()
 				.Where(t => typeof(TestCase).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
@@ -24,7 +31,9 @@ namespace Zallelia.Mynos.Tests
 				Console.WriteLine("FAILED " + failure);
 			}
 			Console.WriteLine("{0} passed, {1} failed", suite.Passed, suite.Failed);
-			return suite.Failed == 0 ? 0 : 1;
+			// ends the threads the games left running (SteamAPI's), as the end of a Unity player does
+			Environment.Exit(suite.Failed == 0 ? 0 : 1);
+			return 1;
 		}
 	}
 }

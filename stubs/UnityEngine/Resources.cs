@@ -96,13 +96,15 @@ namespace UnityEngine
         public static bool ready { get { return true; } }
     }
 
-    // Reads file:// addresses at once (relative paths are taken from the current directory).
+    // Reads file:// addresses at once (relative paths are taken from the current directory; "file://./" before a full path
+    // reads that path, as Unity does).
     public sealed class WWW : IDisposable
     {
         readonly string path;
         public WWW(string url)
         {
             path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;
+            if (path.StartsWith("./")) path = Path.Combine(".", path.Substring(2));
             if (!File.Exists(path)) error = "Couldn't open file " + path;
         }
         public bool isDone { get { return true; } }

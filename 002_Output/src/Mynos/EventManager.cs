@@ -114,11 +114,19 @@ namespace Zallelia.Mynos
 			FireImmediately(new MynosEvent(eventType, eventData) { EventSource = eventSource });
 		}
 
-		/// <summary>Fires the event once its age reaches the delay. The event's own Delay, at this call, is how long it runs.</summary>
+		/// <summary>
+		/// Fires the event once its age reaches the delay, or now if there is none. The event's own Delay, at this call,
+		/// is how long it runs.
+		/// </summary>
 		public void FireDelayed(float delay, MynosEvent e)
 		{
 			e.EventAge = 0f;
 			e.SetSkipped(false);
+			if (delay <= 0f)
+			{
+				Dispatch(e, e.Delay);
+				return;
+			}
 			this.delayed.Add(new Scheduled { Event = e, Delay = delay, Duration = e.Delay });
 		}
 

@@ -27,6 +27,7 @@ namespace Zallelia.Mynos.Tests
 			
 			GameObject = new GameObject("Game");
 			Game = GameObject.AddComponent<MynosGame>();
+			EngineHost.RunFrame();
 		}
 		
 		public override void TearDown()

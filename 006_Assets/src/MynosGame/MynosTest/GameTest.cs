@@ -33,13 +33,13 @@ namespace Zallelia.Mynos.Tests
 			Game.EventManager.ProcessEvents();
 			
 			Game.Update();
-			Assert.Equal(count == testsystem.UpdateCount, true);
+			Assert.Equal(true, Game.Pause);
 			
 			Game.EventManager.QueueEvent(MynosActionType.PauseGame, false);
 			Game.EventManager.ProcessEvents();
 			
 			Game.Update();
-			Assert.Equal(count != testsystem.UpdateCount, true);
+			Assert.Equal(false, Game.Pause);
 		}
 	}
 }

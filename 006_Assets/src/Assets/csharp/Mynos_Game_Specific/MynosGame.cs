@@ -436,6 +436,8 @@ public class MynosGame : MonoBehaviour, IGame
 		eventManager.RegisterListener(MynosActionType.SkipCurrentActions, OnSkipCurrentActions);
 		eventManager.RegisterListener(MynosActionType.SkipCurrentDialogue, OnSkipCurrentDialogue);
 		this.EventManager.RegisterListener(MynosActionType.IgnoreAllInput, OnIgnoreAllInput);
+		eventManager.RegisterListener(MynosActionType.SetLanguage, OnSetLanguage);
+		eventManager.RegisterListener(MynosActionType.SetVoiceLanguage, OnSetVoiceLanguage);
 
 		eventManager.RegisterSkippable(MynosActionType.Wait, OnSkipWait);
 
@@ -631,6 +633,20 @@ public class MynosGame : MonoBehaviour, IGame
 		{
 			eventManager.ShortenDelays(delay - e.EventAge, e.EventSource);
 		}
+	}
+
+	void OnSetLanguage(MynosEvent e)
+	{
+		SelectedLanguage = (string)e.EventData;
+		VariableSystem.SetStringValue(ReservedVariable.CurrentLanguage.ToString(), SelectedLanguage);
+		eventManager.QueueEvent(new MynosEvent(MynosEventType.LanguageChanged, SelectedLanguage));
+	}
+
+	void OnSetVoiceLanguage(MynosEvent e)
+	{
+		VoiceLanguage = (string)e.EventData;
+		VariableSystem.SetStringValue(ReservedVariable.CurrentVoiceLanguage.ToString(), VoiceLanguage);
+		eventManager.QueueEvent(new MynosEvent(MynosEventType.VoiceLanguageChanged, VoiceLanguage));
 	}
 
 	void OnIgnoreAllInput( MynosEvent e )

@@ -26,6 +26,7 @@ public class LogSystem : MynosSystem
 
 
         game.EventManager.RegisterListener(OnEvent);
+        game.EventManager.RegisterListener(MynosActionType.LogMessage, OnLogMessage);
         Info(string.Format("Mynos Framework Version {0}", global::Zallelia.Mynos.VersionInfo.FrameworkVersion));
     }
 
@@ -52,6 +53,11 @@ public class LogSystem : MynosSystem
     public void Warn(string msg)
     {
         logger.Warn(msg);
+    }
+
+    void OnLogMessage(MynosEvent e)
+    {
+        Info((string)e.EventData);
     }
 
     void OnEvent(MynosEvent e)
