@@ -524,6 +524,7 @@ public class DialogueSystem : MynosSystem
     /// </summary>
     private void EndCurrentDialogue()
     {
+        if (CurrentDialogue == null) return;
         String name = CurrentDialogue.Name;
         CurrentDialogue = null;
         Game.EventManager.QueueEvent(MynosEventType.DialogueEnded, name, "DialogueSystem.EndCurrentDialogue");

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.IO;
+using SharpUnit;
+using UnityEngine;
+using Zallelia.Mynos.Triggers;
+using Zallelia.Mynos.Util;
+
+namespace Zallelia.Mynos.Tests
+{
+	/// <summary>
+	/// Starts the game as the example does, on a data folder of the test's own: the example's data with the test's
+	/// trigger files in place of the example's trigger, then reads what the run wrote to the log file.
+	/// </summary>
+	public class GameRunTestCase : TestCase
+	{
+		private string gameData;
+		private string dataFolder;
+
+		protected MynosGame Game { get; private set; }
+
+		public override void SetUp()
+		{
+			gameData = Application.dataPath;
+			dataFolder = Path.Combine(Path.GetTempPath(), "MynosGameData");
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+			foreach (string file in Directory.GetFiles(gameData, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(dataFolder, Path.GetRelativePath(gameData, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			Directory.Delete(Path.Combine(dataFolder, "GameData/Triggers"), true);
+			Directory.CreateDirectory(Path.Combine(dataFolder, "GameData/Triggers"));
+			Application.dataPath = dataFolder;
+		}
+
+		public override void TearDown()
+		{
+			Application.dataPath = gameData;
+			EngineHost.Reset();
+			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+		}
+
+		protected static MynosEvent Action(MynosActionType type, object data = null)
+		{
+			return new MynosEvent(type, data);
+		}
+
+		protected static StatementActionBlock Block(params MynosEvent[] actions)
+		{
+			var block = new StatementActionBlock();
+			block.ActionBlock.Actions.AddRange(actions);
+			return block;
+		}
+
+		/// <summary>Writes a trigger file: .myn files encrypted, into the given folder of GameData/Triggers.</summary>
+		protected void AddTrigger(string file, MynosEventType on, params Statement[] statements)
+		{
+			var trigger = new TriggerData { Name = Path.GetFileNameWithoutExtension(file) };
+			trigger.Events.Add(on);
+			trigger.Statements.AddRange(statements);
+			XmlPersistence.WriteXmlToFile(Path.Combine(dataFolder, "GameData/Triggers", file), trigger, file.EndsWith(".myn"));
+		}
+
+		protected void AddTrigger(string file, MynosEventType on, params MynosEvent[] actions)
+		{
+			AddTrigger(file, on, Block(actions));
+		}
+
+		protected void AddSceneList(string folder, params string[] scenes)
+		{
+			TriggerSceneFileTools.CreateTriggerSceneFile(Path.Combine(dataFolder, "GameData/Triggers", folder), new List<string>(scenes));
+		}
+
+		/// <summary>The start scene: its camera and the game, run for the given frames or until it quits.</summary>
+		protected void StartGame(int frames)
+		{
+			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			Game = new GameObject("GamePrefab").AddComponent<MynosGame>();
+			Game.SelectedLanguage = "english";
+			Game.VoiceLanguage = "english";
+			RunFrames(frames);
+		}
+
+		protected void RunFrames(int frames)
+		{
+			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+			{
+				EngineHost.RunFrame();
+			}
+		}
+
+		protected static string Log()
+		{
+			using (var stream = new FileStream(Path.Combine(Application.persistentDataPath, "mynosengine.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				return new StreamReader(stream).ReadToEnd();
+			}
+		}
+
+		protected static void AssertLogged(string text)
+		{
+			Assert.True(Log().Contains(text), "not in the log: " + text);
+		}
+	}
+}
