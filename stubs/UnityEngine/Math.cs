@@ -102,21 +102,30 @@ namespace UnityEngine
         // Unity's order: Z first, then X, then Y.
         public static Quaternion Euler(float x, float y, float z) { return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward); }
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
+        // Unity's angles (Z, X, Y order) from the rotation matrix, in double; each in [0, 360).
+        // At pitch ±90° (gimbal lock) roll and yaw share one axis: z is 0 and y takes it all.
         public Vector3 eulerAngles
         {
             get
             {
-                float sx = Mathf.Clamp(2f * (w * x - y * z), -1f, 1f), ex = (float)Math.Asin(sx), ey, ez;
-                if (Math.Abs(sx) > 0.9999f) { ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z)); ez = 0; }
-                else
+                double qx = x, qy = y, qz = z, qw = w;
+                double m12 = 2 * (qy * qz - qw * qx), m02 = 2 * (qx * qz + qw * qy), m22 = qw * qw - qx * qx - qy * qy + qz * qz;
+                double cx = Math.Sqrt(m02 * m02 + m22 * m22), n = qx * qx + qy * qy + qz * qz + qw * qw, ex, ey, ez = 0;
+                if (cx > 1e-6 * n)
                 {
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                    ex = Math.Atan2(-m12, cx); ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(2 * (qx * qy + qw * qz), qw * qw - qx * qx + qy * qy - qz * qz);
                 }
+                else { ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2; ey = Math.Atan2(-2 * (qx * qz - qw * qy), qw * qw + qx * qx - qy * qy - qz * qz); }
                 return new Vector3(Deg(ex), Deg(ey), Deg(ez));
             }
         }
-        static float Deg(float rad) { return Mathf.Repeat(rad * Mathf.Rad2Deg, 360f); }
+        static float Deg(double rad)
+        {
+            double d = rad * (180 / Math.PI) % 360;
+            float f = (float)(d < 0 ? d + 360 : d) + 0f; // + 0f: no -0
+            return f >= 360f ? 0f : f;
+        }
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -124,7 +133,8 @@ namespace UnityEngine
             var f = forward.normalized;
             if (f == Vector3.zero) return identity;
             var r = Vector3.Cross(upwards, f);
-            if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.right, f);
+            if (r.sqrMagnitude < 1e-10f) // forward along upwards (or no upwards): as Unity, the turn from Vector3.forward to forward
+                return 1f + f.z < 1e-6f ? new Quaternion(0, 1, 0, 0) : Normalize(new Quaternion(-f.y, f.x, 0, 1f + f.z));
             r = r.normalized;
             var u = Vector3.Cross(f, r);
             // rotation matrix with columns r, u, f
