@@ -75,10 +75,9 @@ namespace Zallelia.Mynos.Tests
 			TriggerSceneFileTools.CreateTriggerSceneFile(Path.Combine(dataFolder, "GameData/Triggers", folder), new List<string>(scenes));
 		}
 
-		/// <summary>The start scene: its camera and the game, run for the given frames or until it quits.</summary>
+		/// <summary>The start scene (its camera is the test run's) and the game, run for the given frames or until it quits.</summary>
 		protected void StartGame(int frames)
 		{
-			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 			Game = new GameObject("GamePrefab").AddComponent<MynosGame>();
 			Game.SelectedLanguage = "english";
 			Game.VoiceLanguage = "english";
