@@ -60,9 +60,10 @@ namespace UnityEngine
             set
             {
                 if (enabledValue == value) return;
-                if (!value) EngineHost.Deactivate(this);
+                // as in Unity, OnDisable already reads enabled as false (and may enable the script again)
                 enabledValue = value;
-                if (value && go != null && !go.isAsset && go.activeInHierarchy) EngineHost.Activate(this);
+                if (!value) EngineHost.Deactivate(this);
+                else if (go != null && !go.isAsset && go.activeInHierarchy) EngineHost.Activate(this);
             }
         }
         internal virtual void EngineUpdate(float dt) { }

@@ -19,7 +19,7 @@
 //
 // One frame: the level load that LoadLevelAsync began completes (OnLevelWasLoaded(index)); Start for scripts not started;
 // FixedUpdate (per elapsed fixed step); trigger enter/exit; Update; due Invokes; coroutines; nav-mesh agents, animations
-// and audio advance; LateUpdate; drawing (GUIText/GUITexture, OnGUI); WaitForEndOfFrame coroutines; due Destroy calls;
+// and audio advance; LateUpdate; OnRenderImage of the cameras' scripts; drawing (GUIText/GUITexture, OnGUI); WaitForEndOfFrame coroutines; due Destroy calls;
 // OnApplicationQuit after Quit. Awake and OnEnable run when a component is added to (or its object becomes) active.
 using System;
 using System.Collections;
@@ -81,6 +81,11 @@ namespace UnityEngine
                 RunCoroutines(false);
                 foreach (var b in Components<Behaviour>()) b.EngineUpdate(Time.deltaTime);
                 Send("LateUpdate", null);
+                // rendering: each camera hands its (blank) image through the image effects on its object
+                foreach (var cam in Components<Camera>())
+                    foreach (var m in cam.gameObject.GetComponents<MonoBehaviour>())
+                        if (m.isEnabledInScene && m.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is MethodInfo render)
+                            try { render.Invoke(m, new object[] { new RenderTexture(), new RenderTexture() }); } catch (Exception e) { Report(e); }
                 var screen = Components<GUIElement>().OrderBy(e => e.transform.position.z).Select(e => e.Draw()).Where(d => d != null).ToList();
                 var gui = new List<DrawnItem>();
                 foreach (var m in Live())

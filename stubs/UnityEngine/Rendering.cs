@@ -116,7 +116,7 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        internal static Shader Find(string name) { return new Shader { name = name }; }
+        public static Shader Find(string name) { return new Shader { name = name }; }
         public bool isSupported { get { return true; } }
     }
 
@@ -132,6 +132,8 @@ namespace UnityEngine
         public Vector2 mainTextureScale { get { return properties.TryGetValue("_MainTex_Scale", out var v) ? (Vector2)v : new Vector2(1, 1); } set { properties["_MainTex_Scale"] = value; } }
         public void SetTexture(string name, Texture value) { properties[name] = value; }
         public void SetFloat(string name, float value) { properties[name] = value; }
+        public float GetFloat(string name) { return properties.TryGetValue(name, out var v) ? (float)v : 0f; }
+        public Texture GetTexture(string name) { return properties.TryGetValue(name, out var t) ? (Texture)t : null; }
         public Vector2 GetTextureOffset(string name) { return properties.TryGetValue(name + "_ST", out var v) ? (Vector2)v : new Vector2(0, 0); }
         public void SetTextureOffset(string name, Vector2 offset) { properties[name + "_ST"] = offset; }
         internal override Object Clone() { return Copy(name + "(Clone)"); }
@@ -180,7 +182,7 @@ namespace UnityEngine
         Particle[] particles = new Particle[0];
         public struct Particle
         {
-            public Vector3 position { get; internal set; }
+            public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
         }
         public bool enableEmission { get; set; } = true;
