@@ -4,7 +4,8 @@
 // png/jpg/tga/psd/bmp/tif/gif/exr: Texture2D (size from a PNG header, else 64x64); wav/ogg/mp3/aif: AudioClip;
 // ogv/mov/mp4: MovieTexture; anim: AnimationClip (a clip's or movie's length: from a WAV header, or the number of seconds
 // written in the file, else 1 s); mat: Material; guiskin: GUISkin; ttf/otf/fontsettings: Font; shader: Shader;
-// prefab: a GameObject outside the scene carrying the components whose type names the file lists one a line;
+// prefab: a GameObject outside the scene carrying the components whose type names the file lists one a line, each
+// followed by its serialized values if any ("EntityComponent Id=20");
 // anything else: TextAsset. The same path gives the same object until it is unloaded.
 using System;
 using System.Collections.Generic;
@@ -60,14 +61,27 @@ namespace UnityEngine
         static GameObject Prefab(string file)
         {
             var prefab = new GameObject(Path.GetFileNameWithoutExtension(file), true);
-            foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
+            foreach (var words in File.ReadAllLines(file).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 0))
             {
+                var line = words[0];
                 var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
                     .FirstOrDefault(t => (t.FullName == line || t.Name == line) && typeof(Component).IsAssignableFrom(t));
-                if (type == null) Debug.LogWarning("Prefab " + file + ": no component type " + line);
-                else if (prefab.GetComponent(type) == null) prefab.AddComponent(type);
+                if (type == null) { Debug.LogWarning("Prefab " + file + ": no component type " + line); continue; }
+                var component = prefab.GetComponent(type) ?? prefab.AddComponent(type);
+                foreach (var setting in words.Skip(1)) SetSerialized(component, setting);
             }
             return prefab;
+        }
+        // A prefab line's "name=value" settings: the component's serialized values, as a prefab holds them.
+        static void SetSerialized(Component component, string setting)
+        {
+            string name = setting.Split('=')[0], text = setting.Substring(name.Length + 1);
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            var property = component.GetType().GetProperty(name, all);
+            var field = component.GetType().GetField(name, all);
+            var valueType = property != null ? property.PropertyType : field.FieldType;
+            object value = valueType.IsEnum ? Enum.Parse(valueType, text) : Convert.ChangeType(text, valueType, CultureInfo.InvariantCulture);
+            if (property != null) property.SetValue(component, value); else field.SetValue(component, value);
         }
         // A WAV header gives the length; a placeholder may hold its length in seconds as text; else 1 s.
         static float Seconds(string file)

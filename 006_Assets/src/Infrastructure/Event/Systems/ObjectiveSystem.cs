@@ -30,6 +30,7 @@ public class ObjectiveSystem : MynosSystem
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.AddObjective, OnAddObjective);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.RemoveObjective, OnRemoveObjective);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.SetObjectiveDone, OnSetObjectiveDone);
+        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowObjectives, OnShowObjectives);
 		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosEventType.SavegameLoaded, OnSavegameLoaded);
 
         FindMasterObjective();
@@ -87,14 +88,20 @@ public class ObjectiveSystem : MynosSystem
         }
     }
 
+    private void OnShowObjectives(Zallelia.Mynos.MynosEvent e)
+    {
+        masterObjective.SetActive((bool)e.EventData);
+    }
+
 	private void OnSavegameLoaded(Zallelia.Mynos.MynosEvent e)
 	{
         //Unload the old objectives
         if (masterObjective != null)
         {
             masterObjective.name = "OldObjectives";
-            UnityEngine.GameObject.Destroy(masterObjective);
+            UnityEngine.GameObject.DestroyImmediate(masterObjective);
             masterObjective = null;
+            Game.EntitySystem.FindComponents();
         }
 
         FindMasterObjective();

@@ -103,7 +103,7 @@ public class TimerSystem : MynosSystem
 
 					timer.Value.TimeRemaining += timer.Value.DurationTime;
 
-					if (timer.Value.TimeRemaining <= 0f)
+					if (timer.Value.DurationTime <= 0f)
 					{
 						timer.Value.TimeRemaining = 1f;
 					}
