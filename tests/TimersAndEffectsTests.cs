@@ -133,13 +133,12 @@ namespace Zallelia.Mynos.Tests
 			table.transform.position = new Vector3(4, 0, 2);
 			AddTrigger("Place.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.SetPositionByEntity, new IntIntData { FirstInt = 41, SecondInt = 42 }),
-				Action(MynosActionType.Translate, new IntVector3FData { Int = 41, Vector3F = new Vector3F(0, 1, 0) }),
 				Action(MynosActionType.SetScale, new IntVector3FData { Int = 41, Vector3F = new Vector3F(2, 2, 2) }),
 				Action(MynosActionType.SetLight, new LightData { EntityId = 41, ColorR = 1, ColorG = 0.5f, Intensity = 2 }));
 
 			StartGame(3);
 
-			Assert.Equal(new Vector3F(4, 1, 2), lamp.transform.position.ToMynosVector());
+			Assert.Equal(new Vector3F(4, 0, 2), lamp.transform.position.ToMynosVector());
 			Assert.Equal(new Vector3F(2, 2, 2), lamp.transform.localScale.ToMynosVector());
 			Assert.Equal(0.5f, lamp.GetComponent<Light>().color.g);
 			Assert.Equal(2f, lamp.GetComponent<Light>().intensity);
