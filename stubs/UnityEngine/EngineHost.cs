@@ -109,6 +109,7 @@ namespace UnityEngine
             Drawn = new List<DrawnItem>().AsReadOnly(); drawing = new List<DrawnItem>();
             QuitRequested = quitSent = false; fixedTime = 0;
             Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.values.Clear(); Resources.Reset(); GUI.Reset(); Physics.Reset();
+            QualitySettings.Reset();
         }
 
         // ---- used by the other parts of the stand-in

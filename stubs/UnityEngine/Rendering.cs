@@ -222,5 +222,10 @@ namespace UnityEngine
         public static float shadowDistance { get; set; } = 40f;
         public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
         public static int vSyncCount { get; set; } = 1;
+        internal static void Reset()
+        {
+            level = 3; anisotropicFiltering = AnisotropicFiltering.Enable; antiAliasing = 0; blendWeights = BlendWeights.TwoBones; lodBias = 1f;
+            maximumLODLevel = 0; pixelLightCount = 2; shadowCascades = 2; shadowDistance = 40f; shadowProjection = ShadowProjection.StableFit; vSyncCount = 1;
+        }
     }
 }

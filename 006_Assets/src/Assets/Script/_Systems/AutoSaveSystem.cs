@@ -52,12 +52,14 @@ public class AutoSaveSystem : MynosSystem
 	
 	private void OnPauseTimer(MynosEvent e)
 	{
-		counting = false;
+		if((bool)e.EventData)
+			counting = false;
 	}
 	
 	private void OnContinueTimer(MynosEvent e)
 	{
-		counting = true;	
+		if(!(bool)e.EventData)
+			counting = true;	
 	}
 	
 	private void SaveGame(string savegameName)

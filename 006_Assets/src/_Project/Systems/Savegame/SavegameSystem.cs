@@ -261,7 +261,7 @@ public class SavegameSystem : MynosSystem
             {
                 // load current scene
                 string currentScene = savegame.VariableTable.GetStringValue(ReservedVariable.CurrentScene.ToString());
-                Game.EventManager.QueueEvent(MynosActionType.ChangeScene, currentScene, "SavegameSystem.LoadGame");
+                Game.EventManager.FireImmediately(MynosActionType.ChangeScene, currentScene, "SavegameSystem.LoadGame");
             }
             catch (ArgumentException)
             {
