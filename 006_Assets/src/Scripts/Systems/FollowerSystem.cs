@@ -95,7 +95,7 @@ public class FollowerSystem : MynosSystem
 		
 		stoppingFollowers.Clear();
 
-		foreach (FollowerComponent follower in alertFollowers)
+		foreach (FollowerComponent follower in alertFollowers.ToArray())
 		{
             if (!follower.HasPersecutee())
             {

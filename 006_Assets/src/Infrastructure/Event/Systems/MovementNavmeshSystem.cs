@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.EventData;
+using Zallelia.Mynos.Util;
 
 public class MovementNavmeshSystem : MovementBasicSystem
 {
@@ -212,7 +213,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
     {
         base.OnSkipCutscene(e);
 
-        foreach (int entityId in movingNavmeshEntities)
+        foreach (int entityId in movingNavmeshEntities.ToArray())
         {
             GameObject entity = Game.EntitySystem.GetEntity(entityId);
             NavMeshAgent agent = entity.GetComponentInChildren<NavMeshAgent>();
@@ -325,6 +326,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
             Game.EventManager.FireImmediately(Zallelia.Mynos.MynosEventType.IsMoving,
                     entityId, "MovementNavmeshSystem.MoveToByNavmesh");
             agent.destination = destination;
+            DetectObstacles(entityId, path.corners, agent);
         }
 
         if (!movingNavmeshEntities.Contains(entityId))
@@ -335,6 +337,29 @@ public class MovementNavmeshSystem : MovementBasicSystem
         if (!MovedEntities().Contains(entityId))
         {
             MovedEntities().Add(entityId);
+        }
+    }
+
+    // Tells of each entity on the "Follower" layer that stands in the way of the path (FollowerSystem sends it away).
+    private void DetectObstacles(int entityId, Vector3[] corners, NavMeshAgent agent)
+    {
+        Dictionary<int, List<GameObject>> obstacles;
+        if (!MynosMovement.DetectObstaclesWithRays(agent, corners, "Follower", Distance, out obstacles, Debug, DebugObjectLifetime))
+        {
+            return;
+        }
+        Zallelia.Mynos.Math.Vector3F[] path = System.Array.ConvertAll(corners, corner => corner.ToMynosVector());
+        foreach (KeyValuePair<int, List<GameObject>> portion in obstacles)
+        {
+            foreach (GameObject obstacle in portion.Value)
+            {
+                EntityComponent entity = obstacle.GetComponentAtParents<EntityComponent>();
+                if (entity != null && entity.EntityId != entityId)
+                {
+                    Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.ObstacleDetected, new IntIntIntVector3FArrayData(entityId, entity.EntityId, portion.Key, path),
+                        "MovementNavmeshSystem.DetectObstacles");
+                }
+            }
         }
     }
 }

@@ -16,6 +16,7 @@ public class CharacterSystem : MynosSystem
     private bool localItemClicked;
     private bool lastHotspotClickWasSecondary;
     private bool lastHotspotWasClickedWithItem;
+    private bool lastHotspotWasClickedWithLocalItem;
 
     private int clickedItem = -1;
     private int clickedLocalItem = -1;
@@ -66,14 +67,18 @@ public class CharacterSystem : MynosSystem
     {
         base.InitSystem(game);
         Game.EventManager.RegisterListener(MynosEventType.MainCharacterChanged, OnMainCharacterSwitched);
+        Game.EventManager.RegisterListener(MynosActionType.SetMainCharacter, OnMainCharacterSwitched);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClicked, OnHotspotClicked);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClickedSecondary, OnHotSpotClickedSecondary);
         Game.EventManager.RegisterListener(MynosEventType.HotspotClickedWithItem, OnHotspotClickedWithItem);
+        Game.EventManager.RegisterListener(MynosEventType.HotspotClickedWithLocalItem, OnHotspotClickedWithLocalItem);
         Game.EventManager.RegisterListener(MynosEventType.HotspotReached, OnHotspotReached);
         Game.EventManager.RegisterListener(MynosEventType.HotspotReachedSecondary, OnHotspotReached);
         Game.EventManager.RegisterListener(MynosEventType.HotspotReachedWithItem, OnHotspotReached);
+        Game.EventManager.RegisterListener(MynosEventType.HotspotReachedWithLocalItem, OnHotspotReached);
 
         Game.EventManager.RegisterListener(MynosEventType.LeftMouseClick, OnLeftMouseClick);
+        Game.EventManager.RegisterListener(MynosEventType.DoubleLeftMouseClick, OnDoubleLeftMouseClick);
         Game.EventManager.RegisterListener(MynosEventType.LocalItemClicked, OnLocalItemClicked);
 
         Game.EventManager.RegisterListener(MynosEventType.DestinationReached, OnDestinationReached);
@@ -127,6 +132,16 @@ public class CharacterSystem : MynosSystem
         HandleSpecialItemsClick(e, MynosEventType.HotspotReachedWithItem);
     }
 
+    private void OnHotspotClickedWithLocalItem(MynosEvent e)
+    {
+        this.lastHotspotClickWasSecondary = false;
+        this.lastHotspotWasClickedWithItem = false;
+        localItemClicked = false;
+        // the event names the local item in use; the hotspot is the one under the mouse
+        int hotspotId = Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringHotspot.ToString());
+        HandleSpecialItemsClick(new MynosEvent(e.EventType, hotspotId), MynosEventType.HotspotReachedWithLocalItem);
+    }
+
     private void OnHotspotReached(MynosEvent e)
     {
         var data = (IntIntData)e.EventData;
@@ -158,6 +173,7 @@ public class CharacterSystem : MynosSystem
     private void HandleSpecialItemsClick(MynosEvent e, MynosEventType toSend)
     {
         int id = (int)e.EventData;
+        lastHotspotWasClickedWithLocalItem = toSend.Equals(MynosEventType.HotspotReachedWithLocalItem);
         if (toSend.Equals(MynosEventType.LocalItemReached))
         {
             clickedLocalItem = id;
@@ -230,6 +246,10 @@ public class CharacterSystem : MynosSystem
                 if (this.lastHotspotWasClickedWithItem)
                 {
                     Game.EventManager.QueueEvent(MynosEventType.HotspotReachedWithItem, specialData, "CharacterSystem.OnDestinationReached");
+                }
+                else if (this.lastHotspotWasClickedWithLocalItem)
+                {
+                    Game.EventManager.QueueEvent(MynosEventType.HotspotReachedWithLocalItem, specialData, "CharacterSystem.OnDestinationReached");
                 }
                 else if (localItemClicked)
                 {
