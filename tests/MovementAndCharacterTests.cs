@@ -58,24 +58,20 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestClickOnHotspotWalksMainCharacterThere()
 		{
-			var joe = Entity("Joe", 1, new Vector3(0, 0, 5));
-			joe.AddComponent<NavMeshAgent>();
-			var door = Entity("Door", 10, new Vector3(2, 0, 10));
-			door.AddComponent<BoxCollider>();
-			door.AddComponent<TextComponent>().Text = "door";
-			var point = Entity("DoorPoint", 11, new Vector3(2, 0, 8));
-			point.AddComponent<MeshRenderer>();
-			door.AddComponent<HotspotComponent>().WalkToPoint = point.AddComponent<WalkToPointComponent>();
+			GameObject door, point;
+			var joe = Scene(out door, out point);
+			point.transform.rotation = Quaternion.Euler(0, 120, 0);
+			door.GetComponent<HotspotComponent>().AutomaticRotateOnHotspotReached = true;
 			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.SetMainCharacter, 1));
 			AddTrigger("Reached.xml", MynosEventType.HotspotReached, SetTrue("reached"));
 
 			StartGame(3);
 			Input.SetMousePosition(Camera.main.WorldToScreenPoint(door.transform.position));
-			Input.SetMouseButton(0, true);
-			RunFrames(120);
+			Click(0, 120);
 
 			Assert.True(Game.VariableSystem.GetBoolValue("reached"));
-			Assert.True(Vector3.Distance(joe.transform.position, point.transform.position) < 0.1f);
+			AssertNear(point.transform.position, joe.transform.position);
+			Assert.True(Mathf.Abs(joe.transform.eulerAngles.y - 120) < 0.1f, "turned as the walk-to point: " + joe.transform.eulerAngles);
 		}
 
 		private void Click(int button, int frames)
