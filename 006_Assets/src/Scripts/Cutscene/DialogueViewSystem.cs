@@ -511,7 +511,7 @@ public class DialogueViewSystem : MynosSystem
 
     private void OnEndCurrentDialog(MynosEvent e)
     {
-        if (visualization.activeInHierarchy)
+        if (visualization != null && visualization.activeInHierarchy)
         {
             if (fader.IsFadedIn)
             {
@@ -543,7 +543,7 @@ public class DialogueViewSystem : MynosSystem
 
     private void OnRedraw(MynosEvent e)
     {
-        if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null && dialogueSystem.Delay == 0)
+        if (visualization != null && dialogueSystem != null && dialogueSystem.CurrentDialogue != null && dialogueSystem.Delay == 0)
         {
             bool redraw = true;
             if (e.IsEventOfType(MynosEventType.IntVariableValueChanged))

@@ -570,15 +570,24 @@ public class DialogueSystem : MynosSystem
     /// <param name="option">The index of the option to activate</param>
     private void ChooseDialogueOption(int option)
     {
-        ActivateDialogueOption(CurrentDialogue.Layers[CurrentDialogue.CurrentLayer].Options[option]);
+        if (option < 0)
+        {
+            // the dialogue view's "Leave Dialogue" option
+            Game.EventManager.QueueEvent(MynosActionType.EndCurrentDialogue, null, "DialogueSystem.ChooseDialogueOption");
+            return;
+        }
+        // the option's statements may change the layer or end the dialogue at once
+        Dialogue dialogue = CurrentDialogue;
+        int layer = dialogue.CurrentLayer;
+        ActivateDialogueOption(dialogue.Layers[layer].Options[option]);
         if (Game.DisableUsedDialogueOptions)
         {
             lastusedOption = option;
-            SetOptionEnabled(option, false);
+            SetOptionEnabled(dialogue.Name, layer, option, false);
         }
         DialogueEventData data = new DialogueEventData{
-            DialogueName = CurrentDialogue.Name,
-            DialogueLayer = CurrentDialogue.CurrentLayer,
+            DialogueName = dialogue.Name,
+            DialogueLayer = layer,
             DialogueOption = option
         };
         Game.EventManager.QueueEvent(MynosEventType.DialogueOptionActivated, data,"DialogueSystem.ChooseDialogueOption");
