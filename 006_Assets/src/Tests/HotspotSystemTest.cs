@@ -9,8 +9,31 @@ namespace Zallelia.Mynos.Tests
 		private int hotspotId = 1000000006;
 		private int walkToPointId = 21;
 		
+		private UnityEngine.GameObject hotspotObject;
+		private UnityEngine.GameObject walkToPointObject;
+		
 		public HotspotSystemTest()
 		{
+		}
+		
+		// the test scene's hotspot and walk-to point, which the game finds at its start
+		public override void SetUp()
+		{
+			hotspotObject = new UnityEngine.GameObject("Hotspot");
+			hotspotObject.AddComponent<EntityComponent>().Id = hotspotId;
+			hotspotObject.AddComponent<HotspotComponent>();
+			walkToPointObject = new UnityEngine.GameObject("WalkToPoint");
+			walkToPointObject.AddComponent<EntityComponent>().Id = walkToPointId;
+			walkToPointObject.AddComponent<UnityEngine.MeshRenderer>();
+			walkToPointObject.AddComponent<WalkToPointComponent>();
+			base.SetUp();
+		}
+		
+		public override void TearDown()
+		{
+			base.TearDown();
+			UnityEngine.Object.DestroyImmediate(hotspotObject);
+			UnityEngine.Object.DestroyImmediate(walkToPointObject);
 		}
 		
 		[UnitTest]

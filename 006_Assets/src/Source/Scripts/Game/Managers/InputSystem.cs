@@ -316,14 +316,14 @@ public class InputSystem : MynosSystem
 						}
 						else if (hoveredLocalItem != null)
 						{
-							variableSystem.SetIntValue(ReservedVariable.ItemActive.ToString(), -1);
+							variableSystem.SetStringValue(ReservedVariable.ItemActive.ToString(), "None");
 							variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), hoveredLocalItem.EntityId);
 							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LocalItemClicked, hoveredLocalItem.EntityId);
 						}
 						else if (hoveredLocalItem == null && !curLocalItem.Equals(-1))
 						{
 							variableSystem.SetIntValue(ReservedVariable.LocalItemClicked.ToString(), -1);
-							variableSystem.SetIntValue(ReservedVariable.ItemActive.ToString(), -1);
+							variableSystem.SetStringValue(ReservedVariable.ItemActive.ToString(), "None");
 
 							Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.LeftMouseClick, mouseClickData);
 						}

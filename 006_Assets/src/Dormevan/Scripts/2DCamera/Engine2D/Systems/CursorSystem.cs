@@ -543,6 +543,7 @@ internal class CursorSystem : MynosSystem
 		
 		UnityEngine.Object defaultTexture = assetSystem.LoadAssetByName(hotspotgraphicsPath + hotspotDefault);
 		graphics.Add(hotspotDefault,defaultTexture);
+		graphics.Add(localItemDefault, assetSystem.LoadAssetByName(localitemgraphicsPath + localItemDefault));
 		
 		foreach (KeyValuePair<string, UnityEngine.Object> kv in graphics)
 		{
