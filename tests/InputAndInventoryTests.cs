@@ -144,5 +144,157 @@ namespace Zallelia.Mynos.Tests
 			Assert.Equal("Escape", Game.VariableSystem.GetStringValue(ReservedVariable.ReleasedKey.ToString()));
 			Assert.False(Log().Contains("Data=Space"), "Space is not bound in Configs/Input.myn");
 		}
+
+		private static WalkToPointComponent WalkToPoint(int id)
+		{
+			var point = new GameObject("WalkToPoint" + id);
+			point.AddComponent<EntityComponent>().Id = id;
+			point.AddComponent<MeshRenderer>();
+			return point.AddComponent<WalkToPointComponent>();
+		}
+
+		private int Count(string text)
+		{
+			return Log().Split(text).Length - 1;
+		}
+
+		[UnitTest]
+		public void TestHotspotsThroughTheSceneCamera()
+		{
+			// the scene's camera, which GameSystemUpdater hands to InputSystem and SnoopKeySystem, looks at the hotspot
+			var sceneCamera = new GameObject("SceneCamera");
+			sceneCamera.transform.position = new Vector3(100, 0, 0);
+			sceneCamera.AddComponent<Camera>();
+			sceneCamera.AddComponent<GameSystemUpdater>();
+			var hotspot = Clickable<HotspotComponent>(100, 100);
+			var point = WalkToPoint(21);
+			AddTrigger("Hotspots.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SetWalkToPoint, new IntIntData(100, 21)),
+				Action(MynosActionType.SetHotspotReachable, new IntBoolData(100, false)));
+			StartInScene(3);
+			Input.SetMousePosition(new Vector3(960, 540, 0));
+			RunFrames(2);
+
+			Assert.Equal(point, hotspot.WalkToPoint);
+			Assert.Equal(sceneCamera.GetComponent<Camera>(), Game.GetComponent<SnoopKeySystem>().SnoopKeyDrawCamera);
+			Assert.Equal(0, Count("Event HotspotHovered: Data=100"));
+			Send(MynosActionType.SetHotspotReachable, new IntBoolData(100, true));
+			Assert.Equal(1, Count("Event HotspotHovered: Data=100"));
+			Send(MynosActionType.SetHotspotActive, false);
+			Assert.Equal(1, Count("Event HotspotHovered: Data=100"));
+			Send(MynosActionType.SetHotspotActive, true);
+			Assert.Equal(2, Count("Event HotspotHovered: Data=100"));
+		}
+
+		[UnitTest]
+		public void TestLocalItemsUsedOnHotspots()
+		{
+			Clickable<HotspotComponent>(100, 0);
+			var item = Clickable<LocalItemComponent>(200, 4);
+			var point = WalkToPoint(22);
+			AddTrigger("Items.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SetLocalItemWalkToPoint, new IntIntData(200, 22)),
+				Action(MynosActionType.SetString, new SetStringActionData(ReservedVariable.ItemActive.ToString(), "key")));
+			StartInScene(3);
+
+			Click(0, OnScreen(4));
+			Assert.Equal(point, item.WalkToPoint);
+			AssertLogged("Event LocalItemHovered: Data=200");
+			AssertLogged("Event LocalItemClicked: Data=200");
+			Assert.Equal("None", Game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()));
+			Click(0, OnScreen(0));
+			AssertLogged("Event HotspotClickedWithLocalItem: Data=200");
+
+			Send(MynosActionType.PickUpLocalItem, new IntIntData(200, 100));
+			Send(MynosActionType.SetLocalItemHotSpotInteraction, 200);
+			AssertLogged("Event LocalItemPickedUp");
+			Assert.Equal(200, Game.VariableSystem.GetIntValue(ReservedVariable.LocalItemPicked.ToString()));
+			Assert.Equal(100, Game.VariableSystem.GetIntValue(ReservedVariable.LocalItemMatchingHotspot.ToString()));
+			Assert.Equal(-1, Game.VariableSystem.GetIntValue(ReservedVariable.LocalItemClicked.ToString()));
+			Assert.Equal(200, Game.VariableSystem.GetIntValue(ReservedVariable.LocalItemToBeUsed.ToString()));
+			Send(MynosActionType.SetLocalItemReachable, new IntBoolData(200, false));
+			Input.SetMousePosition(OnScreen(4));
+			RunFrames(2);
+			Assert.Equal(1, Count("Event LocalItemHovered: Data=200"));
+		}
+
+		/// <summary>The textures drawn where the cursor is: at its corner, under the mouse.</summary>
+		private static string Cursor()
+		{
+			return string.Join(",", EngineHost.Drawn.Where(d => d.Texture != null && d.Rect.x == Input.mousePosition.x
+				&& d.Rect.y == Screen.height - Input.mousePosition.y).Select(d => d.Texture.name));
+		}
+
+		private string CursorAt(Vector3 position)
+		{
+			Input.SetMousePosition(position);
+			RunFrames(2);
+			return Cursor();
+		}
+
+		[UnitTest]
+		public void TestCursorPerState()
+		{
+			Vector3 away = new Vector3(100, 100, 0);
+			var hotspot = Clickable<HotspotComponent>(100, 0);
+			hotspot.Action = HotspotActionType.Use;
+			Clickable<LocalItemComponent>(200, 4).Action = LocalItemActionType.View;
+			StartInScene(3);
+			Game.CursorTexture = new Texture2D(8, 8, TextureFormat.RGB24, false) { name = "Arrow" };
+
+			Assert.Equal("Arrow", CursorAt(away));
+			Assert.Equal("Use", CursorAt(OnScreen(0)));
+			Assert.Equal("View", CursorAt(OnScreen(4)));
+			Send(MynosActionType.SetString, new SetStringActionData(ReservedVariable.ItemActive.ToString(), "key"));
+			Assert.Equal("DefaultItem_Hover", CursorAt(OnScreen(0)));
+			Assert.Equal("DefaultItem", CursorAt(away));
+			Send(MynosActionType.ResetActiveItem);
+			Send(MynosActionType.ForceCursorTexture, new SetStringActionData("View", string.Empty));
+			Assert.Equal("View", Cursor());
+			Send(MynosActionType.ReleaseCursorTexture);
+			Assert.Equal("Arrow", Cursor());
+			Send(MynosActionType.ToggleMouseCursor);
+			Assert.Equal(string.Empty, Cursor());
+			Send(MynosActionType.ToggleMouseCursor);
+
+			var sprite = new GameObject("Sprite").AddComponent<AnimatedSpriteComponent>();
+			sprite.SpriteTexture.Add(new Texture2D(8, 8, TextureFormat.RGB24, false) { name = "SpriteFrame" });
+			sprite.PathOfFirstFile = "SpriteFrame_1";
+			hotspot.OptionalHoverTexture = sprite.gameObject;
+			Assert.Equal("SpriteFrame", CursorAt(OnScreen(0)));
+			Game.UseTwoClickCursor = true;
+			Game.SecondaryCursorTexture = new Texture2D(8, 8, TextureFormat.RGB24, false) { name = "Ring" };
+			Assert.Equal("Ring,Arrow", CursorAt(away));
+			hotspot.OptionalHoverTexture = null;
+			Assert.Equal("Select,Use", CursorAt(OnScreen(0)));
+		}
+
+		private static int DrawnCount(string textureName)
+		{
+			return EngineHost.Drawn.Count(d => d.Texture != null && d.Texture.name == textureName);
+		}
+
+		[UnitTest]
+		public void TestSnoopKeysOverReachableHotspots()
+		{
+			var image = new Texture2D(8, 8, TextureFormat.RGB24, false) { name = "SnoopKey" };
+			Clickable<HotspotComponent>(100, 0).gameObject.AddComponent<SnoopKeyComponent>().SnoopKeyImage = image;
+			var unreachable = Clickable<HotspotComponent>(101, 4);
+			unreachable.ReachAbleHotspot = false;
+			unreachable.gameObject.AddComponent<SnoopKeyComponent>().SnoopKeyImage = image;
+			StartInScene(3);
+
+			Send(MynosActionType.ShowSnoopKeys);
+			Assert.True(DrawnCount("SnoopKey") == 0, "the settings leave snoop keys off");
+			Send(MynosActionType.ActivateSnoopKeys, true);
+			Assert.Equal(1, DrawnCount("SnoopKey"));
+			Vector3 hotspot = OnScreen(0);
+			Assert.True(EngineHost.Drawn.First(d => d.Texture == image).Rect.Contains(new Vector3(hotspot.x, Screen.height - hotspot.y, 0)), "over the hotspot");
+			Send(MynosActionType.SetHotspotActive, false);
+			Assert.Equal(0, DrawnCount("SnoopKey"));
+			Send(MynosActionType.SetHotspotActive, true);
+			Send(MynosActionType.HideSnoopKeys);
+			Assert.Equal(0, DrawnCount("SnoopKey"));
+		}
 	}
 }
