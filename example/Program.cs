@@ -10,7 +10,7 @@ namespace Zallelia.Mynos.Example
 	/// Unity's part, and no more: points Application.dataPath at the game's data folder, loads the start scene (an
 	/// object "GamePrefab" with the MynosGame component) and runs the frame loop until Application.Quit() or the
 	/// frame limit. Player input comes from the data folder's Input.txt, one timed line each:
-	///   seconds mouse x y | seconds down|up button | seconds keydown|keyup KeyCode
+	///   seconds mouse x y | seconds down|up button | seconds wheel delta | seconds keydown|keyup KeyCode
 	/// Usage: dotnet run --project example -- [data folder] [frames]
 	/// </summary>
 	public static class Program
@@ -78,6 +78,9 @@ namespace Zallelia.Mynos.Example
 				case "down":
 				case "up":
 					Input.SetMouseButton(int.Parse(words[2]), words[1] == "down");
+					break;
+				case "wheel":
+					Input.SetAxis("Mouse ScrollWheel", float.Parse(words[2], CultureInfo.InvariantCulture));
 					break;
 				case "keydown":
 				case "keyup":

@@ -61,7 +61,7 @@ namespace Zallelia.Mynos.Tests
 
 		private void StartInScene(int frames)
 		{
-			File.AppendAllText(Path.Combine(Application.dataPath, "GameData/Language/english.csv"), "2;2;;;Door;;;;\n");
+			File.AppendAllText(Path.Combine(Application.dataPath, "GameData/Language/english.csv"), "2;2;;;Door;;;;\n3;3;;;Key;;;;\n");
 			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.ChangeScene, "Hall"));
 			StartGame(frames);
 		}
@@ -197,6 +197,8 @@ namespace Zallelia.Mynos.Tests
 				Action(MynosActionType.SetString, new SetStringActionData(ReservedVariable.ItemActive.ToString(), "key")));
 			StartInScene(3);
 
+			Click(0, OnScreen(0));
+			AssertLogged("Event HotspotClickedWithItem: Data=100");
 			Click(0, OnScreen(4));
 			Assert.Equal(point, item.WalkToPoint);
 			AssertLogged("Event LocalItemHovered: Data=200");
@@ -295,6 +297,171 @@ namespace Zallelia.Mynos.Tests
 			Send(MynosActionType.SetHotspotActive, true);
 			Send(MynosActionType.HideSnoopKeys);
 			Assert.Equal(0, DrawnCount("SnoopKey"));
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		/// <summary>A GUI button 108 pixels high, its lower left corner at x and y percent of the screen (off the screen if not given).</summary>
+		private static GuiButton Button(GameObject parent, string name, float x = -100, float y = 0)
+		{
+			var button = Child(parent, name).AddComponent<GuiButton>();
+			button.clickRectCorrection = new Rect(0, 0, 1, 1);
+			button.gameObject.AddComponent<GUITexture>();
+			var texture = Child(button.gameObject, "ButtonTexture").AddComponent<GuiTextureHelper>();
+			texture.xPosInScreenPercent = x;
+			texture.yPosInScreenPercent = y;
+			texture.heightInSceenPercent = 10;
+			texture.alignmentY = GuiElementAlignmentY.bottom;
+			return button;
+		}
+
+		/// <summary>
+		/// The main character (id 1, Joe) and the inventory entity (id 50) as the scene holds them: the folder, whose back
+		/// fills the screen, with its item area, tabs and buttons, and the items' hover and speech texts; its starter runs
+		/// after the game's start, as the inventory's execution order says. Items are 108 pixels high, 216 apart, from the
+		/// lower left corner.
+		/// </summary>
+		private void StartWithInventory(params string[] items)
+		{
+			var character = new GameObject("Joe");
+			character.transform.position = new Vector3(0, 0, 10);
+			character.AddComponent<EntityComponent>().Id = 1;
+			character.AddComponent<CapsuleCollider>();
+			var inventory = new GameObject("Inventory");
+			inventory.AddComponent<EntityComponent>().Id = 50;
+			var mediator = inventory.AddComponent<InventoryMediator>();
+			mediator.joeId = 1;
+			mediator.christineId = 2;
+			mediator.columnWidth = 0;
+			mediator.itemHeight = 10;
+			mediator.itemSlotWidth = 20;
+			var folder = Child(inventory, "Folder");
+			folder.AddComponent<MoveInOutHelper>();
+			var back = Child(Child(folder, "ItemArea"), "FolderBack").AddComponent<GuiTextureHelper>();
+			back.xResolution = 16;
+			back.yResolution = 9;
+			back.alignmentY = GuiElementAlignmentY.bottom;
+			Button(back.gameObject, "JoeInvButton");
+			Button(back.gameObject, "ChristineInvButton");
+			Button(folder, "JoeCharacterButton");
+			Button(folder, "ChristineCharacterButton");
+			Button(folder, "HelpButton", 50, 50);
+			Button(folder, "OpenMenuButton", 70, 50);
+			Button(folder, "OpenMenuOptions");
+			Button(folder, "OpenMenuLoadSave");
+			GameObject hoverTexts = Child(inventory, "HoverTexts"), speakTexts = Child(inventory, "SpeakTexts");
+			AddArt(items);
+			for (int i = 0; i < items.Length; i++)
+			{
+				var hoverText = Child(hoverTexts, items[i]);
+				hoverText.AddComponent<EntityComponent>().Id = 70 + i;
+				hoverText.AddComponent<TextComponent>().Id = 3;
+				Child(speakTexts, items[i]).AddComponent<EntityComponent>().Id = 60 + i;
+			}
+
+			AddTrigger("Character.xml", MynosEventType.GameStarted, Action(MynosActionType.SetMainCharacter, 1));
+			StartInScene(0);
+			Game.InventoryID = 50;
+			new GameObject("InventoryStarter").AddComponent<InventoryStarter>();
+			RunFrames(3);
+		}
+
+		[UnitTest]
+		public void TestInventory()
+		{
+			StartWithInventory("key");
+
+			Send(MynosActionType.AddItem, "key");
+			RunFrames(10);
+			AssertLogged("Event ItemAdded: Data=key");
+			var popUp = EngineHost.Drawn.First(d => d.Kind == "GUITexture" && d.Texture.name == "key");
+			Assert.True(Mathf.Abs(popUp.Rect.x + popUp.Rect.width / 2 - OnScreen(0).x) < 1, "above the main character");
+			Assert.True(popUp.Rect.y + popUp.Rect.height / 2 < Screen.height / 2);
+			Send(MynosActionType.ShowInventory, true);
+			AssertLogged("Event InventoryShowing: Data=True");
+			Assert.True(Game.VariableSystem.GetBoolValue(ReservedVariable.InventoryOpen.ToString()));
+			Send(MynosActionType.LockInventory, true);
+			Assert.True(GameObject.Find("Inventory").GetComponentsInChildren<GuiButton>().All(b => b.IsLocked));
+			Send(MynosActionType.SetString, new SetStringActionData(ReservedVariable.ItemActive.ToString(), "key"));
+			Send(MynosActionType.ResetActiveItem);
+			Assert.Equal("None", Game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()));
+			Send(MynosActionType.ShowInventory, false);
+			RunFrames(40);
+			AssertLogged("Event InventoryShowing: Data=False");
+			AssertLogged("Action DeactivateEntity: Data=50");
+			Assert.False(GameObject.Find("Inventory") != null, "the closed inventory is deactivated");
+		}
+
+		[UnitTest]
+		public void TestInventoryScreen()
+		{
+			var pinned = new GameObject("Pinned");
+			var pin = new GameObject("Pinboard").AddComponent<PINInventory>();
+			pin.gObjectList = new System.Collections.Generic.List<GameObject> { pinned };
+			pin.VarName = "pinboard";
+			StartWithInventory("key", "map");
+			Assert.False(pinned.activeSelf, "shown by the variable");
+			Send(MynosActionType.SetBool, new SetBoolActionData("pinboard", true));
+			Assert.True(pinned.activeSelf);
+
+			Send(MynosActionType.AddItem, "key");
+			Send(MynosActionType.AddItem, "map");
+			Send(MynosActionType.ShowInventory, true);
+			Input.SetMousePosition(new Vector3(1000, 300, 0));
+			RunFrames(2);
+			string drawn = string.Join(" | ", EngineHost.Drawn);
+			Assert.True(drawn.Contains("GUITexture key (x:0.00, y:972.00") && drawn.Contains("GUITexture map (x:216.00, y:972.00"), drawn);
+			Click(0, new Vector3(54, 54, 0));
+			Assert.Equal("key", Game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()));
+			Click(0, new Vector3(270, 54, 0));
+			Assert.Equal("map", Game.VariableSystem.GetStringValue(ReservedVariable.ItemToCombine.ToString()));
+			AssertLogged("Event ItemCombined");
+			Click(0, new Vector3(54, 54, 0));
+			Assert.Equal("None", Game.VariableSystem.GetStringValue(ReservedVariable.ItemActive.ToString()));
+			Click(0, new Vector3(1000, 600, 0));
+			AssertLogged("Action ShowInventoryHelp: Data=True");
+			Click(1, new Vector3(270, 54, 0));
+			AssertLogged("Action CombContOpened");
+			AssertLogged("Action SpeakTextById");
+			RunFrames(60);
+			Click(0, new Vector3(1400, 600, 0));
+			RunFrames(40);
+			AssertLogged("Action ShowInventory: Data=False, Source=InventoryMediator.OnClickOpenMenu");
+			AssertLogged("Action ShowMenu: Data=True, Source=InventoryMediator.OnClickOpenMenu");
+		}
+
+		[UnitTest]
+		public void TestWhatTheMouseRayAndInputIgnore()
+		{
+			Clickable<HotspotComponent>(100, 0);
+			var glass = new GameObject("Glass");
+			glass.transform.position = new Vector3(0, 0, 5);
+			glass.AddComponent<BoxCollider>();
+			glass.tag = InputSystem.raycastIgnoreTag;
+			var wall = new GameObject("Wall");
+			wall.transform.position = new Vector3(4, 0, 5);
+			wall.AddComponent<BoxCollider>();
+			Clickable<HotspotComponent>(101, 8);
+			StartInScene(3);
+
+			Click(0, OnScreen(0));
+			AssertLogged("Event HotspotClicked: Data=100");
+			Click(0, OnScreen(8));
+			Assert.False(Log().Contains("Data=101"), "the wall hides the hotspot behind it");
+			wall.SetActive(false);
+			Click(0, OnScreen(8));
+			AssertLogged("Event HotspotClicked: Data=101");
+			Send(MynosActionType.IgnoreAllInput, true);
+			int before = Log().Length;
+			Click(0, OnScreen(0));
+			Input.SetKey(KeyCode.Escape, true);
+			RunFrames(2);
+			Assert.False(Log().Substring(before).Contains("Event"), "no input is taken");
 		}
 	}
 }
