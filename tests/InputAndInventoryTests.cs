@@ -42,11 +42,6 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(2);
 		}
 
-		private static string DrawnTextures()
-		{
-			return string.Join(",", EngineHost.Drawn.Where(d => d.Texture != null).Select(d => d.Texture.name));
-		}
-
 		/// <summary>Blank textures in the data folder's global asset bundle and under Resources/Items.</summary>
 		private static void AddArt(params string[] names)
 		{
@@ -59,6 +54,7 @@ namespace Zallelia.Mynos.Tests
 			}
 		}
 
+		/// <summary>The scene's texts in the language file; the game starts and loads the scene Hall, as a game's first trigger does.</summary>
 		private void StartInScene(int frames)
 		{
 			File.AppendAllText(Path.Combine(Application.dataPath, "GameData/Language/english.csv"), "2;2;;;Door;;;;\n3;3;;;Key;;;;\n");
@@ -297,6 +293,10 @@ namespace Zallelia.Mynos.Tests
 			Send(MynosActionType.SetHotspotActive, true);
 			Send(MynosActionType.HideSnoopKeys);
 			Assert.Equal(0, DrawnCount("SnoopKey"));
+			Send(MynosActionType.ShowSnoopKeys);
+			Assert.Equal(1, DrawnCount("SnoopKey"));
+			Send(MynosActionType.ShowInventory, true);
+			Assert.True(DrawnCount("SnoopKey") == 0, "not over the inventory");
 		}
 
 		private static GameObject Child(GameObject parent, string name)

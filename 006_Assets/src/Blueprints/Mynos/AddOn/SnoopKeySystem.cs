@@ -143,7 +143,7 @@ public class SnoopKeySystem : MynosSystem
 	
 	private void OnShowInventory (MynosEvent e)
 	{
-		bool show = (bool)e.EventData;
+		isShowingInventory = (bool)e.EventData;
 	}
 	
 	private void OnUpdateSnoopKeys (MynosEvent e)
