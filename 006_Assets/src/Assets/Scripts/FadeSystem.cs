@@ -64,6 +64,8 @@ public class FadeSystem : MynosSystem
 		Game.EventManager.RegisterListener(MynosActionType.ChangeScene, OnChangeScene);
 		Game.EventManager.RegisterListener(MynosEventType.SceneChanged, OnSceneChanged);
 		Game.EventManager.RegisterListener(MynosEventType.SceneHistoryApplied, OnSceneHistoryApplied);
+		Game.EventManager.RegisterSkippable(MynosActionType.FadeIn, FinishTheFade);
+		Game.EventManager.RegisterSkippable(MynosActionType.FadeOut, FinishTheFade);
 
 		loadingScreenIcon.Add(game.SystemManager.GetSystemDerivedFrom<IAssetSystem>().LoadAssetByName("LoadingIcon/loading_animation_1") as Texture);
 		loadingScreenIcon.Add(game.SystemManager.GetSystemDerivedFrom<IAssetSystem>().LoadAssetByName("LoadingIcon/loading_animation_2") as Texture);
