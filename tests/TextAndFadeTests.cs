@@ -100,6 +100,23 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		[UnitTest]
+		public void TestSkippedSpeechLeavesTheScreen()
+		{
+			new GameObject("Joe").AddComponent<EntityComponent>().Id = 3;
+			AddTrigger("Speech.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 1, Duration = 5f }),
+				Action(MynosActionType.SetBool, new SetBoolActionData("said", true)));
+			AddTrigger("Skip.xml", MynosEventType.GameStarted, Action(MynosActionType.Wait, 0.5f), Action(MynosActionType.SkipCurrentActions));
+
+			StartGame(10);
+			Assert.NotNull(Label("Welcome to Mynos."));
+			RunFrames(10);
+
+			Assert.True(Label("Welcome to Mynos.") == null, "skipped");
+			Assert.True(Game.VariableSystem.GetBoolValue("said"));
+		}
+
+		[UnitTest]
 		public void TestCursorAndVersionTexts()
 		{
 			Input.SetMousePosition(new Vector3(500, 600, 0));
