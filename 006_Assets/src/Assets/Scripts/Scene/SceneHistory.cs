@@ -141,7 +141,7 @@ namespace Zallelia.Mynos.Systems.Scene
                         break;
                     
                     case MynosActionType.SnapSmartCamera:
-                        entityId = (int)e.EventData;
+                        entityId = ((IntIntData) e.EventData).FirstInt;
                         if (!destroyedEntities.Contains(entityId))
                         {
                             cameraActions.Dictionary.AddOrUpdate(entityId, e);

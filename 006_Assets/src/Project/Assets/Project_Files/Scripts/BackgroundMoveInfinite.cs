@@ -22,7 +22,7 @@ public class BackgroundMoveInfinite : BackgroundCorrection
         if (Application.isPlaying)
         {
             GameObject copy = (Instantiate(gameObject) as GameObject);
-            Destroy(copy.GetComponent<BackgroundMoveInfinite>());
+            DestroyImmediate(copy.GetComponent<BackgroundMoveInfinite>());
 
             for (int i = -copieOnEachSide; i <= copieOnEachSide; i++)
             {
