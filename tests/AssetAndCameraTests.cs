@@ -10,19 +10,6 @@ namespace Zallelia.Mynos.Tests
 	/// <summary>The asset systems, the smart camera and the 2.5D scene helpers, on scene objects built as a scene holds them.</summary>
 	public class AssetAndCameraTests : GameRunTestCase
 	{
-		public override void SetUp()
-		{
-			// a scene starts at time 0, with its own camera, on the player's screen
-			EngineHost.Reset();
-			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			base.SetUp();
-		}
-
-		private static void Near(float expected, float actual, float tolerance = 0.001f)
-		{
-			Assert.True(Mathf.Abs(expected - actual) <= tolerance, string.Format("expected {0}, got {1}", expected, actual));
-		}
-
 		/// <summary>A bundle of the stand-in: a file that lists its assets, which lie beside it.</summary>
 		private static void Bundle(string path, params string[] assets)
 		{

@@ -20,6 +20,7 @@ namespace Zallelia.Mynos.Tests
 
 		public override void SetUp()
 		{
+			NewScene();
 			gameData = Application.dataPath;
 			dataFolder = Path.Combine(Path.GetTempPath(), "MynosGameData");
 			if (Directory.Exists(dataFolder))
@@ -40,8 +41,19 @@ namespace Zallelia.Mynos.Tests
 		public override void TearDown()
 		{
 			Application.dataPath = gameData;
+			NewScene();
+		}
+
+		/// <summary>A scene starts at time 0, with its own camera.</summary>
+		private static void NewScene()
+		{
 			EngineHost.Reset();
 			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+		}
+
+		protected static void Near(float expected, float actual, float tolerance = 0.001f)
+		{
+			Assert.True(Mathf.Abs(expected - actual) <= tolerance, string.Format("expected {0}, got {1}", expected, actual));
 		}
 
 		protected static MynosEvent Action(MynosActionType type, object data = null)

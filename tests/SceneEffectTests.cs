@@ -11,19 +11,6 @@ namespace Zallelia.Mynos.Tests
 	/// </summary>
 	public class SceneEffectTests : GameRunTestCase
 	{
-		public override void SetUp()
-		{
-			// a scene starts at time 0, with its own camera
-			EngineHost.Reset();
-			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			base.SetUp();
-		}
-
-		private static void Near(float expected, float actual, float tolerance = 0.001f)
-		{
-			Assert.True(Mathf.Abs(expected - actual) <= tolerance, string.Format("expected {0}, got {1}", expected, actual));
-		}
-
 		private static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.001f)
 		{
 			Assert.True((expected - actual).magnitude <= tolerance, string.Format("expected {0}, got {1}", expected, actual));
