@@ -39,6 +39,9 @@ public class AnimationSystem : MynosSystem
 		Game.EventManager.RegisterListener(MynosActionType.PlayAnimation, this.OnPlayAnimation);
 		Game.EventManager.RegisterListener(MynosActionType.PlayAnimationIdle, this.OnPlayAnimationIdle);
 		Game.EventManager.RegisterListener(MynosActionType.CrossFadeAnimation, this.OnCrossFadeAnimation);
+		Game.EventManager.RegisterListener(MynosActionType.ShowGesture, this.OnShowGesture);
+		Game.EventManager.RegisterSkippable(MynosActionType.PlayAnimation, this.OnSkipAnimation);
+		Game.EventManager.RegisterSkippable(MynosActionType.CrossFadeAnimation, this.OnSkipAnimation);
 		
 		Game.EventManager.RegisterListener(MynosActionType.SetIdleAnimation, this.OnSetIdleAnimation);
 		Game.EventManager.RegisterListener(MynosActionType.ClearIdleAnimation, this.OnClearIdleAnimation);

@@ -11,6 +11,25 @@ namespace Zallelia.Mynos.Tests
 		private const int TestCharacterId = 0;
 		#endregion
 
+		private GameObject testCharacter;
+
+		public override void SetUp()
+		{
+			base.SetUp();
+
+			testCharacter = new GameObject("Character");
+			testCharacter.AddComponent<EntityComponent>().Id = TestCharacterId;
+			testCharacter.AddComponent<Animation>().AddClip(new AnimationClip(), "walk");
+
+			Game.EntitySystem.FindComponents();
+		}
+
+		public override void TearDown()
+		{
+			base.TearDown();
+			UnityEngine.Object.DestroyImmediate(testCharacter);
+		}
+
 		#region Static Methods ====================================
 		[UnitTest]
 		public void TestPlayAnimation()

@@ -1,0 +1,184 @@
+using SharpUnit;
+using UnityEngine;
+using Zallelia.Mynos.EventData;
+using Zallelia.Mynos.Math;
+using Zallelia.Mynos.Triggers;
+
+namespace Zallelia.Mynos.Tests
+{
+	/// <summary>The animation jobs: entities' clips, idle/talk/walk, pause, locomotion, sprites, lip sync and the face.</summary>
+	public class AnimationTests : GameRunTestCase
+	{
+		/// <summary>A scene's character: an entity with a legacy Animation holding the named clips (1 s each unless named "name:seconds").</summary>
+		private static GameObject Character(int id, params string[] clips)
+		{
+			var character = new GameObject("Character" + id);
+			character.AddComponent<EntityComponent>().Id = id;
+			var animation = character.AddComponent<Animation>();
+			foreach (string clip in clips)
+			{
+				string[] nameAndLength = clip.Split(':');
+				animation.AddClip(new AnimationClip { name = nameAndLength[0], length = nameAndLength.Length > 1 ? float.Parse(nameAndLength[1]) : 1f }, nameAndLength[0]);
+			}
+			return character;
+		}
+
+		/// <summary>A character for AdvancedAnimationSystem: bones (hips, spine), its locomotion clips and a nav mesh agent.</summary>
+		private static AdvancedAnimationComponent AdvancedCharacter(int id)
+		{
+			GameObject robot = Character(id, "point:5");
+			robot.AddComponent<NavMeshAgent>();
+			var hips = new GameObject("Hips").transform;
+			hips.parent = robot.transform;
+			var spine = new GameObject("Spine").transform;
+			spine.parent = hips;
+			var advanced = robot.AddComponent<AdvancedAnimationComponent>();
+			advanced.RootBone = hips;
+			advanced.UpperBodyBone = spine;
+			advanced.IdleAni = new AnimationClip { name = "idle" };
+			advanced.WalkAni = new AnimationClip { name = "walk" };
+			advanced.TurnOnSpotLeft90Ani = new AnimationClip { name = "turnLeft" };
+			advanced.TurnOnSpotRight90Ani = new AnimationClip { name = "turnRight" };
+			advanced.TurnOnSpotLeft180Ani = new AnimationClip { name = "turnLeft180" };
+			advanced.TurnOnSpotRight180Ani = new AnimationClip { name = "turnRight180" };
+			advanced.WalkTurn180LeftAni = new AnimationClip { name = "hardTurn" };
+			return advanced;
+		}
+
+		private static AnimationData Clip(int id, string name, bool wait = false)
+		{
+			return new AnimationData { EntityId = id, AnimationName = name, WaitToFinish = wait };
+		}
+
+		private static bool Playing(GameObject character, string clip)
+		{
+			return character.GetComponent<Animation>().IsPlaying(clip);
+		}
+
+		[UnitTest]
+		public void TestPlayCrossFadeIdleAndWaitForTheClip()
+		{
+			var hero = Character(1, "idle", "wave:2", "bow");
+			GameObject robot = AdvancedCharacter(2).gameObject;
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.ShowGesture, new GestureData { EntityId = 2, AnimationName = "point", SelectedMask = GestureData.GestureMask.UpperBody }),
+				Action(MynosActionType.PlayAnimation, Clip(1, "wave", true)),
+				Action(MynosActionType.SetBool, new SetBoolActionData("waved", true)),
+				Action(MynosActionType.CrossFadeAnimation, Clip(1, "bow")));
+
+			StartGame(30);
+			Assert.True(Playing(hero, "wave"));
+			Assert.True(Playing(robot, "point") && Playing(robot, "idle"), "the gesture plays over the idle");
+			Assert.Equal(999, robot.GetComponent<Animation>()["point"].layer);
+			Assert.False(Game.VariableSystem.GetBoolValue("waved"), "the next action waits for the clip's 2 s");
+			RunFrames(40);
+			Assert.True(Game.VariableSystem.GetBoolValue("waved"));
+			Assert.True(Playing(hero, "bow"));
+			AssertLogged("Event AnimationDone: Data=Variable name: wave, value: 1");
+			RunFrames(40);
+			Assert.Equal("bow", Game.VariableSystem.GetStringValue(ReservedVariable.TriggeringAnimationName.ToString()));
+			Assert.Equal(1, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringAnimationEntityID.ToString()));
+
+			Game.EventManager.QueueEvent(MynosActionType.PlayAnimationIdle, 1);
+			RunFrames(1);
+			Assert.True(Playing(hero, "idle"));
+			Assert.Equal((int)WrapMode.Loop, (int)hero.GetComponent<Animation>()["idle"].wrapMode);
+		}
+
+		[UnitTest]
+		public void TestAdvancedAnimationTurnsOnTheSpotThenWalksAndHardTurns()
+		{
+			AdvancedAnimationComponent robot = AdvancedCharacter(2);
+			robot.UpperBodyBone.localRotation = Quaternion.Euler(0, -40, 0);
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.MoveTo, new IntVector3FData(2, new Vector3F(10, 0, 2))));
+
+			StartGame(2);
+			Assert.Equal((int)AdvancedAnimationSystem.MoveAnimationState.turnOnSpotRight90, (int)robot.CurrentState);
+			Assert.True(Playing(robot.gameObject, "turnRight"));
+			Assert.Equal(Vector3.zero, robot.transform.position);
+			RunFrames(30);
+			Assert.Equal((int)AdvancedAnimationSystem.MoveAnimationState.walk, (int)robot.CurrentState);
+			Assert.True(Playing(robot.gameObject, "walk"));
+			Assert.True(robot.transform.forward.x > 0.95f, "turned toward the destination");
+			Assert.True(Vector3.Angle(robot.UpperBodyBone.forward, robot.transform.forward) < 5f, "the upper body turned back to the body's front");
+
+			Game.EventManager.QueueEvent(MynosActionType.MoveTo, new IntVector3FData(2, new Vector3F(-10, 0, 0)));
+			RunFrames(2);
+			Assert.Equal((int)AdvancedAnimationSystem.MoveAnimationState.hardTurn, (int)robot.CurrentState);
+			Assert.True(Playing(robot.gameObject, "hardTurn"));
+		}
+
+		[UnitTest]
+		public void TestIdleTalkAndWalkAnimationsPerEntity()
+		{
+			GameObject hero = Character(3, "idle", "sit", "stand", "talk", "chat", "walk", "run", "wave");
+			hero.AddComponent<NavMeshAgent>();
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SetIdleAnimation, new SetIntActionData("sit", 3)),
+				Action(MynosActionType.SetTalkAnimation, new SetIntActionData("chat", 3)),
+				Action(MynosActionType.SetWalkAnimation, new SetIntActionData("run", 3)),
+				Action(MynosActionType.SetAnimationFrameReachedListener, new EntityIntBoolBoolStringData { EntityID = 3, Integer = 15, String = "wave" }),
+				Action(MynosActionType.PlayAnimationIdle, 3),
+				Action(MynosActionType.Wait, 1f),
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextMsg = "Hello" }),
+				Action(MynosActionType.MoveTo, new IntVector3FData(3, new Vector3F(20, 0, 0))),
+				Action(MynosActionType.Wait, 1f),
+				Action(MynosActionType.StopEntityMovement, 3),
+				Action(MynosActionType.SetDefaultIdleAnimation, "stand"),
+				Action(MynosActionType.ClearIdleAnimation, 3),
+				Action(MynosActionType.PlayAnimation, Clip(3, "wave")));
+
+			StartGame(15);
+			Assert.True(Playing(hero, "sit"), "the entity's own idle");
+			RunFrames(30);
+			Assert.True(Playing(hero, "chat"), "the entity's own talk");
+			RunFrames(60);
+			Assert.True(Playing(hero, "run"), "the entity's own walk");
+			RunFrames(40);
+			Assert.True(Playing(hero, "wave"));
+			Assert.Equal(15, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringFrame.ToString()));
+			AssertLogged("Event AnimationFrameReached: Data=Variable name: wave, minimal value: 15, maximal value: 3");
+			RunFrames(20);
+			Assert.True(Playing(hero, "stand"), "the default idle, once the entity's own is cleared");
+		}
+
+		[UnitTest]
+		public void TestPauseFreezesAndResumesAnimations()
+		{
+			GameObject hero = Character(4, "wave:2");
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.PlayAnimation, Clip(4, "wave")),
+				Action(MynosActionType.Wait, 0.5f),
+				Action(MynosActionType.PauseGame, true));
+			AnimationState wave = hero.GetComponent<Animation>()["wave"];
+
+			StartGame(30);
+			float pausedAt = wave.time;
+			RunFrames(60);
+			Assert.True(wave.enabled);
+			Assert.Equal(pausedAt, wave.time);
+			Assert.Equal(0f, wave.speed);
+
+			Game.EventManager.QueueEvent(MynosActionType.PauseGame, false);
+			RunFrames(30);
+			Assert.Equal(1f, wave.speed);
+			Assert.True(wave.time > pausedAt + 0.9f);
+			RunFrames(30);
+			Assert.False(wave.enabled, "played to its end");
+		}
+
+		[UnitTest]
+		public void TestAnimationCheckingPutsCharactersBackToIdle()
+		{
+			GameObject hero = Character(5, "idle", "wave");
+			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.PlayAnimation, Clip(5, "wave")));
+
+			StartGame(20);
+			Assert.True(Playing(hero, "wave"));
+			RunFrames(20);
+			Assert.True(Playing(hero, "idle"));
+			AssertLogged("Action PlayAnimationIdle: Data=5, Source=AnimationCheckingSystem.Update");
+		}
+	}
+}
