@@ -1,3 +1,4 @@
+using System.Linq;
 using SharpUnit;
 using UnityEngine;
 using Zallelia.Mynos.EventData;
@@ -179,6 +180,59 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(20);
 			Assert.True(Playing(hero, "idle"));
 			AssertLogged("Action PlayAnimationIdle: Data=5, Source=AnimationCheckingSystem.Update");
+		}
+
+		/// <summary>A scene's flip-book sprite entity: the data's two 2x1-tile frames sparkle_01/02, 4 frames at 10 per second.</summary>
+		private static AnimatedSpriteComponent Sprite(int id)
+		{
+			var sprite = new GameObject("Sprite" + id);
+			sprite.AddComponent<EntityComponent>().Id = id;
+			sprite.transform.position = new Vector3(100, 50, 0);
+			var component = sprite.AddComponent<AnimatedSpriteComponent>();
+			component.PathOfFirstFile = "sparkle_01";
+			component.TileCount = new Vector2(2, 1);
+			component.FrameCount = 4;
+			component.FramesPerSecond = 10;
+			return component;
+		}
+
+		[UnitTest]
+		public void TestAnimatedSpritesOnAMeshAndAsOverlay()
+		{
+			AnimatedSpriteComponent onMesh = Sprite(6);
+			onMesh.In3DSpace = true;
+			GameObject visualization = GameObject.CreatePrimitive(PrimitiveType.Plane);
+			visualization.name = "Visualization";
+			visualization.transform.parent = onMesh.transform;
+			AnimatedSpriteComponent overlay = Sprite(7);
+			overlay.SpriteTexture.Add(new Texture2D(64, 32, TextureFormat.RGB24, false) { name = "sparkle_01" });
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(6, true, true)),
+				Action(MynosActionType.Wait, 1f),
+				Action(MynosActionType.PauseAnimatedSprite, new IntFloatData(6, 1f)));
+
+			StartGame(40);
+			Material material = visualization.renderer.sharedMaterial;
+			Assert.Equal(1, onMesh.CurrentFrame);
+			Assert.Equal("sparkle_01", material.mainTexture.name);
+			Assert.Equal(new Vector2(0.5f, 0), material.mainTextureOffset);
+			Assert.Equal(new Vector2(0.5f, 1), material.mainTextureScale);
+			RunFrames(15);
+			Assert.Equal(1, onMesh.CurrentFrame);
+			RunFrames(8);
+			Assert.Equal(2, onMesh.CurrentFrame);
+			Assert.Equal("sparkle_02", material.mainTexture.name);
+
+			Game.EventManager.QueueEvent(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(7, true, false));
+			RunFrames(2);
+			Assert.False(onMesh.gameObject.activeSelf, "showing a sprite hides the others");
+			Assert.Equal("Texture sparkle_01 " + new Rect(100, 50, 32, 32), EngineHost.Drawn[0].ToString());
+			RunFrames(8);
+			Assert.Equal("sparkle_02", EngineHost.Drawn[0].Texture.name);
+			RunFrames(20);
+			Assert.False(EngineHost.Drawn.Any(d => d.Kind == "Texture"), "a sprite that doesn't loop ends");
+			Assert.Equal(7, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringEntity.ToString()));
+			AssertLogged("Event AnimatedSpriteEnded: Data=7");
 		}
 	}
 }
