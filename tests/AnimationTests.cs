@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using SharpUnit;
 using UnityEngine;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Math;
+using Zallelia.Mynos.Systems.LipSync;
 using Zallelia.Mynos.Triggers;
 
 namespace Zallelia.Mynos.Tests
@@ -233,6 +235,56 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(EngineHost.Drawn.Any(d => d.Kind == "Texture"), "a sprite that doesn't loop ends");
 			Assert.Equal(7, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringEntity.ToString()));
 			AssertLogged("Event AnimatedSpriteEnded: Data=7");
+		}
+
+		/// <summary>A speaking character's face: a jaw that each viseme opens by 20 degrees (the rest pose by none) and a smile that lifts the cheek.</summary>
+		private static LipSyncComponent Face(GameObject character)
+		{
+			var jaw = new GameObject(LipSyncComponent.JawJointName).transform;
+			jaw.parent = character.transform;
+			var cheek = new GameObject("Cheek").transform;
+			cheek.parent = character.transform;
+			var face = character.AddComponent<LipSyncComponent>();
+			foreach (string viseme in VisemeXML.VisemeSets.PrestonBlair.PrestonSet)
+			{
+				var open = new DifferenceTransform(jaw, Vector3.zero, jaw.rotation, new Vector3(viseme == "rest" ? 0 : 20, 0, 0));
+				face.VisemeInfos.Add(new Visem(new List<DifferenceTransform> { open }, viseme));
+			}
+			var lift = new DifferenceTransform(cheek, new Vector3(0, -0.01f, 0), cheek.rotation, Vector3.zero);
+			face.Emotions.Add(new Emotion(new List<DifferenceTransform> { lift }, "smile"));
+			return face;
+		}
+
+		[UnitTest]
+		public void TestLipSyncFollowsTheVisemesAndEmotionsBlend()
+		{
+			GameObject anna = Character(9, "idle", "talk");
+			LipSyncComponent face = Face(anna);
+			Transform jaw = anna.transform.Find(LipSyncComponent.JawJointName);
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.PlayAnimationIdle, 9),
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 9, SoundName = "hello", TextMsg = "Hello" }));
+
+			StartGame(8);
+			Assert.Equal("hello_viseme", face.XMLsource.name);
+			Assert.Equal("E", face.CurViseme.Vis);
+			Assert.True(jaw.localEulerAngles.x > 10f, "the jaw opens");
+			RunFrames(15);
+			Assert.Equal("O", face.CurViseme.Vis);
+			Assert.True(face.IsSpeaking);
+			RunFrames(15);
+			Assert.False(face.IsSpeaking, "the voice has ended");
+
+			Game.EventManager.QueueEvent(MynosActionType.SetEmotion, new EmotionData { EntityId = 9, Duration = 0.5f });
+			RunFrames(12);
+			Assert.Equal(1f, face.Emotions[0].Progress);
+			Assert.True(anna.transform.Find("Cheek").localPosition.y > 0.05f, "the smile lifts the cheek");
+			RunFrames(30);
+			Assert.True(face.Emotions[0].Progress == 0f, "blended back after its 0.5 s");
+
+			Game.EventManager.QueueEvent(MynosActionType.SpeakTextLipSynced, new SpeechActionData { EntityId = 9, SoundName = "bye", TextMsg = "Bye" });
+			RunFrames(2);
+			Assert.Equal(LipSyncSystem.EmergencyVisemeXMLFile, face.XMLsource.name);
 		}
 	}
 }

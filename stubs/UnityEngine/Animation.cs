@@ -13,6 +13,8 @@ namespace UnityEngine
     {
         public float length { get; set; } = 1f;
         public float frameRate { get { return 30f; } }
+        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        public void AddEvent(AnimationEvent evt) { events.Add(evt); }
     }
 
     public sealed class AnimationState
@@ -70,7 +72,10 @@ namespace UnityEngine
             foreach (var s in states)
             {
                 if (!s.enabled) continue;
+                float from = s.time;
                 s.time += dt * s.speed;
+                foreach (var e in s.clip.events.ToArray())
+                    if (e.PassedBetween(from, s.time, s.clip.length, s.wrapMode == WrapMode.Loop)) gameObject.Message(e.functionName, e.stringParameter);
                 if (s.wrapMode != WrapMode.Loop && (s.speed >= 0 ? s.time >= s.clip.length : s.time <= 0)) Stop(s);
             }
         }

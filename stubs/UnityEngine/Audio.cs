@@ -7,8 +7,10 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; set; } = 1f;
-        public int frequency { get { return 44100; } }
-        public bool GetData(float[] data, int offsetSamples) { System.Array.Clear(data, 0, data.Length); return true; }
+        public int frequency { get; internal set; } = 44100;
+        internal int channels = 1;
+        internal float[] samples = new float[0];   // see AudioSamples
+        public bool GetData(float[] data, int offsetSamples) { AudioSamples.Copy(this, data, offsetSamples); return true; }
     }
 
     public sealed class AudioListener : Behaviour { }
@@ -26,7 +28,7 @@ namespace UnityEngine
         public void Play() { if (clip == null) return; playing = true; paused = false; time = 0f; }
         public void Stop() { playing = paused = false; time = 0f; }
         public void Pause() { paused = playing; }
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { System.Array.Clear(samples, 0, samples.Length); }
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { AudioSamples.Spectrum(clip, isPlaying ? time : -1f, samples, channel); }
 
         internal override void EngineUpdate(float dt)
         {

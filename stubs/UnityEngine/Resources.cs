@@ -45,7 +45,7 @@ namespace UnityEngine
             string ext = Path.GetExtension(file).ToLowerInvariant(), name = Path.GetFileNameWithoutExtension(file);
             Object asset;
             if (images.Contains(ext)) asset = Texture2D.FromFile(file);
-            else if (ext == ".wav" || ext == ".ogg" || ext == ".mp3" || ext == ".aif" || ext == ".aiff") asset = new AudioClip { length = Seconds(file) };
+            else if (ext == ".wav" || ext == ".ogg" || ext == ".mp3" || ext == ".aif" || ext == ".aiff") asset = AudioSamples.ReadWav(new AudioClip { length = Seconds(file) }, file);
             else if (ext == ".ogv" || ext == ".mov" || ext == ".mp4") asset = new MovieTexture { duration = Seconds(file) };
             else if (ext == ".anim") asset = new AnimationClip { length = Seconds(file) };
             else if (ext == ".mat") asset = new Material();

@@ -605,6 +605,7 @@ public class LipSyncSystem : MynosSystem
     {
         base.InitSystem(game);
         Game.EventManager.RegisterListener(MynosActionType.SpeakText, OnSpeakText);
+        Game.EventManager.RegisterListener(MynosActionType.SpeakTextLipSynced, OnSpeakText);
         Game.EventManager.RegisterListener(MynosActionType.SetEmotion, OnEmotionSet);
 
         // store all entities which have the lip sync component
@@ -755,7 +756,7 @@ public class LipSyncSystem : MynosSystem
             language = Game.SelectedLanguage + "/";
         }
 
-        lsComp.XmlDoc.LoadXml(language + lsComp.XMLsource.text);
+        lsComp.XmlDoc.LoadXml(lsComp.XMLsource.text);
 
         lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode("VisemeToMorph").SelectSingleNode("Viseme");
         XMLnodeToViseme(lsComp.CurNode, out lsComp.CurVis);
@@ -1190,7 +1191,7 @@ public class LipSyncSystem : MynosSystem
         if (lsComp.UsePhonemeBasedXMLFile)
         {
             visemeName = "_viseme";
-            if (Resources.Load(data.SoundName + visemeName) == null)
+            if (Resources.Load(folderName + data.SoundName + visemeName) == null)
             {
                 visemeName = "_random";
             }
