@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using SharpUnit;
 using UnityEngine;
 using Zallelia.Mynos.EventData;
@@ -110,6 +112,21 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(2);
 			Assert.Equal((int)AdvancedAnimationSystem.MoveAnimationState.hardTurn, (int)robot.CurrentState);
 			Assert.True(Playing(robot.gameObject, "hardTurn"));
+		}
+
+		[UnitTest]
+		public void TestSkippingAWaitedAnimationGoesToIdleAtOnce()
+		{
+			GameObject hero = Character(13, "idle", "wave:3");
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.PlayAnimation, Clip(13, "wave", true)),
+				Action(MynosActionType.SetBool, new SetBoolActionData("waved", true)));
+			AddTrigger("Skip.xml", MynosEventType.GameStarted, Action(MynosActionType.Wait, 0.5f), Action(MynosActionType.SkipCurrentActions));
+
+			StartGame(20);
+			Assert.True(Game.VariableSystem.GetBoolValue("waved"));
+			Assert.True(Playing(hero, "idle"));
+			AssertLogged("Action PlayAnimationIdle: Data=13, Source=AnimationSystem.OnSkipAnimation");
 		}
 
 		[UnitTest]
@@ -285,6 +302,98 @@ namespace Zallelia.Mynos.Tests
 			Game.EventManager.QueueEvent(MynosActionType.SpeakTextLipSynced, new SpeechActionData { EntityId = 9, SoundName = "bye", TextMsg = "Bye" });
 			RunFrames(2);
 			Assert.Equal(LipSyncSystem.EmergencyVisemeXMLFile, face.XMLsource.name);
+		}
+
+		[UnitTest]
+		public void TestVisemeTimelinesAreBuiltCleanedAndLoaded()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "line_viseme");
+			VisemeXML.ClearXmlDoc();
+			VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 0.2, "E"), new Viseme(0.2, 0.4, "E"), new Viseme(0.4, 0.41, "L"), new Viseme(0.41, 0.8, "O") }, 50);
+			var document = new XmlDocument();
+			document.Load(file + ".xml");
+
+			List<Viseme> timeline = VisemeXML.ConvertXMLDocToVisemeList(document);
+			Assert.Equal("E 0-0.4 O 0.4-0.8", string.Join(" ", timeline.Select(v => v.Vis + " " + v.Start + "-" + v.End)));
+
+			List<Viseme> random = VisemeXML.GenerateRandomVisemeList(2f, 0.1f, 10);
+			Assert.Equal(2.0, random.Last().End);
+			for (int i = 2; i < random.Count; i++)
+			{
+				Assert.Equal(random[i - 1].End, random[i].Start);
+				Assert.True(random[i].Index >= 0 && random[i].Index != random[i - 1].Index && random[i].Index != random[i - 2].Index, "no viseme thrice in a row");
+			}
+		}
+
+		[UnitTest]
+		public void TestAnimationEventsBecomeFrameReachedVariables()
+		{
+			var hero = new GameObject("Hero");
+			hero.AddComponent<EntityComponent>().Id = 10;
+			var model = new GameObject("Model");
+			model.transform.parent = hero.transform;
+			var step = new AnimationClip { name = "step" };
+			step.AddEvent(new AnimationEvent { functionName = "OnAnimationEvent", stringParameter = "step#12", time = 0.5f });
+			model.AddComponent<Animation>().AddClip(step, "step");
+			model.AddComponent<AnimationEventComponent>();
+			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.PlayAnimation, Clip(10, "step")));
+
+			StartGame(30);
+			Assert.Equal(10, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringAnimationEntityID.ToString()));
+			Assert.Equal(12, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringFrame.ToString()));
+			Assert.Equal("step", Game.VariableSystem.GetStringValue(ReservedVariable.TriggeringAnimationName.ToString()));
+		}
+
+		[UnitTest]
+		public void TestLipSyncComponentOpensTheMouthByLoudness()
+		{
+			GameObject bob = Character(11, "talk");
+			var mouth = new GameObject("Mouth").transform;
+			mouth.parent = bob.transform;
+			var lipSync = bob.AddComponent<LipSync>();
+			lipSync.mouth = mouth;
+			lipSync.audioSource = bob.AddComponent<AudioSource>();
+			lipSync.animation = bob.GetComponent<Animation>();
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 11, SoundName = "hello", TextMsg = "Hello", LoopAnimation = true }));
+
+			StartGame(9);
+			Assert.True(mouth.localEulerAngles.z > 30f, "a loud syllable opens the mouth");
+			RunFrames(8);
+			Assert.True(mouth.localEulerAngles.z < 25f, "the pause between syllables closes it a bit");
+			RunFrames(20);
+			Assert.True(mouth.localEulerAngles.z == 0f, "closed once the voice has ended");
+		}
+
+		[UnitTest]
+		public void TestHeadLooksAtItsTarget()
+		{
+			GameObject bob = Character(12, "idle");
+			bob.SetActive(false);
+			var head = new GameObject("Head").transform;
+			head.parent = bob.transform;
+			head.localPosition = new Vector3(0, 1.7f, 0);
+			var door = new GameObject("Door").transform;
+			door.position = new Vector3(0, 1.7f, 10);
+			var lamp = new GameObject("Lamp").transform;
+			lamp.position = new Vector3(5, 1.7f, 5);
+			var look = bob.AddComponent<HeadLookAtMovement>();
+			look.animationComponentOfEntityWithHeadAttached = bob.GetComponent<Animation>();
+			look.head = head;
+			look.character = bob.transform;
+			look.objectToLookAt = door;
+			var setter = bob.AddComponent<HeadLookSetter>();
+			setter.HeadLookComponent = look;
+			setter.target = lamp;
+			setter.resetOnDisable = true;
+			bob.SetActive(true);
+			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.PlayAnimationIdle, 12));
+
+			StartGame(10);
+			Assert.True(Vector3.Angle(head.forward, lamp.position - head.position) < 1f, "looks at the setter's target");
+			setter.enabled = false;
+			RunFrames(10);
+			Assert.True(Vector3.Angle(head.forward, door.position - head.position) < 1f, "the setter, disabled, gives the old target back");
 		}
 	}
 }
