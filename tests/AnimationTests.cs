@@ -164,6 +164,28 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		[UnitTest]
+		public void TestASceneChangeForgetsOwnIdlesButKeepsLastingFrameListeners()
+		{
+			GameObject hero = Character(14, "idle", "sit", "stand", "wave");
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SetIdleAnimation, new SetIntActionData("sit", 14)),
+				Action(MynosActionType.SetDefaultIdleAnimation, "stand"),
+				Action(MynosActionType.SetAnimationFrameReachedListener, new EntityIntBoolBoolStringData { EntityID = 14, Integer = 6, SecondBool = true, String = "wave" }),
+				Action(MynosActionType.ChangeScene, "Hall"));
+			AddTrigger("Hall/Enter.xml", MynosEventType.EnteredSceneFirstTime,
+				Action(MynosActionType.PlayAnimation, new AnimationData { EntityId = 14, AnimationName = "wave", Loop = true }));
+			AddSceneList("Hall", "Hall");
+
+			StartGame(20);
+			Assert.Equal("Hall", Application.loadedLevelName);
+			Assert.True(Playing(hero, "wave"));
+			Assert.Equal(6, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringFrame.ToString()));
+			Game.EventManager.QueueEvent(MynosActionType.PlayAnimationIdle, 14);
+			RunFrames(1);
+			Assert.True(Playing(hero, "idle"), "neither the entity's own idle nor the default one of the last scene");
+		}
+
+		[UnitTest]
 		public void TestPauseFreezesAndResumesAnimations()
 		{
 			GameObject hero = Character(4, "wave:2");

@@ -1145,7 +1145,7 @@ public class LipSyncSystem : MynosSystem
         // only compute stuff if the entity has a lip sync component
         if (Game.EntitySystem.GetMynosComponent<LipSyncComponent>(data.EntityId) == null)
         {
-            Game.LogSystem.Warn("Character " + Game.EntitySystem.GetEntity(data.EntityId).name + " has no lip sync component");
+            Game.LogSystem.Warn("Character " + data.EntityId + " has no lip sync component");
             return;
         }
         LipSyncComponent lsComp = Game.EntitySystem.GetMynosComponent<LipSyncComponent>(data.EntityId);
