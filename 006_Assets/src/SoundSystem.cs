@@ -139,7 +139,7 @@ public class SoundSystem : MynosSystem
 
         foreach (KeyValuePair<int, SoundSourceData> soundSourceData in this.playingSoundsData)
         {
-            if (soundSourceData.Value.AudioSource != null && !soundSourceData.Value.AudioSource.isPlaying)
+            if (soundSourceData.Value.AudioSource != null && !soundSourceData.Value.AudioSource.isPlaying && !Game.Pause)
             {
                 if (!soundSourceData.Value.AudioSource.loop
                     || soundSourceData.Value.CurrentVolume <= 1e-06f)
@@ -509,6 +509,10 @@ public class SoundSystem : MynosSystem
             return; // if no audioClip is found, nothing to do here 
         }
 
+        soundSourceData.AudioSource.clip = clip;
+        soundSourceData.AudioSource.loop = loop;
+        soundSourceData.AudioSource.volume = this.calculateVolume(soundSourceData.SoundType, soundSourceData.ScriptedVolume);
+
         if (fadeTime > 0.0f)
         {
             StartCoroutine(FadeSound(soundSourceData, fadeTime, false));
@@ -517,10 +521,6 @@ public class SoundSystem : MynosSystem
                 StartCoroutine(FadeSoundDelayed(soundSourceData, clip.length, fadeTime));
             }
         }
-
-        soundSourceData.AudioSource.clip = clip;
-        soundSourceData.AudioSource.loop = loop;
-        soundSourceData.AudioSource.volume = this.calculateVolume(soundSourceData.SoundType, soundSourceData.ScriptedVolume);
 
         soundSourceData.DontStopOnSceneChange = alive;
         if (alive)
@@ -574,15 +574,16 @@ public class SoundSystem : MynosSystem
 
     private IEnumerator FadeSoundDelayed(SoundSourceData sourceData, float sourceLength, float fadeTime)
     {
-        while (fadeTime > 0.0f)
+        sourceLength -= fadeTime;
+        while (sourceLength > 0.0f)
         {
             if (!Game.Pause)
             {
-                fadeTime -= Time.deltaTime;
+                sourceLength -= Time.deltaTime;
             }
             yield return 0;
         }
-        FadeSound(sourceData, fadeTime, true);
+        StartCoroutine(FadeSound(sourceData, fadeTime, true));
     }
 
     private IEnumerator FadeSound(SoundSourceData sourceData, float fadeTime, bool fadingOut)

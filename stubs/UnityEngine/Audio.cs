@@ -17,13 +17,21 @@ namespace UnityEngine
     {
         bool playing, paused;
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
+        float volumeValue = 1f;
+        public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
         public float pitch { get; private set; } = 1f;
         public bool loop { get; set; }
         public float time { get; set; }
         public bool isPlaying { get { return playing && !paused; } }
 
-        public void Play() { if (clip == null) return; playing = true; paused = false; time = 0f; }
+        // Play on a paused source goes on where it was paused, as UnPause does; a disabled source does not play.
+        public void Play()
+        {
+            if (!isEnabledInScene) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            if (clip == null) return;
+            if (!paused) time = 0f;
+            playing = true; paused = false;
+        }
         public void Stop() { playing = paused = false; time = 0f; }
         public void Pause() { paused = playing; }
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { System.Array.Clear(samples, 0, samples.Length); }

@@ -106,12 +106,13 @@ namespace UnityEngine
     // Plays for its duration (from the asset, see Resources; 1 s by default) in game time.
     public sealed class MovieTexture : Texture
     {
-        float startedAt = -1f;
+        float startedAt = -1f, pausedAt = -1f;
         internal float duration = 1f;
         public bool isPlaying { get { return startedAt >= 0 && Time.time - startedAt < duration; } }
-        public void Play() { if (!isPlaying) startedAt = Time.time; }
-        public void Stop() { startedAt = -1f; }
-        public void Pause() { startedAt = -1f; }
+        // Play after Pause goes on where the movie was paused.
+        public void Play() { if (!isPlaying) startedAt = Time.time - System.Math.Max(pausedAt, 0f); pausedAt = -1f; }
+        public void Stop() { startedAt = pausedAt = -1f; }
+        public void Pause() { if (isPlaying) { pausedAt = Time.time - startedAt; startedAt = -1f; } }
     }
 
     public sealed class Shader : Object

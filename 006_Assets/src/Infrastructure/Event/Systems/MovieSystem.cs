@@ -47,20 +47,14 @@ public class MovieSystem : MynosSystem
     public override void UpdateSystem(float dt)
     {
         base.UpdateSystem(dt);
-        if (movieTexture != null && !movieTexture.isPlaying)
+        if (movieTexture != null && !movieTexture.isPlaying && !paused)
         {
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
-                new SetIntActionData(
-                    ReservedVariable.TriggeringMovieEntity + "", -1));
-
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString,
-                new SetStringActionData(ReservedVariable.TriggeringMovieName + "", movieTexture.name));
-            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
+            Game.EventManager.FireImmediately(new Zallelia.Mynos.MynosEvent(Zallelia.Mynos.MynosActionType.StopMovie));
         }
 
         foreach (MovieData currentMovie in playingEntities.Values)
         {
-            if (!currentMovie.Movie.isPlaying)
+            if (!currentMovie.Movie.isPlaying && !currentMovie.Paused)
             {
                 removables.Add(currentMovie.PlayingEntityID);
                 Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
@@ -202,6 +196,10 @@ public class MovieSystem : MynosSystem
             return;
         }
 
+        if (playingEntities.ContainsKey(data.Int))
+        {
+            playingEntities[data.Int].Paused = data.Bool;
+        }
         if (data.Bool)
         {
             movie.Pause();
@@ -292,5 +290,6 @@ public class MovieSystem : MynosSystem
         public string Name { get; set; }
         public int PlayingEntityID { get; set; }
         public MovieTexture Movie { get; set; }
+        public bool Paused { get; set; }
     }
 }

@@ -29,7 +29,7 @@ public class VideoSync : MonoBehaviour
             if (toSetSource.isPlaying)
             {
                 source2Ready = true;
-                playingSource.enabled = false;
+                toSetSource.enabled = false;
             }
 
             if (source1Ready && source2Ready)
