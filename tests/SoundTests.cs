@@ -225,11 +225,12 @@ namespace Zallelia.Mynos.Tests
 				Action(MynosActionType.PauseMovie),
 				Action(MynosActionType.StopMovieAtEntity, 6));
 
-			StartGame(3);
+			StartGame(40);
 			Assert.Equal(2, Count("Event MovieStarted"));
+			Assert.Equal(0, Count("Event MovieStopped"));
 			Assert.True(EngineHost.Drawn.Any(d => d.Texture is MovieTexture && d.Rect.width > Screen.width), string.Join(",", EngineHost.Drawn));
 			Assert.Equal("tv", Game.VariableSystem.GetStringValue(ReservedVariable.TriggeringMovieName.ToString()));
-			RunFrames(60);
+			RunFrames(23);
 			Assert.Equal(1, Count("Event MovieStopped"));
 			Assert.Equal(6, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringMovieEntity.ToString()));
 			RunFrames(45);
@@ -287,9 +288,10 @@ namespace Zallelia.Mynos.Tests
 		{
 			AddTrigger("Pause.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.Play2DSound, Sound("theme", MynosSoundType.Music, false)),
+				Action(MynosActionType.Wait, 0.5f),
 				Action(MynosActionType.PauseGame, true));
 
-			StartGame(10);
+			StartGame(30);
 			Assert.False(Source("theme").isPlaying);
 			float time = Source("theme").time;
 			Game.EventManager.QueueEvent(MynosActionType.PauseGame, false);
