@@ -1836,6 +1836,8 @@ public class MenuMediator : MenuComponent
 		try
 		{
 			string[] files = Directory.GetFiles(SavegameSystem.PathToSavegames, "*.png", SearchOption.AllDirectories);
+			// oldest first, as Windows lists them (the newest is quick-loaded and shown first)
+			Array.Sort(files);
 			
 			foreach(string file in files)
 			{
