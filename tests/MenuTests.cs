@@ -156,9 +156,15 @@ namespace Zallelia.Mynos.Tests
 			return item != null && item.Rect.y >= 0 && item.Rect.y + item.Rect.height <= Screen.height;
 		}
 
+		/// <summary>The middle of a drawn item, as a mouse position (from the bottom left).</summary>
+		private static Vector3 Middle(DrawnItem item)
+		{
+			return new Vector3(item.Rect.x + item.Rect.width / 2, Screen.height - item.Rect.y - item.Rect.height / 2, 0);
+		}
+
 		private void MouseTo(DrawnItem item)
 		{
-			Input.SetMousePosition(new Vector3(item.Rect.x + item.Rect.width / 2, Screen.height - item.Rect.y - item.Rect.height / 2, 0));
+			Input.SetMousePosition(Middle(item));
 			RunFrames(1);
 		}
 
@@ -178,7 +184,14 @@ namespace Zallelia.Mynos.Tests
 
 		private void Click(DrawnItem item, int frames)
 		{
-			MouseTo(item);
+			ClickAt(Middle(item), frames);
+		}
+
+		/// <summary>A click with the left button at the given screen point (from the bottom left).</summary>
+		private void ClickAt(Vector3 point, int frames)
+		{
+			Input.SetMousePosition(point);
+			RunFrames(1);
 			Input.SetMouseButton(0, true);
 			RunFrames(1);
 			Input.SetMouseButton(0, false);
@@ -426,6 +439,178 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(Shown("new"));
 			Click("Save Load_Arrow_Left_Inactive", 70);
 			Assert.True(Shown("new"));
+		}
+	
+		private static GuiButton Button(string name, float x, float y, float depth, int[] clicks)
+		{
+			GameObject button = AlcatrazGuiCreator.CreateButton(x, y, depth, false, false, false, 4, 1, 10, 24, 1200, 0, 0, name,
+				Art(name), Art(name + " hover"), Art(name + " active"));
+			button.GetComponent<GuiButton>().SetOnClickAction(() => clicks[0]++);
+			return button.GetComponent<GuiButton>();
+		}
+
+		[UnitTest]
+		public void TestButtonStatesAndTheirObservers()
+		{
+			StartGame(1);
+			int[] clicks = { 0 }, rightClicks = { 0 };
+			GuiButton button = Button("Go", 10, 10, 5, clicks);
+			button.lockedTexture = Art("Go locked");
+			button.reactsToRightClick = true;
+			button.SetOnRightClickAction(() => rightClicks[0]++);
+			GameObject label = button.transform.Find("ButttonText").gameObject;
+			Font plain = label.guiText.font = new Font(), hover = new Font(), active = new Font(), locked = new Font();
+			ChangeTextColorOnHover fonts = label.AddComponent<ChangeTextColorOnHover>();
+			fonts.hoverFont = hover;
+			fonts.activeFont = active;
+			Component lockFont = label.AddComponent(typeof(MenuMediator).Assembly.GetType("ChangeTextColorOnLock"));
+			lockFont.GetType().GetField("LockFont").SetValue(lockFont, locked);
+			label.AddComponent<MoveGuiHelperOnHover>();
+			MoveGameObjectOnHover mover = new GameObject("Arrow").AddComponent<MoveGameObjectOnHover>();
+			mover.buttonBeloningTo = button;
+			RunFrames(2);
+			Assert.True(Shown("Go"));
+
+			MouseTo(Drawn("Go"));
+			Assert.True(Shown("Go hover"));
+			Assert.Equal(hover, label.guiText.font);
+			Assert.Equal(20f, label.GetComponent<GuiTextHelper>().xPosInScreenPercent);
+			Assert.Equal(10f, mover.transform.localPosition.x);
+			Input.SetMouseButton(0, true);
+			RunFrames(1);
+			Assert.True(Shown("Go active"));
+			Assert.Equal(active, label.guiText.font);
+			Assert.Equal(15f, label.GetComponent<GuiTextHelper>().xPosInScreenPercent);
+			Assert.Equal(0, clicks[0]);
+			Input.SetMouseButton(0, false);
+			RunFrames(1);
+			Assert.Equal(1, clicks[0]);
+			Input.SetMouseButton(1, true);
+			RunFrames(1);
+			Assert.Equal(1, rightClicks[0]);
+
+			button.IsLocked = true;
+			Click("Go hover");
+			Assert.True(Shown("Go locked"));
+			Assert.Equal(locked, label.guiText.font);
+			Assert.Equal(1, clicks[0]);
+			button.IsLocked = false;
+			RunFrames(1);
+			Assert.Equal(plain, label.guiText.font);
+		}
+
+		[UnitTest]
+		public void TestAClickReachesTheTopmostOfOverlappingButtons()
+		{
+			StartGame(1);
+			int[] low = { 0 }, high = { 0 };
+			Button("Low", 10, 10, 5, low).depthSensitive = true;
+			Button("High", 4, 2, 6, high).depthSensitive = true;
+			RunFrames(2);
+			ClickAt(new Vector3(300, 120, 0), 2);
+			Assert.Equal("0 1", low[0] + " " + high[0]);
+			Click("Low");
+			Assert.Equal("1 1", low[0] + " " + high[0]);
+		}
+	
+		[UnitTest]
+		public void TestComboBoxPagesItsList()
+		{
+			StartGame(1);
+			string[] options = { "a1", "a2", "a3", "a4", "a5", "a6", "a7", "a8" };
+			Texture item = Art("item");
+			GuiComboBox combo = AlcatrazGuiCreator.CreateComboBox(10, 80, 5, false, false, false, 4, 1, 6, null, 1, 6, 1, null,
+				item, item, item, null, options, 24, Art("open"), Art("open"), Art("open")).GetComponent<GuiComboBox>();
+			combo.nextButtonTexture = combo.nextButtonTextureHover = combo.nextButtonTextureActive = Art("next");
+			combo.previousButtonTexture = combo.previousButtonTextureHover = combo.previousButtonTextureActive = Art("previous");
+			int[] chosen = { 0 };
+			combo.SetItemClickAction(() => chosen[0]++);
+			RunFrames(2);
+			Click("open");
+			Assert.Equal("a1 a2 a3 a4", string.Join(" ", Texts()));
+			Click("next");
+			Assert.Equal("a3 a4 a5", string.Join(" ", Texts()));
+			Assert.True(Shown("previous") && Shown("next"));
+			Input.SetAxis("Mouse ScrollWheel", -1);
+			RunFrames(1);
+			Input.SetAxis("Mouse ScrollWheel", 0);
+			Assert.Equal("a4 a5 a6", string.Join(" ", Texts()));
+			ClickText("a5");
+			Assert.Equal("a5", combo.GetOption());
+			Assert.Equal(4, combo.ChosenOptionIndex);
+			Assert.Equal(1, chosen[0]);
+			Assert.Equal("a5", string.Join(" ", Texts()));
+			Click("open");
+			ClickAt(new Vector3(1800, 1000, 0), 2);
+			Assert.Equal("a5", string.Join(" ", Texts()));
+		}
+
+		[UnitTest]
+		public void TestSliderClicksAndItsValueText()
+		{
+			StartGame(1);
+			GuiSlider slider = new GameObject("Volume").AddComponent<GuiSlider>();
+			slider.xPosAbsolute = slider.xPosConstantToHeight = true;
+			slider.xPosInScreenPercent = slider.yPosInScreenPercent = slider.widthInScreenPercent = 50;
+			slider.heightInScreenPercent = 4;
+			slider.borderWidth = 5;
+			slider.leftBorderTexture = Art("left");
+			slider.rightBorderTexture = Art("right");
+			slider.centerTexture = Art("bar");
+			slider.sliderPointTexture = slider.sliderPointHoverTexture = Art("knob");
+			new GameObject("Value").AddComponent<SliderValueText>().sliderToGetValueFrom = slider;
+			int[] released = { 0 };
+			slider.SetOnReleaseAction(() => released[0]++);
+			RunFrames(2);
+			Assert.True(Texts().Contains("  50"));
+			DrawnItem bar = Drawn("bar");
+			ClickAt(new Vector3(bar.Rect.x + bar.Rect.width / 4, Middle(bar).y, 0), 1);
+			Assert.True(Texts().Contains("  25"));
+			Click("right");
+			Assert.True(Texts().Contains("100"));
+			Assert.Equal(2, released[0]);
+		}
+
+		[UnitTest]
+		public void TestTextIsPlacedLocalisedWrappedAndFollowsTheLanguage()
+		{
+			File.WriteAllText(Path.Combine(Application.dataPath, "GameData/Language/german.csv"),
+				"Number;Id;Sources;SpecialChars;Message;SoundFile;SoundFilePath;Translation;Character\n1;1;Welcome;;Welcome to Mynos.;;;Willkommen bei Mynos, dem Spiel der Spiele.;\n");
+			StartGame(1);
+			Screen.SetResolution(1920, 1200, true, 60);
+			GameObject text = AlcatrazGuiCreator.CreateText(10, 50, 5, false, false, false, 24, 1200, "");
+			text.AddComponent<TextComponent>().Id = 1;
+			text.GetComponent<GuiTextHelper>().maxAreaWidth = 10;
+			AlcatrazGuiCreator.CreateTexture(10, 20, 5, false, false, true, 2, 1, 10, Art("Picture"));
+			RunFrames(2);
+			Assert.Equal("Welcome to Mynos.", text.guiText.text);
+			Assert.Equal(21, text.guiText.fontSize);
+			Assert.Equal("(x:108.00, y:876.00, width:216.00, height:108.00)", Drawn("Picture").Rect.ToString());
+			Game.EventManager.QueueEvent(MynosActionType.SetLanguage, "german");
+			RunFrames(2);
+			Assert.Equal("Willkommen bei \nMynos, dem Spiel \nder Spiele.", text.guiText.text);
+		}
+
+		[UnitTest]
+		public void TestInfoBoxSlidesWithItsVariable()
+		{
+			StartGame(1);
+			GameObject box = AlcatrazGuiCreator.CreateTexture(30, 70, 5, false, false, false, 4, 1, 20, Art("Info"));
+			box.AddComponent<GuiInfoBox>().FadeInFromEdgeY = GuiElementAlignmentY.top;
+			box.AddComponent<MoveInOutHelper>().startsAtFadePosition = true;
+			Button("Hide", 32, 72, 6, new int[1]).transform.parent = box.transform;
+			RunFrames(2);
+			Assert.False(Shown("Info"));
+			Game.EventManager.QueueEvent(MynosActionType.SetBool, new SetBoolActionData("InfoBoxActive", true));
+			RunFrames(35);
+			Assert.True(Shown("Info") && Shown("Hide"));
+			int before = Log().Length;
+			Click("Hide", 35);
+			Assert.False(Shown("Info"), "the switch slides it out");
+			Assert.False(Log().Substring(before).Contains("LeftMouseClick"), "a click on the switch is not the game's");
+			Game.EventManager.QueueEvent(MynosActionType.SetBool, new SetBoolActionData("InfoBoxActive", false));
+			RunFrames(2);
+			Assert.Null(Drawn("Hide"));
 		}
 	}
 }

@@ -61,7 +61,7 @@ public abstract class GuiHelper : MonoBehaviour
     {
         float xPos = xPosInScreenPercent;
         float yPos = yPosInScreenPercent;
-        if (!xPosAbsolute)
+        if (!xPosAbsolute && !xPosConstantToHeight)
         {
             xPos *= viewPortWidth * 0.01f;
         }
