@@ -52,7 +52,7 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		/// <summary>The menu entity as the game's scene holds it.</summary>
-		private static GameObject BuildMenu()
+		private static void BuildMenu()
 		{
 			var menu = new GameObject("Menu");
 			menu.AddComponent<EntityComponent>().Id = MenuId;
@@ -84,8 +84,7 @@ namespace Zallelia.Mynos.Tests
 				slider.borderWidth = 1;
 				slider.depth = 10;
 				slider.leftBorderTexture = slider.rightBorderTexture = slider.centerTexture = Art("bar");
-				slider.sliderPointTexture = Art(sliders[i]);
-				slider.sliderPointHoverTexture = Art("knob hover");
+				slider.sliderPointTexture = slider.sliderPointHoverTexture = Art(sliders[i]);
 			}
 			Transform loadSave = Page(root, "Wall LoadSave", 1);
 			Buttons(loadSave, 85, "10 Back", "11 Save", "12 Load", "13 Delete");
@@ -100,7 +99,6 @@ namespace Zallelia.Mynos.Tests
 			{
 				Put(AlcatrazGuiCreator.CreateText(50, 60, 60, false, false, false, 24, 1200, text), root, text);
 			}
-			return menu;
 		}
 
 		/// <summary>No save games and no user settings of other tests.</summary>
@@ -127,6 +125,8 @@ namespace Zallelia.Mynos.Tests
 			}
 		}
 
+		/// <summary>The game's object first (its Start makes the event manager that the widgets' Start use), then the menu
+		/// entity, whose id the game's inspector names.</summary>
 		private void StartWithMenu(int frames)
 		{
 			StartGame(0);
@@ -225,7 +225,7 @@ namespace Zallelia.Mynos.Tests
 			AssertLogged("Event MenuShowing: Data=False");
 			AssertLogged("Action EnableUserInteraction: Data=null, Source=MenuMediator.ExitMenu");
 			AssertLogged("Action DeactivateEntity: Data=40, Source=MenuMediator.ExitMenu");
-			Assert.False(GameObject.Find("Menu") != null, "the menu entity is deactivated");
+			Assert.Null(GameObject.Find("Menu"));
 
 			Game.EventManager.QueueEvent(MynosActionType.ShowMenuOptions);
 			RunFrames(40);
