@@ -51,11 +51,6 @@ namespace Zallelia.Mynos.Tests
 				.Select(n => Option("Option " + n, Action(MynosActionType.LogMessage, n + " chosen"))).ToArray();
 		}
 
-		private static List<string> Texts()
-		{
-			return EngineHost.Drawn.Where(d => d.Kind == "GUIText").Select(d => d.Text).ToList();
-		}
-
 		private static List<string> Textures()
 		{
 			return EngineHost.Drawn.Where(d => d.Kind == "GUITexture").Select(d => d.Texture.name).ToList();
@@ -64,12 +59,7 @@ namespace Zallelia.Mynos.Tests
 		/// <summary>Clicks a drawn item at the given fraction of its width and height (from its bottom left).</summary>
 		private void Click(DrawnItem item, float x, float y)
 		{
-			Input.SetMousePosition(new Vector3(item.Rect.x + item.Rect.width * x, Screen.height - item.Rect.y - item.Rect.height * (1 - y), 0));
-			RunFrames(1);
-			Input.SetMouseButton(0, true);
-			RunFrames(1);
-			Input.SetMouseButton(0, false);
-			RunFrames(2);
+			ClickAt(new Vector3(item.Rect.x + item.Rect.width * x, Screen.height - item.Rect.y - item.Rect.height * (1 - y), 0), 0, 2);
 		}
 
 		private void ClickText(string text)

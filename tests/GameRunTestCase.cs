@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SharpUnit;
 using UnityEngine;
 using Zallelia.Mynos.Triggers;
@@ -49,6 +50,43 @@ namespace Zallelia.Mynos.Tests
 		{
 			EngineHost.Reset();
 			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+		}
+
+		/// <summary>A scene object that is an entity of the game.</summary>
+		protected static GameObject Entity(string name, int id)
+		{
+			var entity = new GameObject(name);
+			entity.AddComponent<EntityComponent>().Id = id;
+			return entity;
+		}
+
+		/// <summary>A left (0), right (1) or middle (2) click at a screen point, then the frames that follow it.</summary>
+		protected void ClickAt(Vector3 point, int button, int frames)
+		{
+			Input.SetMousePosition(point);
+			RunFrames(1);
+			Input.SetMouseButton(button, true);
+			RunFrames(1);
+			Input.SetMouseButton(button, false);
+			RunFrames(frames);
+		}
+
+		/// <summary>The GUI texts on the stand-in's screen.</summary>
+		protected static List<string> Texts()
+		{
+			return EngineHost.Drawn.Where(d => d.Kind == "GUIText").Select(d => d.Text).ToList();
+		}
+
+		/// <summary>How often the text stands in the log.</summary>
+		protected static int Count(string text)
+		{
+			string log = Log();
+			int count = 0;
+			for (int at = log.IndexOf(text); at >= 0; at = log.IndexOf(text, at + 1))
+			{
+				count++;
+			}
+			return count;
 		}
 
 		protected static void Near(float expected, float actual, float tolerance = 0.001f)

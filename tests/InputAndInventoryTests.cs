@@ -28,12 +28,7 @@ namespace Zallelia.Mynos.Tests
 
 		private void Click(int button, Vector3 at)
 		{
-			Input.SetMousePosition(at);
-			RunFrames(1);
-			Input.SetMouseButton(button, true);
-			RunFrames(1);
-			Input.SetMouseButton(button, false);
-			RunFrames(20);
+			ClickAt(at, button, 20);
 		}
 
 		private void Send(MynosActionType type, object data = null)

@@ -184,25 +184,10 @@ namespace Zallelia.Mynos.Tests
 
 		private void Click(DrawnItem item, int frames)
 		{
-			ClickAt(Middle(item), frames);
+			ClickAt(Middle(item), 0, frames);
 		}
 
 		/// <summary>A click with the left button at the given screen point (from the bottom left).</summary>
-		private void ClickAt(Vector3 point, int frames)
-		{
-			Input.SetMousePosition(point);
-			RunFrames(1);
-			Input.SetMouseButton(0, true);
-			RunFrames(1);
-			Input.SetMouseButton(0, false);
-			RunFrames(frames);
-		}
-
-		private static List<string> Texts()
-		{
-			return EngineHost.Drawn.Where(d => d.Kind == "GUIText").Select(d => d.Text).ToList();
-		}
-
 		private bool MenuOpen
 		{
 			get { return Game.VariableSystem.GetBoolValue(ReservedVariable.MenuOpen.ToString()); }
@@ -507,7 +492,7 @@ namespace Zallelia.Mynos.Tests
 			Button("Low", 10, 10, 5, low).depthSensitive = true;
 			Button("High", 4, 2, 6, high).depthSensitive = true;
 			RunFrames(2);
-			ClickAt(new Vector3(300, 120, 0), 2);
+			ClickAt(new Vector3(300, 120, 0), 0, 2);
 			Assert.Equal("0 1", low[0] + " " + high[0]);
 			Click("Low");
 			Assert.Equal("1 1", low[0] + " " + high[0]);
@@ -541,7 +526,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.Equal(1, chosen[0]);
 			Assert.Equal("a5", string.Join(" ", Texts()));
 			Click("open");
-			ClickAt(new Vector3(1800, 1000, 0), 2);
+			ClickAt(new Vector3(1800, 1000, 0), 0, 2);
 			Assert.Equal("a5", string.Join(" ", Texts()));
 		}
 
@@ -564,7 +549,7 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(2);
 			Assert.True(Texts().Contains("  50"));
 			DrawnItem bar = Drawn("bar");
-			ClickAt(new Vector3(bar.Rect.x + bar.Rect.width / 4, Middle(bar).y, 0), 1);
+			ClickAt(new Vector3(bar.Rect.x + bar.Rect.width / 4, Middle(bar).y, 0), 0, 1);
 			Assert.True(Texts().Contains("  25"));
 			Click("right");
 			Assert.True(Texts().Contains("100"));

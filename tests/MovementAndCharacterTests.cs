@@ -12,8 +12,7 @@ namespace Zallelia.Mynos.Tests
 		/// <summary>An entity of the scene, as Unity's scene would hold it.</summary>
 		private static GameObject Entity(string name, int id, Vector3 position)
 		{
-			var entity = new GameObject(name);
-			entity.AddComponent<EntityComponent>().Id = id;
+			GameObject entity = Entity(name, id);
 			entity.transform.position = position;
 			return entity;
 		}

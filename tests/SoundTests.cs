@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using SharpUnit;
 using UnityEngine;
 using Zallelia.Mynos.EventData;
@@ -22,18 +21,6 @@ namespace Zallelia.Mynos.Tests
 		{
 			GameObject sound = GameObject.Find("Audioclip: " + clip);
 			return sound == null ? null : sound.audio;
-		}
-
-		private static GameObject Entity(string name, int id)
-		{
-			var entity = new GameObject(name);
-			entity.AddComponent<EntityComponent>().Id = id;
-			return entity;
-		}
-
-		private static int Count(string text)
-		{
-			return Regex.Matches(Log(), Regex.Escape(text)).Count;
 		}
 
 		[UnitTest]

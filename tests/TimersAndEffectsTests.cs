@@ -15,24 +15,6 @@ namespace Zallelia.Mynos.Tests
 	/// </summary>
 	public class TimersAndEffectsTests : GameRunTestCase
 	{
-		private static int Count(string text)
-		{
-			string log = Log();
-			int count = 0;
-			for (int at = log.IndexOf(text); at >= 0; at = log.IndexOf(text, at + 1))
-			{
-				count++;
-			}
-			return count;
-		}
-
-		private static GameObject Entity(string name, int id)
-		{
-			var entity = new GameObject(name);
-			entity.AddComponent<EntityComponent>().Id = id;
-			return entity;
-		}
-
 		private static string[] Labels()
 		{
 			return EngineHost.Drawn.Where(d => d.Kind == "Label").Select(d => d.Text).ToArray();
