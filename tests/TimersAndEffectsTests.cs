@@ -76,6 +76,19 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		[UnitTest]
+		public void TestDecisionOfATriggerRunTwice()
+		{
+			AddTrigger("Timer.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.AddTimer, new TimerData { Name = "gate", DurationTime = 0.2f, Periodic = 1 }));
+			AddTrigger("Decide.xml", MynosEventType.TimerElapsed, Action(MynosActionType.MakeDecision, new SetIntActionData("Gate", 7)));
+
+			StartGame(15);
+
+			Assert.Equal(2, Count("Action MakeDecision"));
+			Assert.Equal("DecisionGate", Game.VariableSystem.GetStringValue(ReservedVariable.TriggeringDecision.ToString()));
+		}
+
+		[UnitTest]
 		public void TestObjectives()
 		{
 			File.WriteAllText(Path.Combine(Application.dataPath, "Resources/Objectives/OpenDoor.prefab"), "EntityComponent Id=21\nObjectiveComponent ParentId=20\n");
@@ -105,6 +118,21 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(2);
 			Assert.Equal(1, Game.GetComponent<ObjectiveSystem>().CurrentObjectives.Dictionary.Count);
 			Assert.False(Log().Contains("ERROR"));
+		}
+
+		[UnitTest]
+		public void TestObjectivesOfTheSaveAreLoaded()
+		{
+			AddTrigger("Objectives.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.AddObjective, "Objectives/FindKey"),
+				Action(MynosActionType.SaveGame, "goal"),
+				Action(MynosActionType.RemoveObjective, 20),
+				Action(MynosActionType.LoadGame, "goal"));
+
+			StartGame(8);
+
+			Assert.True(Game.GetComponent<ObjectiveSystem>().CurrentObjectives.ContainsKey(20), "the saved objective is back");
+			Assert.Equal("Objectives", Game.EntitySystem.GetEntity(20).transform.parent.name);
 		}
 
 		[UnitTest]
@@ -144,6 +172,17 @@ namespace Zallelia.Mynos.Tests
 			Game.EventManager.QueueEvent(MynosActionType.SetShakeTimer, new ShakeData { EntityId = 50, UseTimer = true, MinTime = 0.5f, MaxTime = 1f });
 			RunFrames(600);
 			Assert.True(Count("Action StartShaking") >= 3, "shaken at random intervals");
+		}
+
+		[UnitTest]
+		public void TestShakeTimerAfterAComponentWithoutOne()
+		{
+			Entity("Bell", 50).AddComponent<ShakeComponent>().UseTimer = false;
+			Entity("Chime", 51).AddComponent<ShakeComponent>();
+
+			// the system's first interval is 4 to 16 s
+			StartGame(500);
+			Assert.True(Count("Action StartShaking") >= 1, "the chime's timer shakes it");
 		}
 
 		[UnitTest]

@@ -83,5 +83,11 @@ namespace Zallelia.Mynos.Systems.Savegames
         /// </summary>
         /// <value>Filled inventorys</value>
         public AlcatrazDictionary<int, List<string>> Inventorys { get; set; }
+
+        /// <summary>
+        /// Gets or sets the objectives.
+        /// </summary>
+        /// <value>The objectives that are active.</value>
+        public SerializableDictionary<int, global::ObjectiveSystem.ObjectiveData> CurrentObjectives { get; set; }
     }
 }

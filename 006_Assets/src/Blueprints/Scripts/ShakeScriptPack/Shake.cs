@@ -70,7 +70,7 @@ public class ShakeSystem : MynosSystem
             }
             else
             {
-                break;
+                continue;
             }
         }
 

@@ -183,7 +183,8 @@ public class SavegameSystem : MynosSystem
                 VariableTable           = Game.VariableSystem.VariableTable,
                 Timers                  = timerSystem.Timers,
                 PausedTimers            = timerSystem.PausedTimers,
-                Inventorys              = inventorySystem.Inventorys
+                Inventorys              = inventorySystem.Inventorys,
+                CurrentObjectives       = Game.SystemManager.GetSystem<ObjectiveSystem>().CurrentObjectives
             };
 
             // check if savegame dir exists (and create it if not)
@@ -287,6 +288,7 @@ public class SavegameSystem : MynosSystem
             timerSystem.Timers = savegame.Timers;
             timerSystem.PausedTimers = savegame.PausedTimers;
             inventorySystem.Inventorys = savegame.Inventorys;
+            Game.SystemManager.GetSystem<ObjectiveSystem>().CurrentObjectives = savegame.CurrentObjectives;
 
             Game.EventManager.QueueEvent(MynosEventType.SavegameLoaded, savegameName, "SavegameSystem.LoadGame");
 

@@ -24,8 +24,7 @@ public class DecisionSystem : MynosSystem
     private void OnMakeDecision(MynosEvent e)
     {
         SetIntActionData data = (SetIntActionData)e.EventData;
-        data.VariableName = string.Format("{0}{1}", DecisionVariablePrefix, data.VariableName);
-        Game.EventManager.QueueEvent(MynosActionType.SetInt, data);
+        Game.EventManager.QueueEvent(MynosActionType.SetInt, new SetIntActionData(string.Format("{0}{1}", DecisionVariablePrefix, data.VariableName), data.VariableValue));
     }
 
     private void OnIntVariableValueChanged(MynosEvent e)
