@@ -10,14 +10,14 @@ namespace Zallelia.Mynos.Tests
 	/// <summary>Mouse, keys, cursor, hotspots, local items, snoop keys and the inventory, on scene objects built as a scene holds them.</summary>
 	public class InputAndInventoryTests : GameRunTestCase
 	{
-		/// <summary>An entity 10 in front of the camera at x, with a box collider, its text (language id 2, "Door") and the given component.</summary>
+		/// <summary>An entity 10 in front of the camera at x, with a box collider, its text (language id 4, "Door") and the given component.</summary>
 		private static T Clickable<T>(int id, float x) where T : MynosComponent
 		{
 			var entity = new GameObject(typeof(T).Name + id);
 			entity.transform.position = new Vector3(x, 0, 10);
 			entity.AddComponent<EntityComponent>().Id = id;
 			entity.AddComponent<BoxCollider>();
-			entity.AddComponent<TextComponent>().Id = 2;
+			entity.AddComponent<TextComponent>().Id = 4;
 			return entity.AddComponent<T>();
 		}
 
@@ -52,7 +52,7 @@ namespace Zallelia.Mynos.Tests
 		/// <summary>The scene's texts in the language file; the game starts and loads the scene Hall, as a game's first trigger does.</summary>
 		private void StartInScene(int frames)
 		{
-			File.AppendAllText(Path.Combine(Application.dataPath, "GameData/Language/english.csv"), "2;2;;;Door;;;;\n3;3;;;Key;;;;\n");
+			File.AppendAllText(Path.Combine(Application.dataPath, "GameData/Language/english.csv"), "4;4;;;Door;;;;\n3;3;;;Key;;;;\n");
 			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.ChangeScene, "Hall"));
 			StartGame(frames);
 		}
@@ -428,6 +428,22 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(40);
 			AssertLogged("Action ShowInventory: Data=False, Source=InventoryMediator.OnClickOpenMenu");
 			AssertLogged("Action ShowMenu: Data=True, Source=InventoryMediator.OnClickOpenMenu");
+		}
+
+		[UnitTest]
+		public void TestLoadingIconAndInventoryArtOfTheData()
+		{
+			StartWithInventory();
+			Game.EventManager.QueueEvent(MynosActionType.ChangeScene, "Garden");
+			RunFrames(1);
+			string drawn = string.Join(" | ", EngineHost.Drawn);
+			Assert.True(drawn.Contains("Texture loading_animation_2 (x:1632.00, y:792.00, width:144.00"), drawn);
+
+			Input.SetMousePosition(new Vector3(1000, 300, 0));
+			Send(MynosActionType.AddItem, "map");
+			Send(MynosActionType.ShowInventory, true);
+			drawn = string.Join(" | ", EngineHost.Drawn);
+			Assert.True(drawn.Contains("GUITexture Default (x:0.00, y:972.00") && drawn.Contains("GUITexture INV-JOE_act_char1 ") && drawn.Contains("GUITexture INV-CHRISTINE_NONact_char1 "), drawn);
 		}
 
 		[UnitTest]

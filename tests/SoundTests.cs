@@ -268,6 +268,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(Log().Contains("text: Press any key"), "the pause holds the subtitles back");
 			RunFrames(20);
 			AssertLogged("duration: 1.5, id: 0, textid: 2, text: Press any key");
+			Assert.True(EngineHost.Drawn.Any(d => d.Text == "Press any key"), string.Join(",", EngineHost.Drawn));
 		}
 
 		[UnitTest]

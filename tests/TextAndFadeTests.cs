@@ -43,10 +43,10 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestShowTextAndShowTextById()
 		{
-			AddLanguageRow(2, "A wooden sign.");
+			AddLanguageRow(4, "A wooden sign.");
 			var sign = new GameObject("Sign");
 			sign.AddComponent<EntityComponent>().Id = 20;
-			sign.AddComponent<TextComponent>().Id = 2;
+			sign.AddComponent<TextComponent>().Id = 4;
 			AddTrigger("Texts.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.ShowText, new TextActionData { TextId = 1, Position = new Vector2F(960, 100), Duration = 1f, GuiSkin = "NoSuchSkin" }),
 				Action(MynosActionType.ShowTextById, new TextActionData { EntityId = 20, Position = new Vector2F(960, 500), Duration = 3f }));
@@ -70,7 +70,7 @@ namespace Zallelia.Mynos.Tests
 			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Settings"));
 			userSettings = Path.Combine(Application.persistentDataPath, "Settings/UserSettings.myn");
 			XmlPersistence.WriteXmlToFile(userSettings, settings, true);
-			AddLanguageRow(2, "Over Joe.");
+			AddLanguageRow(4, "Over Joe.");
 			AddLanguageRow(3, "Not shown.");
 			var joe = new GameObject("Joe");
 			joe.AddComponent<EntityComponent>().Id = 3;
@@ -82,7 +82,7 @@ namespace Zallelia.Mynos.Tests
 				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 3, Duration = 1f }),
 				Action(MynosActionType.DisplaySubtitles, true),
 				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 1, Duration = 1f }),
-				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 2, Duration = 5f, ShowAtEntityPosition = true }));
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 4, Duration = 5f, ShowAtEntityPosition = true }));
 			AddTrigger("Skip.xml", MynosEventType.GameStarted, Action(MynosActionType.Wait, 4f), Action(MynosActionType.SkipCutscene));
 
 			StartGame(10);
@@ -145,8 +145,8 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestFrozenHiddenAndClearedTexts()
 		{
-			AddLanguageRow(2, "Cleared.");
-			var cleared = new TextActionData { TextId = 2, Position = new Vector2F(960, 300), Duration = 5f };
+			AddLanguageRow(4, "Cleared.");
+			var cleared = new TextActionData { TextId = 4, Position = new Vector2F(960, 300), Duration = 5f };
 			AddTrigger("Texts.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.ShowText, new TextActionData { TextId = 1, Position = new Vector2F(960, 100), Duration = 1f }),
 				Action(MynosActionType.FreezeTextMessages),
@@ -190,13 +190,13 @@ namespace Zallelia.Mynos.Tests
 			var listed = new List<System.Type>(systems);
 			listed[listed.IndexOf(typeof(TextSystem))] = typeof(TextSystemOld);
 			MynosGameSystemLoader.WriteSystemToXML(listed);
-			AddLanguageRow(2, "Not shown.");
+			AddLanguageRow(4, "Not shown.");
 			AddLanguageRow(3, "Said here.");
 			Input.SetMousePosition(new Vector3(500, 600, 0));
 			AddTrigger("Texts.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.ShowText, new TextActionData { TextId = 1, Position = new Vector2F(100, 100), Duration = 1f }),
 				Action(MynosActionType.ShowCursorText, "Door"),
-				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { TextId = 2, Position = new Vector2F(300, 200), Duration = 0.5f }),
+				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { TextId = 4, Position = new Vector2F(300, 200), Duration = 0.5f }),
 				Action(MynosActionType.DisplaySubtitles, true),
 				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { TextId = 3, Position = new Vector2F(300, 200), Duration = 1f }));
 
