@@ -322,5 +322,16 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(20);
 			Assert.Null(sphere);
 		}
+
+		[UnitTest]
+		public void TestDebugSpheresKeepTheirColours()
+		{
+			StartGame(1);
+			MynosDebugObjects.GetDebugSphere(Vector3.zero, Color.red, 0.5f);
+			MynosDebugObjects.GetDebugSphere(Vector3.one, Color.blue, 0.5f);
+			Transform root = GameObject.Find("MynosDebugObjects").transform;
+			Assert.Equal(Color.red, root.GetChild(0).renderer.material.color);
+			Assert.Equal(Color.blue, root.GetChild(1).renderer.material.color);
+		}
 	}
 }

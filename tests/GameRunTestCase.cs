@@ -46,7 +46,7 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		/// <summary>A scene starts at time 0, with its own camera.</summary>
-		private static void NewScene()
+		protected static void NewScene()
 		{
 			EngineHost.Reset();
 			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";

@@ -172,6 +172,27 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		[UnitTest]
+		public void TestAutoSaveOfAnEarlierRunIsDeletedByTheNext()
+		{
+			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.StartNewGame));
+			Time.timeScale = 600f;
+			StartGame(40);
+			string earlier = PlayerPrefs.GetString("LastSavedAutoSaveName");
+			Assert.True(File.Exists(SaveFile(earlier)));
+			Game.EventManager.QueueEvent(MynosActionType.QuitGame);
+			RunFrames(1);
+
+			// the next run: the host starts anew on the same per-user folder
+			NewScene();
+			Application.persistentDataPath = Application.persistentDataPath;
+			Time.timeScale = 600f;
+			StartGame(40);
+
+			Assert.False(File.Exists(SaveFile(earlier)), "the earlier run's auto-save is deleted");
+			Assert.False(File.Exists(SavegameSystem.PathToSavegames + earlier + ".png"));
+		}
+
+		[UnitTest]
 		public void TestUserSettings()
 		{
 			// the settings a user saved in an earlier session

@@ -1,7 +1,8 @@
-// Part of a plain stand-in for the Unity engine: Application, Screen, PlayerPrefs (in memory), Debug (prints to the console).
+// Part of a plain stand-in for the Unity engine: Application, Screen, PlayerPrefs (kept in a file in the per-user folder), Debug (prints to the console).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -10,10 +11,10 @@ namespace UnityEngine
         static readonly List<string> levels = new List<string> { "" };   // build indexes: the start scene is 0
         static AsyncOperation loading;
 
-        // The game's data folder and the folder for user files: host-set.
+        // The game's data folder and the folder for user files: host-set (setting the latter reads the player prefs kept there).
         public static string dataPath { get; set; } = Environment.CurrentDirectory;
         static string persistent = Path.Combine(Path.GetTempPath(), "mynos-persistent");
-        public static string persistentDataPath { get { Directory.CreateDirectory(persistent); return persistent; } set { persistent = value; } }
+        public static string persistentDataPath { get { Directory.CreateDirectory(persistent); return persistent; } set { persistent = value; PlayerPrefs.Load(); } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string loadedLevelName { get; private set; } = "";
@@ -77,9 +78,19 @@ namespace UnityEngine
         internal static void Reset() { width = 1920; height = 1080; fullScreen = true; showCursor = true; }
     }
 
+    // Kept in memory; written to the per-user folder on quit (EngineHost), read from there at the host's start.
     public static class PlayerPrefs
     {
         internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static string file { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+        internal static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(values)); }
+        internal static void Load()
+        {
+            values.Clear();
+            if (File.Exists(file))
+                foreach (var v in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
+                    values[v.Key] = v.Value.ValueKind == JsonValueKind.Number ? v.Value.GetInt32() : (object)v.Value.GetString();
+        }
         public static int GetInt(string key) { return values.TryGetValue(key, out var v) && v is int i ? i : 0; }
         public static void SetInt(string key, int value) { values[key] = value; }
         public static string GetString(string key) { return values.TryGetValue(key, out var v) && v is string s ? s : ""; }

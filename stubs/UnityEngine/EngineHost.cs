@@ -11,7 +11,8 @@
 //                                  coordinates (pixels, origin top left).
 //   EngineHost.Exceptions          exceptions thrown by scripts' messages and coroutines (logged, the frame goes on).
 //   EngineHost.Reset()             forgets every object, time, input, player prefs, screen size, level, loaded assets and
-//                                  the drawn list (Application.dataPath and persistentDataPath stay).
+//                                  the drawn list (Application.dataPath and persistentDataPath stay; the prefs' file is
+//                                  not read again: setting persistentDataPath, the host's start, reads it).
 //   Other host-side calls: Input.SetMousePosition/SetMouseButton/SetKey/SetAxis, Screen.SetResolution(w, h, full, hz),
 //   Application.dataPath and .persistentDataPath (settable), Application.OpenedUrls, AnimationClip.length and
 //   AudioClip.length (settable).
@@ -20,7 +21,7 @@
 // One frame: the level load that LoadLevelAsync began completes (OnLevelWasLoaded(index)); Start for scripts not started;
 // FixedUpdate (per elapsed fixed step); trigger enter/exit; Update; due Invokes; coroutines; nav-mesh agents, animations
 // and audio advance; LateUpdate; OnRenderImage of the cameras' scripts; drawing (GUIText/GUITexture, OnGUI); WaitForEndOfFrame coroutines; due Destroy calls;
-// OnApplicationQuit after Quit. Awake and OnEnable run when a component is added to (or its object becomes) active.
+// OnApplicationQuit after Quit, then the player prefs are written. Awake and OnEnable run when a component is added to (or its object becomes) active.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -101,7 +102,7 @@ namespace UnityEngine
                 Drawn = (drawing = screen).AsReadOnly();
                 RunCoroutines(true);
                 foreach (var d in destroyQueue.ToArray()) { destroyQueue.Remove(d); d.DestroyNow(); }
-                if (QuitRequested && !quitSent) { quitSent = true; Send("OnApplicationQuit", null); }
+                if (QuitRequested && !quitSent) { quitSent = true; Send("OnApplicationQuit", null); PlayerPrefs.Save(); }
             }
             finally { inFrame = false; }
         }

@@ -41,7 +41,7 @@ namespace UnityEngine
         public bool hasPath { get; private set; }
         public bool pathPending { get { return false; } }
         public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
-        public Vector3 destination { get { return target; } set { target = value; hasPath = true; } }
+        public Vector3 destination { get { return target; } set { target = value; hasPath = true; stopped = false; } }
         Vector3 position { get { return updatePosition || !moving ? transform.position : simulated; } }
         public float remainingDistance { get { return hasPath ? Vector3.Distance(position, target) : 0f; } }
         public Vector3 desiredVelocity { get { return hasPath && !stopped ? (target - position).normalized * speed : Vector3.zero; } }

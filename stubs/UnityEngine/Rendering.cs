@@ -146,7 +146,7 @@ namespace UnityEngine
         Material[] materials = new Material[1];
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get { return materials[0]; } set { materials[0] = value; } }
-        // As in Unity, the first use of .material gives this renderer its own copy.
+        // As in Unity, the first read of .material gives this renderer its own copy; an assigned material is shared until then.
         bool ownMaterial;
         public Material material
         {
@@ -155,7 +155,7 @@ namespace UnityEngine
                 if (!ownMaterial && materials[0] != null) { materials[0] = materials[0].Copy(materials[0].name + " (Instance)"); ownMaterial = true; }
                 return materials[0];
             }
-            set { materials[0] = value; ownMaterial = true; }
+            set { materials[0] = value; ownMaterial = false; }
         }
         internal override Component CloneComponent() { var r = (Renderer)base.CloneComponent(); r.materials = (Material[])materials.Clone(); r.ownMaterial = false; return r; }
     }
