@@ -246,7 +246,6 @@ namespace Zallelia.Mynos.Tests
 			visualization.name = "Visualization";
 			visualization.transform.parent = onMesh.transform;
 			AnimatedSpriteComponent overlay = Sprite(7);
-			overlay.SpriteTexture.Add(new Texture2D(64, 32, TextureFormat.RGB24, false) { name = "sparkle_01" });
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(6, true, true)),
 				Action(MynosActionType.Wait, 1f),
@@ -266,10 +265,11 @@ namespace Zallelia.Mynos.Tests
 
 			Game.EventManager.QueueEvent(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(7, true, false));
 			RunFrames(2);
-			Assert.False(onMesh.gameObject.activeSelf, "showing a sprite hides the others");
+			Assert.True(onMesh.gameObject.activeSelf, "showing a sprite leaves the others running");
 			Assert.Equal("Texture sparkle_01 " + new Rect(100, 50, 32, 32), EngineHost.Drawn[0].ToString());
 			RunFrames(8);
 			Assert.Equal("sparkle_02", EngineHost.Drawn[0].Texture.name);
+			Assert.Equal("sparkle_01", material.mainTexture.name);
 			RunFrames(20);
 			Assert.False(EngineHost.Drawn.Any(d => d.Kind == "Texture"), "a sprite that doesn't loop ends");
 			Assert.Equal(7, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringEntity.ToString()));
@@ -331,7 +331,7 @@ namespace Zallelia.Mynos.Tests
 		{
 			string file = Path.Combine(Path.GetTempPath(), "line_viseme");
 			VisemeXML.ClearXmlDoc();
-			VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 0.2, "E"), new Viseme(0.2, 0.4, "E"), new Viseme(0.4, 0.41, "L"), new Viseme(0.41, 0.8, "O") }, 50);
+			VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 0.02, "M"), new Viseme(0.02, 0.2, "E"), new Viseme(0.2, 0.4, "E"), new Viseme(0.4, 0.41, "L"), new Viseme(0.41, 0.8, "O"), new Viseme(0.8, 0.82, "M") }, 50);
 			var document = new XmlDocument();
 			document.Load(file + ".xml");
 

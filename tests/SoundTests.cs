@@ -305,5 +305,23 @@ namespace Zallelia.Mynos.Tests
 			AssertLogged("Event SpeakTextStopped: Data=Int: 3, Bool: True");
 			Assert.True(Game.VariableSystem.GetBoolValue("spoken"), "a speech without its voice lasts as long as its text");
 		}
+
+		[UnitTest]
+		public void TestFirstVisitSoundAndTextStay()
+		{
+			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.ChangeScene, "Hall"));
+			AddTrigger("Hall/Enter.xml", MynosEventType.EnteredSceneFirstTime,
+				Action(MynosActionType.Play2DSound, Sound("door", MynosSoundType.Effect, true)),
+				Action(MynosActionType.ShowText, new TextActionData { TextId = 1, Position = new Vector2F(960, 100), Duration = 3f }),
+				Action(MynosActionType.Wait, 2f),
+				Action(MynosActionType.StopSound, "door"));
+			AddSceneList("Hall", "Hall");
+
+			StartGame(40);
+			Assert.True(Source("door").isPlaying);
+			Assert.True(EngineHost.Drawn.Any(d => d.Text == "Welcome to Mynos."), "the first visit's text stays");
+			RunFrames(40);
+			Assert.False(Source("door").isPlaying, "the first visit's sound is the sound system's");
+		}
 	}
 }

@@ -120,13 +120,12 @@ namespace Zallelia.Mynos.Systems.LipSync
 
         public static XmlDocument CleanXML(XmlDocument xmlDoc, double filterValue)
         {
-            var root = xmlDoc.FirstChild.FirstChild;
-
             var copyDoc = new XmlDocument();
             XmlNode newRoot = copyDoc.CreateElement(ROOTNODE_NAME);
             copyDoc.AppendChild(newRoot);
 
             xmlDoc = DeleteShortVisemes(xmlDoc, filterValue);
+            var root = xmlDoc.FirstChild.FirstChild;
             while (root != null)
             {
                 string savedStartPointTimeStamp = root.Attributes[ATTRIBUTE_STARTINGPOINT_NAME].InnerText;
@@ -195,7 +194,7 @@ namespace Zallelia.Mynos.Systems.LipSync
 
             XmlNode lastNode = documentRoot.LastChild;
             if (lastNode != null &&
-                (System.Convert.ToDouble(lastNode.Attributes[ATTRIBUTE_DURATION_NAME].InnerText.Replace('.', ',')) < (minDuration / 1000.0)))
+                (System.Convert.ToDouble(GetVisemeDurationFromNode(lastNode)) < (minDuration / 1000.0)))
             {
                 documentRoot.RemoveChild(lastNode);
             }

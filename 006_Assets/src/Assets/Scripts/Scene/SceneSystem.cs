@@ -229,15 +229,15 @@ public class SceneSystem : MynosSystem
 
         if (!isLoadingSavegame && Game != null)
         {
-            if (!sceneVisited)
-            {
-                Game.EventManager.QueueEvent(new MynosEvent(MynosEventType.EnteredSceneFirstTime, scene));
-            }
-            
             // Fires Alcatraz events
             MynosEvent load = new MynosEvent(MynosEventType.SceneChanged, scene);
             load.EventSource = "SceneSystem.OnLevelWasLoaded (normal)";
             Game.EventManager.QueueEvent(load);
+            
+            if (!sceneVisited)
+            {
+                Game.EventManager.QueueEvent(new MynosEvent(MynosEventType.EnteredSceneFirstTime, scene));
+            }
         }
         
         // Break inventory/scene change deadlock, probably cause by frame update clash

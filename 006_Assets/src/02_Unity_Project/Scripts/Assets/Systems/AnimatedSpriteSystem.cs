@@ -98,16 +98,16 @@ internal class AnimatedSpriteSystem : MynosSystem {
     /// <param name="position">The sprite's position</param>
     /// <param name="scale">The sprite's scale</param>
     public void DrawSprite2D(AnimatedSpriteComponent spriteComponent, Vector2 position, Vector2 scale) {
-        Vector2 tileSize = new Vector2(spriteComponent.SpriteTexture[0].width / spriteComponent.TileCount.x, spriteComponent.SpriteTexture[0].height / spriteComponent.TileCount.y);
         int tilesPerTexture = (int)(spriteComponent.TileCount.x * spriteComponent.TileCount.y);
         int currentTextureIndex = spriteComponent.CurrentFrame / tilesPerTexture;
-        Rect destination = new Rect(position.x, position.y, tileSize.x * scale.x, tileSize.y * scale.y);
         Rect source = new Rect(
             spriteComponent.CurrentFrame % spriteComponent.TileCount.x / spriteComponent.TileCount.x,
             (1f - 1 / (float)spriteComponent.TileCount.y) - (int)(spriteComponent.CurrentFrame / spriteComponent.TileCount.x % spriteComponent.TileCount.y) / (float)spriteComponent.TileCount.y,
             1f / (float)spriteComponent.TileCount.x, 1f / (float)spriteComponent.TileCount.y
         );
         if (LoadTextureIfNeed(spriteComponent, currentTextureIndex)) {
+            Vector2 tileSize = new Vector2(spriteComponent.SpriteTexture[0].width / spriteComponent.TileCount.x, spriteComponent.SpriteTexture[0].height / spriteComponent.TileCount.y);
+            Rect destination = new Rect(position.x, position.y, tileSize.x * scale.x, tileSize.y * scale.y);
             GUI.DrawTextureWithTexCoords(destination, spriteComponent.SpriteTexture[currentTextureIndex], source);
         } else {
             Debug.LogError("Can not load a texture for " + spriteComponent.name);
@@ -185,7 +185,6 @@ internal class AnimatedSpriteSystem : MynosSystem {
         GameObject spriteObject = Game.EntitySystem.GetEntity(evData.Int);
         if (spriteObject != null && spriteObject.GetComponent<AnimatedSpriteComponent>() != null) {
             AnimatedSpriteComponent spriteComponent = spriteObject.GetComponent<AnimatedSpriteComponent>();
-            OnSceneChange(e);
             spriteObject.GetComponent<AnimatedSpriteComponent>().CurrentFrame = 0;
             if (evData.FirstBool) {
                 if (visibleSprites.ContainsKey(evData.Int)) {
