@@ -240,14 +240,15 @@ namespace Zallelia.Mynos.Tests
 			end.transform.position = new Vector3(2, 0, 0);
 			var tentacle = new GameObject("Tip").AddComponent<TranslateTentacle>();
 			tentacle._translateX = true;
+			tentacle._duration = 2f;
 			tentacle._keys = new[] { middle.transform, end.transform };
-			tentacle._keyTime = new[] { 0.5f, 1f };
+			tentacle._keyTime = new[] { 1f, 2f };
 
-			StartGame(15);
+			StartGame(30);
 			Near(1f, tentacle.transform.position.x, 0.01f);
 
 			end.transform.position = new Vector3(4, 0, 0);
-			RunFrames(20);
+			RunFrames(31);
 			Near(4f, tentacle.transform.position.x);
 			Assert.False(tentacle.enabled);
 		}
@@ -358,11 +359,25 @@ namespace Zallelia.Mynos.Tests
 			GameObject image = GameObject.CreatePrimitive(PrimitiveType.Plane);
 			var fade = image.AddComponent<TransparentFade>();
 			fade.blendTimeInSec = 1f;
+			GameObject mist = GameObject.CreatePrimitive(PrimitiveType.Plane);
+			mist.AddComponent<TransparentFade>().blendTimeInSec = 1f;
 
 			StartGame(8);
 			Near(0.8f * Mathf.Sqrt(7f / 30f), Float(image, "_MasterTransparency"));
+			Near(0.8f * Mathf.Sqrt(7f / 30f), Float(mist, "_MasterTransparency"));
 			RunFrames(30);
 			Near(0.8f, Float(image, "_MasterTransparency"));
+		}
+
+		[UnitTest]
+		public void TestUpdateVolumeFollowsItsSlider()
+		{
+			StartGame(1);
+			GuiSlider slider = new GameObject("MusicVolumeSlider").AddComponent<GuiSlider>();
+			slider.gameObject.AddComponent<UpdateVolume>().volumenAction = "SetMusicVolume";
+			slider.sliderValue = 0.25f;
+			RunFrames(2);
+			Assert.Equal(0.25f, Game.GetComponent<SoundSystem>().MusicVolume);
 		}
 
 		[UnitTest]

@@ -63,7 +63,7 @@ public class TranslateTentacle : MonoBehaviour
 	
 	void Update ()
 	{	
-		_time += Time.deltaTime / _duration;
+		_time += Time.deltaTime;
 		if (_time >= _duration)
 		{
 			if (!_loop)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zallelia.Mynos;
 
 public class UpdateVolume : MonoBehaviour
 {
@@ -15,5 +16,11 @@ public class UpdateVolume : MonoBehaviour
 	}
 	
 	void Update () {
+		float value = GetComponent<GuiSlider>().sliderValue;
+		if (value != oldValue)
+		{
+			game.EventManager.QueueEvent((MynosActionType)System.Enum.Parse(typeof(MynosActionType), volumenAction), value);
+			oldValue = value;
+		}
 	}
 }

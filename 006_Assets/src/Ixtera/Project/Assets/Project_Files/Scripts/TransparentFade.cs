@@ -9,7 +9,7 @@ public class TransparentFade : MonoBehaviour
     public float transparencyEnd = 0.8f;
     public float blendTimeInSec = 3;
 
-    private static float blendedTime = 0f;
+    private float blendedTime = 0f;
 
     void Start()
     {
