@@ -195,26 +195,9 @@ namespace Zallelia.Mynos.Tests
 			Click(0, 2);
 			Click(0, 1);
 			Assert.True(Vector3.Distance(new Vector3(4, -0.5f, 12), joe.transform.position) < 0.1f, "a double click puts him there: " + joe.transform.position);
-		}
 
-		[UnitTest]
-		public void TestGroundClickAfterADoubleClickWalks()
-		{
-			GameObject door, point;
-			var joe = Scene(out door, out point);
-			var ground = new GameObject("Ground");
-			ground.AddComponent<BoxCollider>();
-			ground.transform.position = new Vector3(0, -1, 10);
-			ground.transform.localScale = new Vector3(40, 1, 40);
-			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.SetMainCharacter, 1));
-
-			StartGame(3);
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(4, -0.5f, 12)));
-			Click(0, 2);
-			Click(0, 1);
 			Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(-2, -0.5f, 6)));
 			Click(0, 60);
-
 			Assert.True(Vector3.Distance(new Vector3(-2, -0.5f, 6), joe.transform.position) < 1f, "walks on after a double click: " + joe.transform.position);
 		}
 
