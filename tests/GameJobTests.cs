@@ -74,6 +74,9 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestVariables()
 		{
+			var rolls = new StatementFor { VariableName = "roll", End = 40 };
+			rolls.Statements.Add(Block(Action(MynosActionType.SetRandomInt, new SetRandomIntActionData { VariableName = "coin", MinimumValue = 1, MaximumValue = 2 })));
+			AddTrigger("Coin.xml", MynosEventType.GameStarted, rolls);
 			AddTrigger("Variables.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.SetBool, new SetBoolActionData("open", false)),
 				Action(MynosActionType.ToggleBool, "open"),
@@ -96,6 +99,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.Equal("count", variables.GetStringValue("nameCopy"));
 			int dice = variables.GetIntValue("dice");
 			Assert.True(dice >= 1 && dice <= 6, "dice " + dice);
+			AssertLogged("Variable name: coin, value: 2"); // the maximum is one of the values
 			Assert.True(variables.GetBoolValue(ReservedVariable.AskedVariableExists.ToString()));
 			AssertLogged("Event IntVariableValueChanged: Data=Variable name: count, value: 7");
 			AssertLogged("Event BoolVariableValueChanged: Data=Variable name: open, value: True");

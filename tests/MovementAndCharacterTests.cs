@@ -400,5 +400,22 @@ namespace Zallelia.Mynos.Tests
 			AssertNear(new Vector3(-2, 1, 8), dragged.transform.position);
 			Assert.True(Vector3.Angle(body.transform.up, Vector3.up) > 10f, "tilted to the slope: " + body.transform.eulerAngles);
 		}
+
+		[UnitTest]
+		public void TestNewGameEnablesCharacterSwitchingAgain()
+		{
+			Entity("Joe", 1000136, Vector3.zero);
+			Entity("Christine", 2000005, Vector3.one);
+			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SetMainCharacter, 1000136),
+				Action(MynosActionType.EnableCharacterSwitch, false),
+				Action(MynosActionType.StartNewGame));
+
+			StartGame(10);
+			Assert.True(Game.VariableSystem.GetBoolValue("CharacterSwitchEnabled"), "a new game starts with switching enabled");
+			Game.EventManager.QueueEvent(MynosActionType.SwitchCharacter);
+			RunFrames(5);
+			AssertLogged("Event CharacterSwitched");
+		}
 	}
 }

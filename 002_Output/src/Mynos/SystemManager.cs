@@ -41,7 +41,7 @@ namespace Zallelia.Mynos
             }
             else
             {
-                throw new ArgumentNullException("The passed system must not be null!", "System");
+                throw new ArgumentNullException("system", "The passed system must not be null!");
             }
         }
 

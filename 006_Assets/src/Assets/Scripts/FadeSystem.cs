@@ -84,12 +84,12 @@ public class FadeSystem : MynosSystem
 		if(fadeIn)
 		{
 			timeLeft -= dt;
-			alphaFadeValue -= Mathf.Clamp01(Time.deltaTime / timeLeft);
+			alphaFadeValue -= alphaFadeValue * Mathf.Clamp01(Time.deltaTime / timeLeft);
 		}
 		else if(fadeOut)
 		{
 			timeLeft -= dt;
-			alphaFadeValue += Mathf.Clamp01(Time.deltaTime / timeLeft);
+			alphaFadeValue += (1.0f - alphaFadeValue) * Mathf.Clamp01(Time.deltaTime / timeLeft);
 		}
 		
 		if(timeLeft < 0.0f)

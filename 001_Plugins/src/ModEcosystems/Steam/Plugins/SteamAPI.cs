@@ -39,6 +39,7 @@ namespace Zallelia.Ecosystems.Steam
         {
             if (ExternalInitSteam() == ExternalReturnResultSuccess)
             {
+                IsRunning = true;
                 updateThread = new Thread(Update);
                 updateThread.Start();
 
@@ -121,7 +122,6 @@ namespace Zallelia.Ecosystems.Steam
 
         private void Update()
         {
-            IsRunning = true;
             while (IsRunning)
             {
                 Thread.Sleep(30);

@@ -133,7 +133,10 @@ public class TriggerSystem : MynosSystem
             }
             catch (Exception ex)
             {
-                Game.LogSystem.Warn("XML-File '" + file.Name + "' is currently broken! " + ex);
+                if (Game.LogSystem != null)
+                {
+                    Game.LogSystem.Warn("XML-File '" + file.Name + "' is currently broken! " + ex);
+                }
             }
 
             if (d != null)

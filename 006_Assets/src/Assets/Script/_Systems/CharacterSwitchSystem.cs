@@ -121,6 +121,7 @@ public class CharacterSwitchSystem : MynosSystem
 
 	private void OnNewGameStarted(MynosEvent e)
 	{
+		switchEnabled = true;
 		InitVariables();
 	}
 

@@ -73,7 +73,7 @@ public class LocalizationBase
                             package.SoundFile = lineSplit[5];
                             package.SoundFilePath = lineSplit[6];
                             package.TranslatedMessage = lineSplit[7];
-                            package.Character = lineSplit[8];
+                            package.Character = lineSplit.Length > COLUMN_COUNT ? lineSplit[COLUMN_COUNT] : string.Empty;
 
                             locaData.Add(package.TextID, package);
                         }

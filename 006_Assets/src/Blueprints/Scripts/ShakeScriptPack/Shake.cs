@@ -15,6 +15,7 @@ using System.Collections;
 public class ShakeSystem : MynosSystem
 {
     public List<ShakeComponent> shakeComponents = new List<ShakeComponent>();
+    private static readonly System.Random random = new System.Random();
     
     [SerializeField]
     private float minTime = 4.0f;
@@ -214,7 +215,7 @@ public class ShakeSystem : MynosSystem
 
     public void generateRandomShakePoints(int numberOfPoints, ShakeComponent sc, out List<Vector3> targetPointsList) 
     {
-        System.Random rand = new System.Random();
+        System.Random rand = random;
         targetPointsList = new List<Vector3>();
         targetPointsList.Clear();
 

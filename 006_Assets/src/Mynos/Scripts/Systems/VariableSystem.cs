@@ -12,6 +12,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 {
 	#region Attributes ========================================
 	private VariableTable variableTable;
+	private static readonly System.Random random = new System.Random();
 	#endregion
 
 	#region Properties ========================================
@@ -527,7 +528,6 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	private void OnSetRandomInt(MynosEvent e)
 	{
 		var setRandomActionData = (SetRandomIntActionData)e.EventData;
-		var random = new System.Random();
 		if (setRandomActionData.MinimumValue > setRandomActionData.MaximumValue)
 		{
 			// swap values
@@ -535,7 +535,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			setRandomActionData.MinimumValue = setRandomActionData.MaximumValue;
 			setRandomActionData.MaximumValue = valueTemp;
 		}
-		var randomValue = (int)Mathf.Round(random.Next(setRandomActionData.MinimumValue, setRandomActionData.MaximumValue));
+		var randomValue = (int)Mathf.Round(random.Next(setRandomActionData.MinimumValue, setRandomActionData.MaximumValue + 1));
 		SetIntValue(setRandomActionData.VariableName, randomValue);
 	}
 

@@ -143,13 +143,13 @@ public class ProfilingSystem : MynosSystem
     }
 
     /// <summary>
-    /// Compare method that returns the difference of two system values
+    /// Compare method that orders two system values by time, the longest first
     /// </summary>
     /// <param name='first'>First.</param>
     /// <param name='second'>Second.</param>
 	private int CompareTimes(KeyValuePair<object, double> first, KeyValuePair<object, double> second)
 	{
-        return (int)(second.Value - first.Value);
+        return second.Value.CompareTo(first.Value);
 	}
 
     /// <summary>

@@ -194,7 +194,7 @@ public class TimerSystem : MynosSystem
 	/// <param name="name">name of the timer to be deleted</param>
 	private void StopTimer(string name)
 	{
-		if (!timers.Remove(name))
+		if (!timers.Remove(name) && !pausedTimers.Remove(name))
 		{
 			throw new System.ArgumentNullException(string.Format("Timer {0} does not exist.", name));
 		}
@@ -206,6 +206,7 @@ public class TimerSystem : MynosSystem
 	private void StopEveryTimer()
 	{
 		timers.Clear();
+		pausedTimers.Clear();
 	}
 
 	private void OnPauseTimer(MynosEvent e)

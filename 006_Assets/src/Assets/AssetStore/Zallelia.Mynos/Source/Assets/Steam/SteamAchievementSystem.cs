@@ -3,6 +3,7 @@ using System.Collections;
 using Zallelia.Ecosystems.Steam;
 using Zallelia.Utilities;
 using Zallelia.Mynos;
+using Zallelia.Mynos.EventData;
 
 public class SteamAchievementSystem : MynosSystem
 {
@@ -54,7 +55,7 @@ public class SteamAchievementSystem : MynosSystem
 
 	private void OnAchievementObtained(MynosEvent e)
 	{
-		string achievementID = (string)e.EventData;
+		string achievementID = e.EventData is AchievementData ? ((AchievementData)e.EventData).AchievementId : (string)e.EventData;
 		LazySingleton<SteamAPI>.Instance.SetAchievement(achievementID);
 	}
 	
