@@ -142,7 +142,9 @@ namespace Zallelia.Mynos.Tests
 					secret,
 					Option("Forget it.",
 						Action(MynosActionType.SetDialogueVariable, new SetDialogueVariableData { DialogueName = "news", VariableName = "told", Value = false }),
-						Action(MynosActionType.RemoveUsedDialogueOption)) }));
+						Action(MynosActionType.RemoveUsedDialogueOption)),
+					Option("Go on.", Action(MynosActionType.ChangeDialogueLayer, 1)) },
+				new[] { Option("Hm."), Option("Back.", Action(MynosActionType.ChangeDialogueLayer, 0), Action(MynosActionType.RemoveUsedDialogueOption)) }));
 			AddTrigger("Talk.xml", MynosEventType.GameStarted, Action(MynosActionType.StartDialogue, "news"));
 
 			StartGame(60);
@@ -162,6 +164,15 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(Texts().Contains("And the secret?"));
 			Assert.True(Texts().Contains("What is new?"), "RemoveUsedDialogueOption gives back the option used before");
 			Assert.False(Texts().Contains("Forget it."));
+
+			ClickText("Go on.");
+			RunFrames(30);
+			ClickText("Hm.");
+			RunFrames(30);
+			ClickText("Back.");
+			RunFrames(30);
+			Assert.True(DialogueSystem.OptionIsEnabled("news", 1, 0), "the option used before, on its own layer");
+			Assert.False(Texts().Contains("Go on."));
 		}
 
 		[UnitTest]

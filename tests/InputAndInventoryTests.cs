@@ -342,7 +342,7 @@ namespace Zallelia.Mynos.Tests
 			back.yResolution = 9;
 			back.alignmentY = GuiElementAlignmentY.bottom;
 			Button(back.gameObject, "JoeInvButton");
-			Button(back.gameObject, "ChristineInvButton");
+			Button(back.gameObject, "ChristineInvButton", 90, 80);
 			Button(folder, "JoeCharacterButton");
 			Button(folder, "ChristineCharacterButton");
 			Button(folder, "HelpButton", 50, 50);
@@ -390,6 +390,20 @@ namespace Zallelia.Mynos.Tests
 			AssertLogged("Event InventoryShowing: Data=False");
 			AssertLogged("Action DeactivateEntity: Data=50");
 			Assert.False(GameObject.Find("Inventory") != null, "the closed inventory is deactivated");
+
+			Send(MynosActionType.CopyInventory, new IntIntData(1, 2));
+			Send(MynosActionType.RemoveItem, "key");
+			Send(MynosActionType.AddItem, "map");
+			Send(MynosActionType.ShowInventory, true);
+			Send(MynosActionType.LockInventory, false);
+			RunFrames(40);
+			Click(0, new Vector3(1740, 900, 0));
+			Assert.Equal(1, DrawnCount("key"));
+			Send(MynosActionType.ShowInventory, false);
+			RunFrames(40);
+			Send(MynosActionType.ShowInventory, true);
+			Assert.Equal(0, DrawnCount("key"));
+			Assert.True(DrawnCount("Default") == 1, "it opens on the main character's items");
 		}
 
 		[UnitTest]
@@ -447,6 +461,18 @@ namespace Zallelia.Mynos.Tests
 		}
 
 		[UnitTest]
+		public void TestADestroyedHotspotFreesItsId()
+		{
+			Clickable<HotspotComponent>(100, 0);
+			StartInScene(3);
+			Send(MynosActionType.DestroyEntity, 100);
+			Assert.False(Game.EntitySystem.EntityIds.Contains(100), "the destroyed entity leaves the entity system");
+			GameObject door = Clickable<HotspotComponent>(100, 4).gameObject;
+			Game.EntitySystem.AddEntity(door);
+			Assert.Equal(door, Game.EntitySystem.GetEntity(100));
+		}
+
+		[UnitTest]
 		public void TestWhatTheMouseRayAndInputIgnore()
 		{
 			Clickable<HotspotComponent>(100, 0);
@@ -464,9 +490,13 @@ namespace Zallelia.Mynos.Tests
 			AssertLogged("Event HotspotClicked: Data=100");
 			Click(0, OnScreen(8));
 			Assert.False(Log().Contains("Data=101"), "the wall hides the hotspot behind it");
+			Game.CheckHotspotsBehindObjects = true;
+			Click(0, OnScreen(8));
+			Assert.True(Count("Event HotspotClicked: Data=101") == 1, "a reachable hotspot behind the wall, where the game looks behind objects");
+			Game.CheckHotspotsBehindObjects = false;
 			wall.SetActive(false);
 			Click(0, OnScreen(8));
-			AssertLogged("Event HotspotClicked: Data=101");
+			Assert.Equal(2, Count("Event HotspotClicked: Data=101"));
 			Send(MynosActionType.IgnoreAllInput, true);
 			int before = Log().Length;
 			Click(0, OnScreen(0));

@@ -424,6 +424,11 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(Shown("new"));
 			Click("Save Load_Arrow_Left_Inactive", 70);
 			Assert.True(Shown("new"));
+
+			Click("Save Load_Arrow_Right_Inactive", 70);
+			Click("10 Back", 70);
+			Click("03 LoadSave", 70);
+			Assert.True(Shown("new") && Shown("20240102030409"), "reopened on its first page");
 		}
 	
 		private static GuiButton Button(string name, float x, float y, float depth, int[] clicks)
@@ -528,6 +533,13 @@ namespace Zallelia.Mynos.Tests
 			Click("open");
 			ClickAt(new Vector3(1800, 1000, 0), 0, 2);
 			Assert.Equal("a5", string.Join(" ", Texts()));
+
+			combo = AlcatrazGuiCreator.CreateComboBox(10, 40, 5, false, false, false, 4, 1, 6, null, 1, 6, 1, null,
+				item, item, item, null, options, 24, Art("open"), Art("open"), Art("open")).GetComponent<GuiComboBox>();
+			combo.SetOption("a7");
+			RunFrames(2);
+			Assert.Equal("a7", combo.GetOption());
+			Assert.Equal(6, combo.ChosenOptionIndex);
 		}
 
 		[UnitTest]

@@ -97,6 +97,12 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(40);
 			Assert.True(Label("Over Joe.") == null, "skipping removes it");
 			AssertLogged("Event SpeakTextStopped: Data=Int: 3, Bool: True, Source=TextSystem.OnGUI");
+
+			joe.transform.position = new Vector3(8, 0, 10);
+			Game.EventManager.QueueEvent(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, TextId = 4, Duration = 5f, ShowAtEntityPosition = true });
+			RunFrames(2);
+			overJoe = Label("Over Joe.");
+			Assert.True(overJoe.Rect.x + overJoe.Rect.width <= Screen.width, "within the view at its right edge: " + overJoe.Rect);
 		}
 
 		[UnitTest]

@@ -436,7 +436,7 @@ public class GuiComboBox : MonoBehaviour
             yield return null;
         }
 
-        chosenOption.guiText.text = value;
+        SetOption(value);
     }
 
     public string GetOption()

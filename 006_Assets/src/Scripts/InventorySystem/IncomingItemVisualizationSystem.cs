@@ -90,6 +90,7 @@ class IncomingItemVisualizationSystem : MynosSystem
         
         if(mainCharacterObject == null)
         {
+            Destroy(texture.gameObject);
             yield break;
         }
 

@@ -662,7 +662,7 @@ public class TextSystem : MynosSystem
 
         if (Game.DebugMode)
         {
-            ShowText(new Vector2(position.x, position.y + guiStyle.lineHeight), duration, soundName, guiStyle, entityID, idleAfterSpeakText, autoPositioned, showAtEntity);
+            ShowText(new Vector2(position.x, position.y + guiStyle.lineHeight), duration, soundName, new GUIStyle(guiStyle), entityID, idleAfterSpeakText, autoPositioned, showAtEntity);
         }
 
         ShowText(position, duration, text, guiStyle, entityID, idleAfterSpeakText, autoPositioned, showAtEntity);
@@ -774,7 +774,7 @@ public class TextSystem : MynosSystem
             }
             else if (estimatedScreenPosition.x + estimatedTextSize.x / 2 > cameraViewport.x)
             {
-                position.x = estimatedScreenPosition.x - (estimatedTextSize.x / 2 + (estimatedScreenPosition.x - cameraViewport.x));
+                position.x = estimatedScreenPosition.x - (estimatedTextSize.x + (estimatedScreenPosition.x - cameraViewport.x));
             }
             else
             {

@@ -27,6 +27,11 @@ public class DialogueSystem : MynosSystem
     private int lastusedOption;
 
     /// <summary>
+    ///     Remembers the layer of the last activated option
+    /// </summary>
+    private int lastusedLayer;
+
+    /// <summary>
     ///     Is set when a Dialogue starts and blocks it interaction until expired
     /// </summary>
     private float delay;
@@ -398,7 +403,7 @@ public class DialogueSystem : MynosSystem
     /// <param name="e">useless Event</param>
     private void OnRemoveUsedDialogueOption(MynosEvent e)
     {
-        SetOptionEnabled(lastusedOption, true);
+        SetOptionEnabled(lastusedLayer, lastusedOption, true);
     }
 
     /// <summary>
@@ -583,6 +588,7 @@ public class DialogueSystem : MynosSystem
         if (Game.DisableUsedDialogueOptions)
         {
             lastusedOption = option;
+            lastusedLayer = layer;
             SetOptionEnabled(dialogue.Name, layer, option, false);
         }
         DialogueEventData data = new DialogueEventData{

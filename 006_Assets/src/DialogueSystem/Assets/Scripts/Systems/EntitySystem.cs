@@ -309,10 +309,15 @@ public class EntitySystem : MynosSystem
     private void ActivateComponent(SetIntActionData data, bool activate)
     {
         bool component = false;
-        var behaviour = GetEntity(data.VariableValue).GetComponent(data.VariableName) as Behaviour;
+        GameObject entity = GetEntity(data.VariableValue);
+        if (entity == null)
+        {
+            return;
+        }
+        var behaviour = entity.GetComponent(data.VariableName) as Behaviour;
         if (behaviour == null)
         {
-            Collider collider = GetEntity(data.VariableValue).GetComponent(data.VariableName) as Collider;
+            Collider collider = entity.GetComponent(data.VariableName) as Collider;
             if (collider == null)
             {
                 Debug.LogError("The given component may not be found: " + data.VariableName + " at " + data.VariableValue);
@@ -355,6 +360,7 @@ public class EntitySystem : MynosSystem
         {
             manager.RemoveComponent(entityId);
         }
+        entities.Remove(entityId);
         Destroy(entity);
     }
 

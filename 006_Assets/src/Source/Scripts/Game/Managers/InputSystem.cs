@@ -176,13 +176,15 @@ public class InputSystem : MynosSystem
 
 					if (Game.CheckHotspotsBehindObjects)
 					{
+						bool hotspotHit = false;
 						foreach (var hit in hits)
 						{
 							var t = hit.collider.gameObject.GetComponentAtParents<HotspotComponent>();
 
-							if (t != null && t.ReachAbleHotspot && hit.distance < closestHit.distance)
+							if (t != null && t.ReachAbleHotspot && (!hotspotHit || hit.distance < closestHit.distance))
 							{
 								closestHit = hit;
+								hotspotHit = true;
 							}
 						}
 					}

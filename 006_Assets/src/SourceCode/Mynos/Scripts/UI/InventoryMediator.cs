@@ -81,12 +81,12 @@ public class InventoryMediator : InventoryComponent
 	{
 		if(!game.VariableSystem.GetBoolValue(ReservedVariable.InventoryOpen.ToString()))
 		{
+			currentActiveInvID = game.GetComponent<CharacterSystem>().MainCharacterId;
 			BuildInventory();
 			StopAllCoroutines();
 			folderFader.FadeIn();
 
 			hoveredOnce = false;
-			currentActiveInvID = game.GetComponent<CharacterSystem>().MainCharacterId;
 			PlaySound(FadeInSound);
 		}
 	}

@@ -635,6 +635,7 @@ public class MenuMediator : MenuComponent
 		deleteGO.SetActive(false);
 
 		UpdateSavestateList();
+		currentSavestateRow = 0;
 		UpdateSavestatePics();
 		RebuildLoadSaveScreen(0, false, true, true, false);
 		lastClickedSavestate = string.Empty;
@@ -967,7 +968,7 @@ public class MenuMediator : MenuComponent
 		wallOptionsMover.FadeOut();
 		ironBarsOptionsMover.FadeOut();
 		
-		while(wallOptionsMover.IsMoving() || ironBarsMainMover.IsMoving())
+		while(wallOptionsMover.IsMoving() || ironBarsOptionsMover.IsMoving())
 		{
 			yield return null;
 		}
@@ -1059,6 +1060,7 @@ public class MenuMediator : MenuComponent
 			
 			saveDone.SetActive(false);
 		    
+			currentSavestateRow = 0;
 			RebuildLoadSaveScreen(0, false, true, false, true);
 			
 		}
