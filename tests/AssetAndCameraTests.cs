@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using SharpUnit;
@@ -84,6 +85,7 @@ namespace Zallelia.Mynos.Tests
 			smart.SpeedTranslateLeftRight = 0.5f;
 			smart.SpeedRotateLeftRight = 2f;
 			camera.transform.position = new Vector3(0, 2, -10);
+			camera.transform.rotation = Quaternion.Euler(25, 90, 0);
 			var hero = new GameObject("Hero");
 			hero.AddComponent<EntityComponent>().Id = 21;
 			AddTrigger("Camera.xml", MynosEventType.GameStarted,
@@ -95,7 +97,8 @@ namespace Zallelia.Mynos.Tests
 			hero.transform.position = new Vector3(-4, 0, 0);
 			RunFrames(1);
 			Near(2f, camera.transform.position.x);
-			Near(188f, camera.transform.eulerAngles.y, 0.01f);
+			Near(98f, camera.transform.eulerAngles.y, 0.01f);
+			Near(25f, camera.transform.eulerAngles.x, 0.01f);
 
 			RunFrames(15);
 			hero.transform.position = new Vector3(4, 0, 0);
@@ -116,6 +119,7 @@ namespace Zallelia.Mynos.Tests
 			sea.backgroundToSynchronizeWith = background;
 			sea.speed = 1f;
 			sea.resolutionX = 1000;
+			sea.transform.position = new Vector3(5, 0, 0);
 			Camera main = Camera.main;
 			var follow = main.gameObject.AddComponent<CameraFollowCharacter>();
 			follow.backgroundToFollow = background;
@@ -148,7 +152,8 @@ namespace Zallelia.Mynos.Tests
 			Near(-2f * 0.05f * (2400 - 1200 * 16f / 9f) * 0.05f, background.transform.position.x);
 			Assert.True(main.transform.position.x > 0, "the camera follows the character");
 			Assert.True(prop.transform.position.x < 1, "the prop keeps aligned with the background");
-			Assert.True(sea.transform.position.x > background.transform.position.x, "the sea drifts on from the background");
+			float drift = sea.transform.position.x - background.transform.position.x;
+			Assert.True(drift > 5 && drift < 5.5f, "the sea drifts on from its place beside the background: " + drift);
 			Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
 		}
 
@@ -290,9 +295,20 @@ namespace Zallelia.Mynos.Tests
 
 			var xml = new XmlDocument();
 			xml.LoadXml("<set><color>0.5, 0.25, 1, 1</color><position>1, 2.5, -3</position></set>");
-			Color color = AlcatrazImportUtils.ReadColorFromNode(xml.DocumentElement.FirstChild);
-			Assert.True(color.g == 0.25f && color.b == 1f, "colour " + color);
-			Assert.True(new Vector3(1, 2.5f, -3) == AlcatrazImportUtils.ReadVec3FromNode(xml.DocumentElement.LastChild));
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				// a machine that writes a half as "0,5" and groups thousands with a period
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Color color = AlcatrazImportUtils.ReadColorFromNode(xml.DocumentElement.FirstChild);
+				Assert.True(color.r == 0.5f && color.g == 0.25f && color.b == 1f, "colour " + color);
+				Vector3 position = AlcatrazImportUtils.ReadVec3FromNode(xml.DocumentElement.LastChild);
+				Assert.True(new Vector3(1, 2.5f, -3) == position, "position " + position);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		private static int Children(Transform parent)

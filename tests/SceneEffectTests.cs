@@ -235,21 +235,38 @@ namespace Zallelia.Mynos.Tests
 		public void TestTranslateTentacleFollowsItsKeys()
 		{
 			var middle = new GameObject("Middle");
-			middle.transform.position = new Vector3(1, 0, 0);
+			middle.transform.position = new Vector3(1, 1, 0);
 			var end = new GameObject("End");
-			end.transform.position = new Vector3(2, 0, 0);
+			end.transform.position = new Vector3(2, 2, 0);
 			var tentacle = new GameObject("Tip").AddComponent<TranslateTentacle>();
+			tentacle.transform.position = new Vector3(0, 3, 0);
 			tentacle._translateX = true;
 			tentacle._duration = 2f;
 			tentacle._keys = new[] { middle.transform, end.transform };
 			tentacle._keyTime = new[] { 1f, 2f };
+			// one more key time than keys, moving up only
+			var rising = new GameObject("Rising Tip").AddComponent<TranslateTentacle>();
+			rising._translateY = true;
+			rising._duration = 2f;
+			rising._keys = tentacle._keys;
+			rising._keyTime = new[] { 1f, 2f, 3f };
+			// a time for the middle key only
+			var timed = new GameObject("Timed Tip").AddComponent<TranslateTentacle>();
+			timed._translateX = true;
+			timed._duration = 2f;
+			timed._keys = tentacle._keys;
+			timed._keyTime = new[] { 1f };
 
 			StartGame(30);
 			Near(1f, tentacle.transform.position.x, 0.01f);
+			Near(3f, tentacle.transform.position.y);
+			Near(1f, rising.transform.position.y, 0.01f);
+			Near(1f, timed.transform.position.x, 0.01f);
 
-			end.transform.position = new Vector3(4, 0, 0);
+			end.transform.position = new Vector3(4, 4, 0);
 			RunFrames(31);
 			Near(4f, tentacle.transform.position.x);
+			Near(4f, rising.transform.position.y);
 			Assert.False(tentacle.enabled);
 		}
 
@@ -425,8 +442,8 @@ namespace Zallelia.Mynos.Tests
 			StartGame(1);
 			var buffer = new ParticleSystem.Particle[1];
 			particles.GetParticles(buffer);
-			// gravity 5 over the distance 2 toward the core, the vortex 1 around its up axis, less the drag 0.05
-			Near(new Vector3(-2.5f / 30f, 0, -1f / 30f) * 0.95f, buffer[0].velocity);
+			// gravity 5 over the distance 2 toward the core, the vortex 1 around its up axis, less the drag 0.05 a second
+			Near(new Vector3(-2.5f / 30f, 0, -1f / 30f) * Mathf.Pow(0.95f, 1f / 30f), buffer[0].velocity);
 		}
 
 		[UnitTest]

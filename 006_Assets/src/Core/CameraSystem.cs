@@ -29,8 +29,8 @@ public class CameraSystem: MynosSystem
 			float newPosY = cam.InitialPosition.y + (cam.InitialEntityPosition.z - cam.EntityToFollow.transform.position.z) * cam.SpeedTranslateUpDown;
 			cam.transform.position = new Vector3(newPosX, newPosY, cam.transform.position.z);
 			
-			float rotX = (cam.InitialRotation.x - (cam.InitialEntityPosition.z - cam.EntityToFollow.transform.position.z) * cam.SpeedRotateUpDown + 10f); // + 10 because the camera is tilted by default
-			float rotY = (cam.InitialRotation.y + (cam.InitialEntityPosition.x - cam.EntityToFollow.transform.position.x) * cam.SpeedRotateLeftRight + 180); // + 180 because the camera faces 180 degrees rotated by default
+			float rotX = (cam.InitialRotation.eulerAngles.x - (cam.InitialEntityPosition.z - cam.EntityToFollow.transform.position.z) * cam.SpeedRotateUpDown);
+			float rotY = (cam.InitialRotation.eulerAngles.y + (cam.InitialEntityPosition.x - cam.EntityToFollow.transform.position.x) * cam.SpeedRotateLeftRight);
 			cam.transform.rotation = Quaternion.Euler(rotX, rotY, 0f);
 		}
 	}

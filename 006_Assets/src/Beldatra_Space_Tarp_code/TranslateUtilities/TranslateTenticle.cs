@@ -28,7 +28,7 @@ public class TranslateTentacle : MonoBehaviour
 	void Start () 
 	{	
 		_basePosition = transform.position;
-		_time = _timeOffset / _duration;
+		_time = _timeOffset;
 		
 		if (!_doneEditing)
 		{
@@ -39,9 +39,9 @@ public class TranslateTentacle : MonoBehaviour
 			_translationCurveY = AnimationCurve.EaseInOut(0,transform.position.y, _duration,lastKey.y);
 			_translationCurveZ = AnimationCurve.EaseInOut(0,transform.position.z, _duration,lastKey.z);
 			
-			if (_keys.Length < _keyTime.Length)
+			if (_keys.Length != _keyTime.Length)
 			{
-				_keyTime = new float[_keys.Length];
+				System.Array.Resize(ref _keyTime, _keys.Length);
 			}
 			for (int i = 0; i < _keys.Length-1; i++)
 			{
@@ -82,7 +82,7 @@ public class TranslateTentacle : MonoBehaviour
 			}
 		}
 		
-		int currentTenticleKey = _translationCurveX.keys.Length-2;
+		int currentTenticleKey = (_translateX ? _translationCurveX : _translateY ? _translationCurveY : _translationCurveZ).keys.Length-2;
 
 		if (_translateX)
 		{
@@ -97,7 +97,7 @@ public class TranslateTentacle : MonoBehaviour
 			_translationCurveZ.MoveKey(currentTenticleKey+1, new Keyframe(_keyTime[currentTenticleKey], _keys[currentTenticleKey].position.z));
 		}
 		
-		Vector3 result = EvaluateCurves(_time);
+		Vector3 result = _basePosition + EvaluateCurves(_time) - EvaluateCurves(0);
 
 		transform.localRotation = Quaternion.LookRotation(result-transform.position);
 		transform.position = result;

@@ -84,7 +84,7 @@ public class ParticleForceField : MonoBehaviour
             }
 
             // Apply drag (per second).
-            velocity *= drag;
+            velocity *= Mathf.Pow(drag, dt);
 
             _particleBuffer[i].velocity = velocity;
         }

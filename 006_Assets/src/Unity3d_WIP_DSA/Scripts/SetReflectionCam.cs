@@ -17,9 +17,10 @@ public class SetReflectionCam : MonoBehaviour {
 
         RaycastHit hitPoint;
         hitPoint = new RaycastHit();
-        WaterPlane.GetComponent<MeshCollider>().collider.Raycast(planeRay, out hitPoint, Mathf.Infinity);
-
-        ReflectionCam.transform.position = MainCam.transform.position + (hitPoint.point - MainCam.transform.position) * 2;
+        if (WaterPlane.GetComponent<MeshCollider>().collider.Raycast(planeRay, out hitPoint, Mathf.Infinity))
+        {
+            ReflectionCam.transform.position = MainCam.transform.position + (hitPoint.point - MainCam.transform.position) * 2;
+        }
         ReflectionCam.transform.forward = Vector3.Reflect(MainCam.transform.forward, WaterPlane.transform.up);
 
 	}

@@ -19,6 +19,8 @@ public class BackgroundMoveInfinite : BackgroundCorrection
     {
         base.Start ();
 
+        basePosition = transform.position.x;
+
         if (Application.isPlaying)
         {
             GameObject copy = (Instantiate(gameObject) as GameObject);
@@ -66,6 +68,10 @@ public class BackgroundMoveInfinite : BackgroundCorrection
         if (movedDistance >= stepSize)
         {
             movedDistance -= stepSize;
+        }
+        else if (movedDistance <= -stepSize)
+        {
+            movedDistance += stepSize;
         }
     }
 }

@@ -107,7 +107,7 @@ public class InScene3DPropCorrection : MonoBehaviour, MonoObserver
         }
 
         // save changed values
-        if (!lastPosition.Equals(transform.localPosition) && saveTransformData && Application.isEditor)
+        if (saveTransformData && Application.isEditor)
         {
             if (!lastPosition.Equals(transform.localPosition) ||
                 !lastScale.Equals(transform.localScale) ||

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -19,10 +20,10 @@ public class AlcatrazImportUtils {
 		string rawRgba = node.InnerText;
 		rawRgba.Replace(" ", string.Empty);
 		string[] rgbaAsStringArray = rawRgba.Split(',');
-		float r = float.Parse(rgbaAsStringArray[0]);
-		float g = float.Parse(rgbaAsStringArray[1]);
-		float b = float.Parse(rgbaAsStringArray[2]);
-		float a = float.Parse(rgbaAsStringArray[3]);
+		float r = float.Parse(rgbaAsStringArray[0], CultureInfo.InvariantCulture);
+		float g = float.Parse(rgbaAsStringArray[1], CultureInfo.InvariantCulture);
+		float b = float.Parse(rgbaAsStringArray[2], CultureInfo.InvariantCulture);
+		float a = float.Parse(rgbaAsStringArray[3], CultureInfo.InvariantCulture);
 
 		return new Color(r, g, b, a);
 	}
@@ -41,9 +42,9 @@ public class AlcatrazImportUtils {
 		vecAsString.Replace(" ", string.Empty);
 		string[] vecAsStringArray = vecAsString.Split(',');
 		return new Vector3() {
-			x = float.Parse(vecAsStringArray[0]),
-			y = float.Parse(vecAsStringArray[1]),
-			z = float.Parse(vecAsStringArray[2])
+			x = float.Parse(vecAsStringArray[0], CultureInfo.InvariantCulture),
+			y = float.Parse(vecAsStringArray[1], CultureInfo.InvariantCulture),
+			z = float.Parse(vecAsStringArray[2], CultureInfo.InvariantCulture)
 		};
 	}
 }

@@ -61,6 +61,9 @@ public class AssetBundleSystem : MynosSystem, IAssetSystem
 		}
 
 		WWW www = new WWW("file://./" + path);
+		while(!www.isDone)
+			;
+		
 		if(www.error != null)
 		{
 			Game.LogSystem.Error("Error in loading asset bundle from " + path + "\n"

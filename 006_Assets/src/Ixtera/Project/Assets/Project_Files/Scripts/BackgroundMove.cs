@@ -80,7 +80,7 @@ public class BackgroundMove : BackgroundCorrection, MonoObserver
 
     public void OnDestroy()
     {
-        if (characterToFollow != null)
+        if (characterToFollow != null && characterToFollow.GetComponent<MonoObservable>() != null)
         {
             characterToFollow.GetComponent<MonoObservable>().RemoveObserver(this);
         }

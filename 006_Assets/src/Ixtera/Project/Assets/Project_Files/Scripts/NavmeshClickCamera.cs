@@ -40,9 +40,10 @@ public class NavmeshClickCamera : MonoObservable, MonoObserver
 
             Debug.DrawRay(hit_info.point, Vector3.forward, Color.red);
 
-            if (hit_info.distance < closestDistance)
+            if (hit_info.collider != null && hit_info.distance < closestDistance)
             {
                 clickMeasure = hit_info.point;
+                closestDistance = hit_info.distance;
             }
         }
         
