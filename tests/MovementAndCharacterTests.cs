@@ -34,6 +34,7 @@ namespace Zallelia.Mynos.Tests
 			var ball = Entity("Ball", 4, new Vector3(5, 0, 0));
 			var goal = Entity("Goal", 5, new Vector3(5, 0, 2));
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.MoveTowardsEntityWithoutNav, new IntIntFloatData(99, 5, 0)),
 				Action(MynosActionType.SetCharacterWalkSpeed, 1f),
 				Action(MynosActionType.SetCharacterRunSpeed, 6f),
 				Action(MynosActionType.SetCharacterRunDistance, -5f),
@@ -52,6 +53,8 @@ namespace Zallelia.Mynos.Tests
 			AssertLogged("Event IsMoving: Data=3");
 			AssertLogged("Event DestinationReached: Data=Int: 3, VectorThree: (0, 0, 6)");
 			AssertLogged("Event HasStopped: Data=4");
+			Assert.False(Log().Contains("Event IsMoving: Data=99"), "a mover that is not there");
+			Assert.Equal(0, EngineHost.Exceptions.Count);
 		}
 
 		[UnitTest]
@@ -122,15 +125,19 @@ namespace Zallelia.Mynos.Tests
 		public void TestStopEntityMovement()
 		{
 			var box = Entity("Box", 3, Vector3.zero);
+			Entity("Crate", 4, Vector3.one);
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.MoveToWithoutNav, new IntFloatVector3FData(3, 3, new Vector3F(0, 0, 10))),
+				Action(MynosActionType.MoveToWithoutNav, new IntFloatVector3FData(4, 3, new Vector3F(1, 1, 6))),
 				Action(MynosActionType.Wait, 1f),
-				Action(MynosActionType.StopEntityMovement, 3));
+				Action(MynosActionType.StopEntityMovement, 3),
+				Action(MynosActionType.DestroyEntity, 4));
 
 			StartGame(80);
+			Assert.Equal(0, EngineHost.Exceptions.Count);
 
 			Assert.True(box.transform.position.z > 1 && box.transform.position.z < 5, "stopped on the way: " + box.transform.position);
-			Assert.False(Log().Contains("Event DestinationReached"));
+			Assert.False(Log().Contains("Event DestinationReached"), "stopped or destroyed on the way");
 		}
 
 		[UnitTest]
@@ -141,6 +148,9 @@ namespace Zallelia.Mynos.Tests
 			var ann = Entity("Ann", 2, new Vector3(10, 0, 0));
 			ann.AddComponent<NavMeshAgent>();
 			var tree = Entity("Tree", 5, new Vector3(10, 0, 4));
+			var catBody = new GameObject("CatBody");
+			catBody.transform.parent = Entity("Cat", 6, new Vector3(-10, 0, 0)).transform;
+			catBody.AddComponent<NavMeshAgent>();
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.MoveTo, new IntVector3FData(1, new Vector3F(0, 0, 4))),
 				Action(MynosActionType.MoveTowardsEntity, new IntIntData(2, 5)));
@@ -159,6 +169,23 @@ namespace Zallelia.Mynos.Tests
 			AssertNear(new Vector3(0, 0, 40), joe.transform.position);
 			AssertNear(new Vector3(10, 0, 40), ann.transform.position);
 			Assert.False(Log().Contains("ERROR"), Log());
+
+			// an agent on a child object stands while the game is paused, walks on after it and stops at the scene's end
+			Game.EventManager.QueueEvent(MynosActionType.MoveTo, new IntVector3FData(6, new Vector3F(-10, 0, 40)));
+			RunFrames(3);
+			Game.EventManager.QueueEvent(MynosActionType.PauseGame, true);
+			RunFrames(1);
+			Vector3 paused = catBody.transform.position;
+			RunFrames(10);
+			AssertNear(paused, catBody.transform.position);
+			Game.EventManager.QueueEvent(MynosActionType.PauseGame, false);
+			RunFrames(10);
+			Assert.True(catBody.transform.position.z > paused.z + 1, "walks on after the pause: " + catBody.transform.position);
+			Game.EventManager.QueueEvent(MynosActionType.ChangeScene, "CED");
+			RunFrames(1);
+			Vector3 ended = catBody.transform.position;
+			RunFrames(10);
+			AssertNear(ended, catBody.transform.position);
 		}
 
 		[UnitTest]
@@ -212,6 +239,10 @@ namespace Zallelia.Mynos.Tests
 			var keyPoint = Entity("KeyPoint", 31, new Vector3(-2, 0, 8));
 			keyPoint.AddComponent<MeshRenderer>();
 			key.AddComponent<LocalItemComponent>().WalkToPoint = keyPoint.AddComponent<WalkToPointComponent>();
+			var ground = new GameObject("Ground");
+			ground.AddComponent<BoxCollider>();
+			ground.transform.position = new Vector3(0, -1, 10);
+			ground.transform.localScale = new Vector3(40, 1, 40);
 			AddTrigger("Start.xml", MynosEventType.GameStarted, Action(MynosActionType.SetMainCharacter, 1));
 			foreach (MynosEventType reached in new[] { MynosEventType.LocalItemReached, MynosEventType.HotspotReachedSecondary,
 				MynosEventType.HotspotReachedWithItem, MynosEventType.HotspotReachedWithLocalItem })
@@ -238,6 +269,19 @@ namespace Zallelia.Mynos.Tests
 			Game.VariableSystem.SetStringValue(ReservedVariable.ItemActive.ToString(), "Key");
 			Click(0, 5);
 			Assert.True(Game.VariableSystem.GetBoolValue("HotspotReachedWithItem"));
+
+			Game.VariableSystem.SetBoolValue("LocalItemReached", false);
+			Game.VariableSystem.SetBoolValue("HotspotReachedSecondary", false);
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(key.transform.position));
+			Click(0, 3);
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(0, -0.5f, 6)));
+			Click(0, 60);
+			Assert.False(Game.VariableSystem.GetBoolValue("LocalItemReached"), "the ground clicked on the way to the key");
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(key.transform.position));
+			Click(0, 60);
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(door.transform.position));
+			Click(1, 60);
+			Assert.True(Game.VariableSystem.GetBoolValue("HotspotReachedSecondary"), "a secondary click after the key was reached");
 		}
 
 		[UnitTest]
@@ -302,6 +346,22 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(10);
 			AssertLogged("Event ObstacleDetected: Data=FirstInt: 1, SecondInt: 2, ThirdInt: 0");
 			Assert.True(Mathf.Abs(dog.transform.position.x) > 1f, "the dog steps aside: " + dog.transform.position);
+
+			// walled in, the dog can't step aside when Joe turns back; it follows him all the same
+			RunFrames(100);
+			for (int i = 0; i < 4; i++)
+			{
+				var wall = new GameObject("Wall");
+				wall.AddComponent<BoxCollider>();
+				wall.transform.position = dog.transform.position + Quaternion.Euler(0, 90 * i, 0) * Vector3.forward * 1.5f + Vector3.up;
+				wall.transform.localScale = new Vector3(i % 2 == 0 ? 4 : 0.2f, 4, i % 2 == 0 ? 0.2f : 4);
+			}
+			Game.EventManager.QueueEvent(MynosActionType.MoveTo, new IntVector3FData(1, new Vector3F(0, 0, 12)));
+			Game.EventManager.QueueEvent(MynosActionType.MoveTo, new IntVector3FData(1, new Vector3F(0, 0, -20)));
+			RunFrames(120);
+			Assert.Equal(2, Count("Event ObstacleDetected: Data=FirstInt: 1, SecondInt: 2"));
+			distance = Vector3.Distance(joe.transform.position, dog.transform.position) - 1f;
+			Assert.True(distance >= 1f && distance <= 3f, "follows from behind the walls: " + distance);
 
 			Game.EventManager.QueueEvent(MynosActionType.Stay, 2);
 			Game.EventManager.QueueEvent(MynosActionType.MoveTo, new IntVector3FData(1, new Vector3F(0, 0, 30)));
@@ -399,6 +459,11 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(1);
 			AssertNear(new Vector3(-2, 1, 8), dragged.transform.position);
 			Assert.True(Vector3.Angle(body.transform.up, Vector3.up) > 10f, "tilted to the slope: " + body.transform.eulerAngles);
+
+			navMesh.transform.position = new Vector3(0, -2, 0);
+			navMesh.transform.rotation = Quaternion.Euler(0, 0, 60);
+			RunFrames(1);
+			Assert.False(float.IsNaN(body.transform.rotation.x), "a slope too steep: " + body.transform.rotation);
 		}
 	}
 }

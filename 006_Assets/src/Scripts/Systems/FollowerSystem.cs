@@ -481,7 +481,7 @@ public class FollowerSystem : MynosSystem
 		    for (int i = 0; i < 1 + 2*keepDistanceAngleSteps; i++)
 		    {
 		        // Measure angle from movement course of the persecutee according to the position of agent of persecutor
-                float rotationAngle = ((i % 2 == 0) ? -1 : 1)*keepDistanceAngleInterval*i/2;
+                float rotationAngle = ((i % 2 == 0) ? -1 : 1)*keepDistanceAngleInterval*((i + 1)/2);
 
                 // Calculate rotation wrt y-Axis of the movement course
                 Quaternion rotation = Quaternion.AngleAxis(rotationAngle, Vector3.up);
@@ -530,7 +530,7 @@ public class FollowerSystem : MynosSystem
             return;
         }
 
-		follower.IsDodging = true;
+		follower.IsDodging = false;
 
 		followerAgent.stoppingDistance = 0f;
 
@@ -553,6 +553,7 @@ public class FollowerSystem : MynosSystem
 	            
 	            if (isPositionFound)
 	            {
+	                follower.IsDodging = true;
 	                Vector3F fallbackPosition = nextAgentPosition.ToMynosVector();
 	                IntVector3FData data = new IntVector3FData(follower.EntityId, fallbackPosition);
 	                MynosEvent motionEvent = new MynosEvent(MynosActionType.MoveTo, data);

@@ -52,7 +52,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
             {
                 foreach (int movingEntity in movingNavmeshEntities)
                 {
-                    NavMeshAgent agent = Game.EntitySystem.GetEntity(movingEntity).GetComponent<NavMeshAgent>();
+                    NavMeshAgent agent = Game.EntitySystem.GetEntity(movingEntity).GetComponentInChildren<NavMeshAgent>();
                     agentAccelerations.Add(movingEntity, agent.acceleration);
                     agent.acceleration = 100;
                     agent.Stop();
@@ -63,7 +63,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
         {
             foreach (int movingEntity in movingNavmeshEntities)
             {
-                NavMeshAgent agent = Game.EntitySystem.GetEntity(movingEntity).GetComponent<NavMeshAgent>();
+                NavMeshAgent agent = Game.EntitySystem.GetEntity(movingEntity).GetComponentInChildren<NavMeshAgent>();
                 if (agentAccelerations.ContainsKey(movingEntity))
                 {
                     agent.acceleration = agentAccelerations[movingEntity];
@@ -240,7 +240,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
             GameObject entity = Game.EntitySystem.GetEntity(entityId);
             if (entity != null)
             {
-                NavMeshAgent agent = entity.GetComponent<NavMeshAgent>();
+                NavMeshAgent agent = entity.GetComponentInChildren<NavMeshAgent>();
                 agent.Stop();
             }
         }
@@ -299,7 +299,7 @@ public class MovementNavmeshSystem : MovementBasicSystem
         if (!agent.CalculatePath(destination, path))
         {
             NavMeshHit hit;
-            NavMesh.SamplePosition(destination, out hit, 100, LayerMask.NameToLayer("Click"));
+            NavMesh.SamplePosition(destination, out hit, 100, -1); // -1: all nav mesh areas
             destination = hit.position;
             float angle = 0;
             while (!agent.CalculatePath(destination, path))

@@ -68,8 +68,8 @@ public class RotateNavMeshAgent : MonoBehaviour {
 				if(hit.transform.tag == "NavMeshTag") {
 					//apply rotation by normal on own y rotation
 					if(hit.normal.y != 0) {
-						if(hit.normal.y >= hit.normal.z) {
-							if(hit.normal.y >= hit.normal.x) {
+						if(hit.normal.y >= Mathf.Abs(hit.normal.z)) {
+							if(hit.normal.y >= Mathf.Abs(hit.normal.x)) {
 								Vector3 calculateRotation = new Vector3(Mathf.Asin(hit.normal.z / hit.normal.y), 0, Mathf.Asin(hit.normal.x / hit.normal.y));
 								if(invertXRotation) {
 									calculateRotation.x *= -1;

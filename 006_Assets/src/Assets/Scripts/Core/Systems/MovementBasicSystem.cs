@@ -123,7 +123,13 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
                 bool rotating = rotatingEntities.ContainsKey(entityId);
                 if (!rotating)
                 {
-                    Transform currentMovingEntityT = Game.EntitySystem.GetEntity(entityId).transform;
+                    GameObject currentMovingEntity = Game.EntitySystem.GetEntity(entityId);
+                    if (currentMovingEntity == null)
+                    {
+                        stoppedEntities.Add(entityId);
+                        continue;
+                    }
+                    Transform currentMovingEntityT = currentMovingEntity.transform;
 
                     UnityEngine.Vector3 pos = destination.ToUnityVector() - currentMovingEntityT.position;
                     UnityEngine.Vector3 delta = pos.normalized * dt * speed;
@@ -449,6 +455,10 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             pos = currentEntity.transform.position;
             startPosition.Z = pos.z;
         }
+        else
+        {
+            return;
+        }
         
         if (movingEntitiesStartPositions.ContainsKey(id))
         {
@@ -499,7 +509,9 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         float mvedDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
         if (mvedDist >= .01f) // no need to play a step animation for something that doesn't move
             Game.EventManager.QueueEvent(MynosEventType.IsMoving, id, "MovementBasicSystem.MoveEntity");
-        Quaternion lookRotation = Quaternion.LookRotation(destination.ToUnityVector() - currentEntity.transform.position, currentEntity.transform.up);
+        Quaternion lookRotation = currentEntity.transform.rotation;
+        if (mvedDist >= .01f) // nor to turn it: there is no direction on the ground
+            lookRotation = Quaternion.LookRotation(destination.ToUnityVector() - currentEntity.transform.position, currentEntity.transform.up);
         var data = new IntVector3FData();
         data.Int = id;
         // X speed, Y rot, Z nothing

@@ -122,6 +122,7 @@ public class CharacterSystem : MynosSystem
     {
         this.lastHotspotClickWasSecondary = true;
         this.lastHotspotWasClickedWithItem = false;
+        localItemClicked = false;
         HandleSpecialItemsClick(e, MynosEventType.HotspotReachedSecondary);
     }
 
@@ -186,7 +187,7 @@ public class CharacterSystem : MynosSystem
         if (characterRootedInPlace)
         {
             IntIntData rootedData = null;
-            if (clickedLocalItem == -1)
+            if (!toSend.Equals(MynosEventType.LocalItemReached))
             {
                 rootedData = new IntIntData(MainCharacterId, clickedItem);
             }
@@ -299,6 +300,7 @@ public class CharacterSystem : MynosSystem
     private void ProcessMovementEvent(MynosEvent e, bool moveCharacterInstant)
     {
         this.clickedItem = -1;
+        this.clickedLocalItem = -1;
         if (this.characterRootedInPlace)
         {
             return;
