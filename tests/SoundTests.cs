@@ -30,11 +30,17 @@ namespace Zallelia.Mynos.Tests
 			var fading = Sound("door", MynosSoundType.Effect, false);
 			fading.EntityId = 4;
 			fading.FadeTime = 1f;
+			GameObject bell = Entity("Bell", 5);
+			var quiet = Sound("generic_step_jane", MynosSoundType.Effect, true);
+			quiet.EntityId = 5;
+			quiet.FadeTime = 1f;
+			quiet.Volume = 0.05f;
 			var positioned = Sound("generic_step_jane", MynosSoundType.Effect, false);
 			positioned.Position = new Vector3F(1, 2, 3);
 			AddTrigger("Sounds.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.Play2DSound, Sound("theme", MynosSoundType.Music, true)),
 				Action(MynosActionType.FadePlaySoundAtEntity, fading),
+				Action(MynosActionType.FadePlaySoundAtEntity, quiet),
 				Action(MynosActionType.PlaySoundAtPosition, positioned),
 				Action(MynosActionType.Wait, 1.5f),
 				Action(MynosActionType.FadeOutSound, new FadeOutSoundData { ClipName = "theme", FadeOutTime = 1f }),
@@ -56,6 +62,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.Null(Source("generic_step_jane"));
 			RunFrames(20);
 			Assert.True(radio.audio.volume > 0.2f && radio.audio.volume < 0.8f, "fades out at its end");
+			Near(0.05f, bell.audio.volume, 0.002f);
 			Assert.True(Source("theme").volume > 0.8f && Source("theme").volume < 1f, "fades out");
 			RunFrames(30);
 			Assert.False(radio.audio.isPlaying);
@@ -87,7 +94,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.Null(Source("theme"));
 			Game.EventManager.QueueEvent(MynosActionType.StopSound, "door");
 			RunFrames(2);
-			Assert.False(Source("door").isPlaying, "a sound kept alive is still the sound system's");
+			Assert.True(Source("door") == null, "a sound kept alive is still the sound system's");
 		}
 
 		[UnitTest]
@@ -132,13 +139,27 @@ namespace Zallelia.Mynos.Tests
 		public void TestSpeechAtPosition()
 		{
 			AddTrigger("Speech.xml", MynosEventType.GameStarted,
-				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { SoundName = "welcome", Position = new Vector2F(10, 10) }));
+				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { SoundName = "welcome", Position = new Vector2F(10, 10), Volume = 0.5f }));
+			AddTrigger("Announce.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.SpeakTextAtPosition, new SpeechActionData { SoundName = "hello", Position = new Vector2F(10, 20) }),
+				Action(MynosActionType.Wait, 1f),
+				Action(MynosActionType.SetBool, new SetBoolActionData("announced", true)));
+			AddTrigger("Skip.xml", MynosEventType.GameStarted,
+				Action(MynosActionType.Wait, 0.5f),
+				Action(MynosActionType.SkipCurrentActions));
 
 			StartGame(3);
 			Assert.True(Source("welcome").isPlaying);
-			RunFrames(50);
+			Assert.Equal(0.5f, Source("welcome").volume);
+			int voice = GameObject.Find("Audioclip: welcome").GetComponent<EntityComponent>().Id;
+			int announcement = GameObject.Find("Audioclip: hello").GetComponent<EntityComponent>().Id;
+			RunFrames(17);
+			Assert.Null(Source("hello"));
+			AssertLogged("Event SpeakTextStopped: Data=Int: " + announcement + ", Bool: True");
+			Assert.True(Source("welcome").isPlaying, "plays on");
+			RunFrames(33);
 			Assert.Null(Source("welcome"));
-			AssertLogged("Event SpeakTextStopped");
+			AssertLogged("Event SpeakTextStopped: Data=Int: " + voice + ", Bool: True");
 		}
 
 		[UnitTest]
@@ -226,6 +247,18 @@ namespace Zallelia.Mynos.Tests
 			Assert.Equal(2, Count("Event MovieStopped"));
 			Assert.False(Log().Contains("Action ShowText"), "subtitles are off");
 			Assert.Equal(-1, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringMovieEntity.ToString()));
+
+			Game.EventManager.QueueEvent(MynosActionType.PlayMovieAtEntity, new SetIntActionData("tv", 6));
+			Game.EventManager.QueueEvent(MynosActionType.PauseMovieAtEntity, new IntBoolData(6, true));
+			Game.EventManager.QueueEvent(MynosActionType.PlayMovieAtEntity, new SetIntActionData("tv", 6));
+			RunFrames(155);
+			Assert.True(Count("Event MovieStopped") == 3, "a movie played again after its pause ends");
+			var tv = (MovieTexture)screen.renderer.material.mainTexture;
+			Game.EventManager.QueueEvent(MynosActionType.PlayMovieAtEntity, new SetIntActionData("tv", 6));
+			Game.EventManager.QueueEvent(MynosActionType.ChangeScene, "Hall");
+			Game.EventManager.QueueEvent(MynosActionType.StopMovieAtEntity, 6);
+			RunFrames(2);
+			Assert.False(tv.isPlaying, "stopped while the scene changes");
 		}
 
 		[UnitTest]
@@ -276,7 +309,10 @@ namespace Zallelia.Mynos.Tests
 		{
 			AddTrigger("Pause.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.Play2DSound, Sound("theme", MynosSoundType.Music, false)),
-				Action(MynosActionType.Wait, 0.5f),
+				Action(MynosActionType.Play2DSound, Sound("door", MynosSoundType.Effect, true)),
+				Action(MynosActionType.Wait, 0.2f),
+				Action(MynosActionType.StopSound, "door"),
+				Action(MynosActionType.Wait, 0.3f),
 				Action(MynosActionType.PauseGame, true));
 
 			StartGame(30);
@@ -286,6 +322,7 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(2);
 			Assert.True(Source("theme").isPlaying);
 			Assert.True(Source("theme").time > time && Source("theme").time < time + 0.1f, "goes on where it was");
+			Assert.True(Source("door") == null, "a loop stopped before the pause stays stopped");
 		}
 
 		[UnitTest]
@@ -295,7 +332,8 @@ namespace Zallelia.Mynos.Tests
 			AddTrigger("Missing.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.Play2DSound, Sound("missing", MynosSoundType.Effect, false)),
 				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 3, SoundName = "missing", TextMsg = "Hi." }),
-				Action(MynosActionType.SetBool, new SetBoolActionData("spoken", true)));
+				Action(MynosActionType.SetBool, new SetBoolActionData("spoken", true)),
+				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 9, SoundName = "welcome", TextMsg = "Hi." }));
 
 			StartGame(3);
 			AssertLogged("WARN  Resource \"missing\" cannot be found.");
@@ -305,6 +343,8 @@ namespace Zallelia.Mynos.Tests
 			RunFrames(10);
 			AssertLogged("Event SpeakTextStopped: Data=Int: 3, Bool: True");
 			Assert.True(Game.VariableSystem.GetBoolValue("spoken"), "a speech without its voice lasts as long as its text");
+			RunFrames(50);
+			AssertLogged("Event SpeakTextStopped: Data=Int: 9, Bool: True");
 		}
 
 		[UnitTest]
@@ -322,7 +362,7 @@ namespace Zallelia.Mynos.Tests
 			Assert.True(Source("door").isPlaying);
 			Assert.True(EngineHost.Drawn.Any(d => d.Text == "Welcome to Mynos."), "the first visit's text stays");
 			RunFrames(40);
-			Assert.False(Source("door").isPlaying, "the first visit's sound is the sound system's");
+			Assert.True(Source("door") == null, "the first visit's sound is the sound system's");
 		}
 	}
 }

@@ -360,11 +360,11 @@ public class SoundSystem : MynosSystem
     {
         SpeechActionData data = (SpeechActionData)e.EventData;
 
-        this.PlaySound(data.SoundName, MynosSoundType.Speech, 1.0f, false, false, 0.0f);
+        int soundId = this.PlaySound(data.SoundName, MynosSoundType.Speech, data.Volume, false, false, 0.0f);
 
-        if (this.playingSoundsData.ContainsKey(data.EntityId))
+        if (this.playingSoundsData.ContainsKey(soundId))
         {
-            this.playingSoundsData[data.EntityId].IdleAfterSpeech = true;
+            this.playingSoundsData[soundId].IdleAfterSpeech = true;
         }
     }
 
@@ -440,13 +440,13 @@ public class SoundSystem : MynosSystem
 
     #region private methods
 
-    private void PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, bool alive, float fadeTime)
+    private int PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, bool alive, float fadeTime)
     {
         // Sounds that don't belong to an entity or a position (music) get a 2d position
-        this.PlaySound(clipName, soundType, volume, loop, new Vector3(0, 0, 0), alive, fadeTime);
+        return this.PlaySound(clipName, soundType, volume, loop, new Vector3(0, 0, 0), alive, fadeTime);
     }
 
-    private void PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, Vector3 position, bool alive, float fadeTime)
+    private int PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, Vector3 position, bool alive, float fadeTime)
     {
         // every sound gets its own entity.
         GameObject soundGo = new GameObject();
@@ -456,6 +456,7 @@ public class SoundSystem : MynosSystem
         Game.EntitySystem.AddEntity(soundGo);
 
         this.PlaySound(clipName, soundType, volume, loop, soundGo.GetComponent<EntityComponent>().Id, alive, fadeTime, true);
+        return soundGo.GetComponent<EntityComponent>().Id;
     }
 
     private void PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, int entityId, bool alive, float fadeTime, bool destroyWhenFinished)
@@ -503,10 +504,10 @@ public class SoundSystem : MynosSystem
         soundSourceData.SoundType = soundType;
         soundSourceData.DestroySourceWhenFinished = destroyWhenFinished;
 
-        if (clip == null)
+        if (clip == null || soundSourceData.AudioSource == null)
         {
             this.DestroySound(entityId);
-            return; // if no audioClip is found, nothing to do here 
+            return; // if no audioClip or no entity to play it at is found, nothing to do here 
         }
 
         soundSourceData.AudioSource.clip = clip;
@@ -555,6 +556,7 @@ public class SoundSystem : MynosSystem
                 }
                 else
                 {
+                    sourceData.CurrentVolume = 0.0f;
                     sourceData.AudioSource.Stop();
                 }
                 foundSound = true;
@@ -614,7 +616,7 @@ public class SoundSystem : MynosSystem
                     sourceData.CurrentVolume += fadeSteps * Time.deltaTime;
                 }
 
-                if (sourceData.CurrentVolume >= this.calculateVolume(sourceData.SoundType, sourceData.ScriptedVolume) - (0.10f))
+                if (sourceData.CurrentVolume >= this.calculateVolume(sourceData.SoundType, sourceData.ScriptedVolume))
                 {
                     break;
                 }
@@ -816,9 +818,9 @@ public class SoundSystem : MynosSystem
 
         // Load real duration of the speech.
         // Needed for delay calculation in a dialogue with a speaking character
-        if (data.Duration <= 0.0f && this.audioClips.ContainsKey(data.SoundName))
+        if (data.Duration <= 0.0f && this.audioClips.ContainsKey(Game.VoiceLanguage + "/" + data.SoundName))
         {
-            AudioClip clip = this.audioClips[data.SoundName];
+            AudioClip clip = this.audioClips[Game.VoiceLanguage + "/" + data.SoundName];
             data.Duration = clip.length;
         }
 

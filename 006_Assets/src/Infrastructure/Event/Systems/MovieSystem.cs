@@ -82,6 +82,10 @@ public class MovieSystem : MynosSystem
     private void OnPlayMovie(Zallelia.Mynos.MynosEvent e)
     {
         string movieName = e.EventData as string;
+        if (movieTexture != null && movieTexture != Resources.Load(movieName))
+        {
+            StopMovie();
+        }
         movieTexture = Resources.Load(movieName) as MovieTexture;
         if (movieTexture != null)
         {
@@ -140,6 +144,7 @@ public class MovieSystem : MynosSystem
         }
         movieData.Name = data.VariableName;
         movieData.Movie = entity.renderer.material.mainTexture as MovieTexture;
+        movieData.Paused = false;
 
         Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt,
             new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", movieData.PlayingEntityID));
@@ -275,9 +280,12 @@ public class MovieSystem : MynosSystem
             return;
         }
 
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt, new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", playingEntities[id].PlayingEntityID));
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString, new SetStringActionData(ReservedVariable.TriggeringMovieName + "", playingEntities[id].Name));
-        Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
+        if (playingEntities.ContainsKey(id))
+        {
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetInt, new SetIntActionData(ReservedVariable.TriggeringMovieEntity + "", playingEntities[id].PlayingEntityID));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosActionType.SetString, new SetStringActionData(ReservedVariable.TriggeringMovieName + "", playingEntities[id].Name));
+            Game.EventManager.QueueEvent(Zallelia.Mynos.MynosEventType.MovieStopped);
+        }
 
         playingEntities.Remove(id);
 
