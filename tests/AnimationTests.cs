@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -93,6 +94,10 @@ namespace Zallelia.Mynos.Tests
 		[UnitTest]
 		public void TestAdvancedAnimationTurnsOnTheSpotThenWalksAndHardTurns()
 		{
+			// characters that the advanced systems leave out, ahead of the robot: no upper body bone, a disabled agent, no agent
+			AdvancedCharacter(15).UpperBodyBone = null;
+			AdvancedCharacter(16).GetComponent<NavMeshAgent>().enabled = false;
+			Object.DestroyImmediate(AdvancedCharacter(17).GetComponent<NavMeshAgent>());
 			AdvancedAnimationComponent robot = AdvancedCharacter(2);
 			robot.UpperBodyBone.localRotation = Quaternion.Euler(0, -40, 0);
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
@@ -246,6 +251,15 @@ namespace Zallelia.Mynos.Tests
 			visualization.name = "Visualization";
 			visualization.transform.parent = onMesh.transform;
 			AnimatedSpriteComponent overlay = Sprite(7);
+			AnimatedSpriteComponent tenTextures = Sprite(8);
+			tenTextures.TileCount = new Vector2(1, 1);
+			tenTextures.FrameCount = 10;
+			string textures = Path.Combine(Application.dataPath, "GameData/Textures/Alcatraz");
+			for (int number = 3; number <= 10; number++)
+			{
+				File.Copy(Path.Combine(textures, "sparkle_01.png"), Path.Combine(textures, "sparkle_" + number.ToString("00") + ".png"));
+				File.AppendAllText(Path.Combine(textures, "Global.Unity3d"), "sparkle_" + number.ToString("00") + ".png\n");
+			}
 			AddTrigger("Start.xml", MynosEventType.GameStarted,
 				Action(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(6, true, true)),
 				Action(MynosActionType.Wait, 1f),
@@ -274,6 +288,10 @@ namespace Zallelia.Mynos.Tests
 			Assert.False(EngineHost.Drawn.Any(d => d.Kind == "Texture"), "a sprite that doesn't loop ends");
 			Assert.Equal(7, Game.VariableSystem.GetIntValue(ReservedVariable.TriggeringEntity.ToString()));
 			AssertLogged("Event AnimatedSpriteEnded: Data=7");
+
+			Game.EventManager.QueueEvent(MynosActionType.ShowAnimatedSprite, new IntBoolBoolData(8, true, true));
+			RunFrames(45);
+			Assert.Equal("sparkle_10", tenTextures.SpriteTexture.Last().name);
 		}
 
 		/// <summary>A speaking character's face: a jaw that each viseme opens by 20 degrees (the rest pose by none) and a smile that lifts the cheek.</summary>
@@ -304,15 +322,24 @@ namespace Zallelia.Mynos.Tests
 				Action(MynosActionType.PlayAnimationIdle, 9),
 				Action(MynosActionType.SpeakText, new SpeechActionData { EntityId = 9, SoundName = "hello", TextMsg = "Hello" }));
 
-			StartGame(8);
-			Assert.Equal("hello_viseme", face.XMLsource.name);
-			Assert.Equal("E", face.CurViseme.Vis);
-			Assert.True(jaw.localEulerAngles.x > 10f, "the jaw opens");
-			RunFrames(15);
-			Assert.Equal("O", face.CurViseme.Vis);
-			Assert.True(face.IsSpeaking);
-			RunFrames(15);
-			Assert.False(face.IsSpeaking, "the voice has ended");
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				StartGame(8);
+				Assert.Equal("hello_viseme", face.XMLsource.name);
+				Assert.Equal("E", face.CurViseme.Vis);
+				Assert.True(jaw.localEulerAngles.x > 10f, "the jaw opens");
+				RunFrames(15);
+				Assert.Equal("O", face.CurViseme.Vis);
+				Assert.True(face.IsSpeaking);
+				RunFrames(15);
+				Assert.False(face.IsSpeaking, "the voice has ended");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 
 			Game.EventManager.QueueEvent(MynosActionType.SetEmotion, new EmotionData { EntityId = 9, Duration = 0.5f });
 			RunFrames(12);
@@ -324,19 +351,43 @@ namespace Zallelia.Mynos.Tests
 			Game.EventManager.QueueEvent(MynosActionType.SpeakTextLipSynced, new SpeechActionData { EntityId = 9, SoundName = "bye", TextMsg = "Bye" });
 			RunFrames(2);
 			Assert.Equal(LipSyncSystem.EmergencyVisemeXMLFile, face.XMLsource.name);
+
+			face.DynamicLipSyncSpeed = false;
+			float speed = face.MoveSpeed;
+			anna.GetComponent<AudioSource>().pitch = 2f;
+			Game.EventManager.QueueEvent(MynosActionType.SpeakText, new SpeechActionData { EntityId = 9, SoundName = "hello", TextMsg = "Hello" });
+			RunFrames(10);
+			Assert.True(face.IsSpeaking);
+			Assert.Equal(speed, face.MoveSpeed);
 		}
 
 		[UnitTest]
 		public void TestVisemeTimelinesAreBuiltCleanedAndLoaded()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "line_viseme");
-			VisemeXML.ClearXmlDoc();
-			VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 0.02, "M"), new Viseme(0.02, 0.2, "E"), new Viseme(0.2, 0.4, "E"), new Viseme(0.4, 0.41, "L"), new Viseme(0.41, 0.8, "O"), new Viseme(0.8, 0.82, "M") }, 50);
-			var document = new XmlDocument();
-			document.Load(file + ".xml");
-
-			List<Viseme> timeline = VisemeXML.ConvertXMLDocToVisemeList(document);
+			List<Viseme> timeline, edited;
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("1,5", (1.5).ToString()); // the culture's data is there: decimals with a comma
+				VisemeXML.ClearXmlDoc();
+				VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 1.5, "AI") });
+				VisemeXML.SaveXMLFile(file, new List<Viseme> { new Viseme(0, 0.02, "M"), new Viseme(0.02, 0.2, "E"), new Viseme(0.2, 0.4, "E"), new Viseme(0.4, 0.41, "L"), new Viseme(0.41, 0.8, "O"), new Viseme(0.8, 0.82, "M") }, 50);
+				var document = new XmlDocument();
+				document.Load(file + ".xml");
+				timeline = VisemeXML.ConvertXMLDocToVisemeList(document);
+				Assert.Equal("0.4", document.FirstChild.FirstChild.Attributes[VisemeXML.ATTRIBUTE_DURATION_NAME].Value);
+				VisemeXML.CreateAndAppendNodeUnderRoot("rest", 0.8, 1);
+				edited = VisemeXML.ConvertXMLDocToVisemeList(VisemeXML.XmlDoc);
+				Assert.True(VisemeXML.PrintXMLDoc(VisemeXML.XmlDoc).Contains("startingPoint = \"0\" endPoint = \"0.4\""), "the print shows the cleaned timeline");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 			Assert.Equal("E 0-0.4 O 0.4-0.8", string.Join(" ", timeline.Select(v => v.Vis + " " + v.Start + "-" + v.End)));
+			Assert.Equal("E 0-0.4 O 0.4-0.8 rest 0.8-1", string.Join(" ", edited.Select(v => v.Vis + " " + v.Start + "-" + v.End)));
 
 			List<Viseme> random = VisemeXML.GenerateRandomVisemeList(2f, 0.1f, 10);
 			Assert.Equal(2.0, random.Last().End);
@@ -416,6 +467,13 @@ namespace Zallelia.Mynos.Tests
 			setter.enabled = false;
 			RunFrames(10);
 			Assert.True(Vector3.Angle(head.forward, door.position - head.position) < 1f, "the setter, disabled, gives the old target back");
+
+			look.objectToLookAt = lamp;
+			RunFrames(10);
+			look.enabled = false;
+			head.localRotation = Quaternion.Euler(0, 10, 0); // the idle's pose, as the animation sets the head each frame
+			RunFrames(1);
+			Assert.True(look.enabled && Quaternion.Angle(head.localRotation, Quaternion.Euler(0, 10, 0)) > 20f, "disabled, it turns back from the lamp to the idle's pose step by step");
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         float volumeValue = 1f;
         public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
-        public float pitch { get; private set; } = 1f;
+        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public float time { get; set; }
         public bool isPlaying { get { return playing && !paused; } }

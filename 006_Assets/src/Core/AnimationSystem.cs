@@ -432,7 +432,12 @@ public class AnimationSystem : MynosSystem
 	
 	private void PlayAnimation(int entityId, string animationName, bool loop, float speed)
 	{
-		Animation animation = Game.EntitySystem.GetEntity(entityId).gameObject.GetComponentInChildren<Animation>();
+		GameObject obj = Game.EntitySystem.GetEntity(entityId);
+		if (obj == null)
+		{
+			return;
+		}
+		Animation animation = obj.GetComponentInChildren<Animation>();
 		
 		if (animation != null)
 		{
@@ -659,6 +664,10 @@ public class AnimationSystem : MynosSystem
 				// Unfreeze paused animations
 				foreach(PausedAnimationData animFrozenData in this.pausedAnimationData)
 				{
+					if (animFrozenData.Anim == null)
+					{
+						continue;
+					}
 					foreach(string animName in animFrozenData.AnimSpeeds.Keys)
 					{
 						animFrozenData.Anim[animName].speed = animFrozenData.AnimSpeeds[animName];

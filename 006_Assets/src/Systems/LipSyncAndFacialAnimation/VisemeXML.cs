@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -43,6 +44,7 @@ namespace Zallelia.Mynos.Systems.LipSync
             {
                 if (XmlDoc != null)
                 {
+                    XmlDoc.RemoveAll();
                     Root = XmlDoc.CreateElement(ROOTNODE_NAME);
                     XmlDoc.AppendChild(Root);
                 }
@@ -101,6 +103,7 @@ namespace Zallelia.Mynos.Systems.LipSync
         {
             GenerateXMLDocFromVisemeList(visemeList);
             XmlDoc = CleanXML(XmlDoc, filterValue);
+            Root = XmlDoc.DocumentElement;
             SaveXMLFile(path);
         }
 
@@ -116,6 +119,7 @@ namespace Zallelia.Mynos.Systems.LipSync
         public static void CleanVisemeXML(double filterValue)
         {
             XmlDoc = CleanXML(XmlDoc, filterValue);
+            Root = XmlDoc.DocumentElement;
         }
 
         public static XmlDocument CleanXML(XmlDocument xmlDoc, double filterValue)
@@ -148,8 +152,8 @@ namespace Zallelia.Mynos.Systems.LipSync
                 nodeCopy.Attributes[ATTRIBUTE_ENDPOINT_NAME].InnerText = savedEndPointTimeStamp;
 
                 nodeCopy.Attributes[ATTRIBUTE_DURATION_NAME].InnerText =
-                    (System.Convert.ToDouble(savedEndPointTimeStamp) -
-                    System.Convert.ToDouble(savedStartPointTimeStamp)).ToString();
+                    (System.Convert.ToDouble(savedEndPointTimeStamp, CultureInfo.InvariantCulture) -
+                    System.Convert.ToDouble(savedStartPointTimeStamp, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
 
                 newRoot.AppendChild(nodeCopy);
                 root = root.NextSibling;
@@ -213,7 +217,7 @@ namespace Zallelia.Mynos.Systems.LipSync
             double nodeValue;
             string value = node.Attributes[ATTRIBUTE_STARTINGPOINT_NAME].InnerText;
             value = value.Replace(',', '.');
-            nodeValue = System.Convert.ToDouble(value);
+            nodeValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 
             return nodeValue;
         }
@@ -223,7 +227,7 @@ namespace Zallelia.Mynos.Systems.LipSync
             double nodeValue;
             string value = node.Attributes[ATTRIBUTE_ENDPOINT_NAME].InnerText;
             value = value.Replace(',', '.');
-            nodeValue = System.Convert.ToDouble(value);
+            nodeValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 
             return nodeValue;
         }
@@ -233,7 +237,7 @@ namespace Zallelia.Mynos.Systems.LipSync
             double nodeValue;
             string value = node.Attributes[ATTRIBUTE_DURATION_NAME].InnerText;
             value = value.Replace(',', '.');
-            nodeValue = System.Convert.ToDouble(value);
+            nodeValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 
             return nodeValue;
         }

@@ -131,8 +131,8 @@ public class HeadLookAtMovement : MonoBehaviour {
         head.rotation = Quaternion.Euler(newRotation);
 
         if (onStandardMovement || (!characterInSight &&
-            Mathf.Abs(Vector3.Angle(head.localRotation.eulerAngles, currentLocalRotation)) <= toleranceAngleForBackMovement) ||
-            markedForDisable && Mathf.Abs(Vector3.Angle(head.localRotation.eulerAngles, currentLocalRotation)) <= toleranceAngleForBackMovement) {
+            Mathf.Abs(Quaternion.Angle(head.localRotation, Quaternion.Euler(currentLocalRotation))) <= toleranceAngleForBackMovement) ||
+            markedForDisable && Mathf.Abs(Quaternion.Angle(head.localRotation, Quaternion.Euler(currentLocalRotation))) <= toleranceAngleForBackMovement) {
             //if the character is out of sight, already turned head in lookAt position and then back to front facing character with Tolerance angleOffset
             onStandardMovement = true;
             head.rotation = Quaternion.Euler(currentRotation);

@@ -157,8 +157,8 @@ internal class AnimatedSpriteSystem : MynosSystem {
         bool hasDecimalPoints = frameNumber.StartsWith("0") && frameNumber.Length > 1;
         int startAt = int.Parse(frameNumber);
         while (spriteComponent.SpriteTexture.Count < textureIndex + 1) {
-            string path = spriteComponent.PathOfFirstFile.Replace(frameNumber, string.Empty);
-            if (hasDecimalPoints && spriteComponent.SpriteTexture.Count < 10) {
+            string path = spriteComponent.PathOfFirstFile.Substring(0, spriteComponent.PathOfFirstFile.Length - frameNumber.Length);
+            if (hasDecimalPoints && spriteComponent.SpriteTexture.Count + startAt < 10) {
                 path += "0";
             }
             path += spriteComponent.SpriteTexture.Count + startAt;

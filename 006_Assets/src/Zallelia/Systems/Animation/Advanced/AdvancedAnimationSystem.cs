@@ -30,24 +30,28 @@ public class AdvancedAnimationSystem : AnimationSystem {
 
         foreach (AdvancedAnimationComponent script in FindObjectsOfType(typeof(AdvancedAnimationComponent)))
         {
+            if (!script.enabled)
+            {
+                continue;
+            }
             if (script.UpperBodyBone == null)
             {
                 Debug.LogError("Please assign upper body bone to Animation Component - Component has been disabled");
                 script.enabled = false;
-                break;
+                continue;
             }
             if (script.RootBone == null)
             {
                 Debug.LogError("Please assign root bone to Animation Component - Component hast been disabled");
                 script.enabled = false;
-                break;
+                continue;
             }
             script.LastRootForward = script.RootBone.forward;
             script.LastUpperBodyForward = script.UpperBodyBone.forward;
             if (!InitializeAnimations(script))
             {
                 script.enabled = false;
-                break;
+                continue;
             }
             componentsInScene.Add(script);
         }
@@ -59,11 +63,12 @@ public class AdvancedAnimationSystem : AnimationSystem {
         {
             Zallelia.Mynos.EventData.AnimationData data = e.EventData as Zallelia.Mynos.EventData.AnimationData;
 
-            AdvancedAnimationComponent character = Game.EntitySystem.GetEntity(data.EntityId).GetComponent<AdvancedAnimationComponent>();
+            GameObject entity = Game.EntitySystem.GetEntity(data.EntityId);
+            AdvancedAnimationComponent character = entity == null ? null : entity.GetComponent<AdvancedAnimationComponent>();
 
-            if(character == null)
+            if(character == null && entity != null)
             {
-                character = Game.EntitySystem.GetEntity(data.EntityId).GetComponentInChildren<AdvancedAnimationComponent>();
+                character = entity.GetComponentInChildren<AdvancedAnimationComponent>();
             }
 
 

@@ -20,13 +20,13 @@ public class AdvancedMovementSystem : MovementNavmeshSystem
             {
                 UnityEngine.Debug.LogError("Please assign a nav mesh agent component to the GameObject " + script.transform.name + " for the advanced animation system to work properly");
                 script.enabled = false;
-                break;
+                continue;
             }
             if(!script.Agent.enabled)
             {
                 UnityEngine.Debug.LogWarning("The Nav Mesh Agent Component has to be enabled for this system to work");
                 script.enabled = false;
-                break;
+                continue;
             }
             script.Agent.updateRotation = false;
             componentsInScene.Add(script);
@@ -128,7 +128,7 @@ public class AdvancedMovementSystem : MovementNavmeshSystem
 
     public bool IsNearClickWhileIdle(AdvancedAnimationComponent component)
     {
-        Vector3 localTarget = base.transform.InverseTransformPoint(component.Agent.destination);
+        Vector3 localTarget = component.transform.InverseTransformPoint(component.Agent.destination);
         float angle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg;
         if (component.CurrentState != AdvancedAnimationSystem.MoveAnimationState.walk && Mathf.Abs(angle) > 10 && component.Agent.remainingDistance <= component.Agent.stoppingDistance)
         {

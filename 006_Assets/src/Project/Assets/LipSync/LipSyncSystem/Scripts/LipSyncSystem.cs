@@ -727,8 +727,8 @@ public class LipSyncSystem : MynosSystem
     /// <param name="vis">viseme</param>
     public void XMLnodeToViseme(XmlNode node, out Viseme vis)
     {
-        double start = System.Convert.ToDouble(node.Attributes["startingPoint"].InnerText);
-        double end = System.Convert.ToDouble(node.Attributes["endPoint"].InnerText);
+        double start = System.Convert.ToDouble(node.Attributes["startingPoint"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+        double end = System.Convert.ToDouble(node.Attributes["endPoint"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
         string name = node.InnerText;
         vis = new Viseme(start, end, name);
@@ -894,7 +894,8 @@ public class LipSyncSystem : MynosSystem
     /// <param name="vsemes">Vsemes.</param>
     private void MoveToViseme(LipSyncComponent syncComponent, Visem vsemes, LipSyncComponent.MoveState state, float intens = 1)
     {
-        MoveTo(syncComponent, vsemes, state, intens);
+        // if pitch is changed change sync speed as well
+        MoveTo(syncComponent, vsemes.OriginalTransforms, vsemes.Transforms, state, ref vsemes.Progress, syncComponent.MoveSpeed * syncComponent.audio.pitch, intens);
     }
 
     /// <summary>
@@ -1124,9 +1125,6 @@ public class LipSyncSystem : MynosSystem
 
         syncComponent.IndexOfVisemeToMorph = syncComponent.CurViseme.Index;
 
-        // if pitch is changed change sync speed as well
-        syncComponent.MoveSpeed *= syncComponent.audio.pitch;
-
 
         if (syncComponent.CurViseme.Duration < syncComponent.MinVisemeDuration && syncComponent.DynamicLipSyncSpeed) // dynamic adjustment of moveSpeed is turned of if the viseme is too short - and the move spped will then never use faster speeds than the defined ones (if the dynamicLipSyncSpeed varibale is true)
         {
@@ -1268,7 +1266,7 @@ public class LipSyncSystem : MynosSystem
             {
                 entity.IsSpeaking = false;
                 noSpeakerAnymore.Add(entity);
-                break;
+                continue;
             }
 
             entity.LastUpdate += Time.deltaTime;
