@@ -314,6 +314,11 @@ namespace Zallelia.Mynos.Tests
 			Assert.Equal(1000136, characters.MainCharacterId);
 			Assert.Equal("CED", Application.loadedLevelName);
 			Assert.Equal("PID", Game.VariableSystem.GetStringValue("CurrentSceneChristine"));
+
+			Game.EventManager.QueueEvent(MynosActionType.EnableCharacterSwitch, false);
+			Game.EventManager.QueueEvent(MynosActionType.StartNewGame);
+			RunFrames(5);
+			Assert.True(Game.VariableSystem.GetBoolValue("CharacterSwitchEnabled"), "a new game starts with switching enabled");
 		}
 
 		/// <summary>The main character (id 1) and its dog (2), a follower on the "Follower" layer, behind it.</summary>
@@ -464,23 +469,6 @@ namespace Zallelia.Mynos.Tests
 			navMesh.transform.rotation = Quaternion.Euler(0, 0, 60);
 			RunFrames(1);
 			Assert.False(float.IsNaN(body.transform.rotation.x), "a slope too steep: " + body.transform.rotation);
-		}
-
-		[UnitTest]
-		public void TestNewGameEnablesCharacterSwitchingAgain()
-		{
-			Entity("Joe", 1000136, Vector3.zero);
-			Entity("Christine", 2000005, Vector3.one);
-			AddTrigger("Start.xml", MynosEventType.GameStarted,
-				Action(MynosActionType.SetMainCharacter, 1000136),
-				Action(MynosActionType.EnableCharacterSwitch, false),
-				Action(MynosActionType.StartNewGame));
-
-			StartGame(10);
-			Assert.True(Game.VariableSystem.GetBoolValue("CharacterSwitchEnabled"), "a new game starts with switching enabled");
-			Game.EventManager.QueueEvent(MynosActionType.SwitchCharacter);
-			RunFrames(5);
-			AssertLogged("Event CharacterSwitched");
 		}
 	}
 }

@@ -82,11 +82,12 @@ public class MovieSystem : MynosSystem
     private void OnPlayMovie(Zallelia.Mynos.MynosEvent e)
     {
         string movieName = e.EventData as string;
-        if (movieTexture != null && movieTexture != Resources.Load(movieName))
+        MovieTexture newMovieTexture = Resources.Load(movieName) as MovieTexture;
+        if (movieTexture != null && movieTexture != newMovieTexture)
         {
             StopMovie();
         }
-        movieTexture = Resources.Load(movieName) as MovieTexture;
+        movieTexture = newMovieTexture;
         if (movieTexture != null)
         {
             if (!movieTexture.isPlaying)
