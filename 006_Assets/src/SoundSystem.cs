@@ -455,8 +455,9 @@ public class SoundSystem : MynosSystem
         soundGo.AddComponent<AudioSource>();
         Game.EntitySystem.AddEntity(soundGo);
 
-        this.PlaySound(clipName, soundType, volume, loop, soundGo.GetComponent<EntityComponent>().Id, alive, fadeTime, true);
-        return soundGo.GetComponent<EntityComponent>().Id;
+        int soundId = soundGo.GetComponent<EntityComponent>().Id;
+        this.PlaySound(clipName, soundType, volume, loop, soundId, alive, fadeTime, true);
+        return soundId;
     }
 
     private void PlaySound(string clipName, MynosSoundType soundType, float volume, bool loop, int entityId, bool alive, float fadeTime, bool destroyWhenFinished)

@@ -507,11 +507,12 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         };
 
         float mvedDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
-        if (mvedDist >= .01f) // no need to play a step animation for something that doesn't move
-            Game.EventManager.QueueEvent(MynosEventType.IsMoving, id, "MovementBasicSystem.MoveEntity");
         Quaternion lookRotation = currentEntity.transform.rotation;
-        if (mvedDist >= .01f) // nor to turn it: there is no direction on the ground
+        if (mvedDist >= .01f) // no need to play a step animation for something that doesn't move, nor to turn it: there is no direction on the ground
+        {
+            Game.EventManager.QueueEvent(MynosEventType.IsMoving, id, "MovementBasicSystem.MoveEntity");
             lookRotation = Quaternion.LookRotation(destination.ToUnityVector() - currentEntity.transform.position, currentEntity.transform.up);
+        }
         var data = new IntVector3FData();
         data.Int = id;
         // X speed, Y rot, Z nothing
