@@ -1,5 +1,3 @@
-using Zallelia.Mynos.Collections;
-
 namespace Zallelia.Mynos
 {
     public interface IGame

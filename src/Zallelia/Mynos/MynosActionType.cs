@@ -1,7 +1,5 @@
 using System;
-using Zallelia.Mynos;
 using Zallelia.Mynos.Attributes;
-using Zallelia.Mynos.Collections;
 
 namespace Zallelia.Mynos
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Zallelia.Mynos.Attributes
 {
@@ -19,7 +18,7 @@ namespace Zallelia.Mynos.Attributes
             // Get structurelevel attributes
             TAttributeType[] atts = typeof(TStructureType).GetCustomAttributes(typeof(TAttributeType), false) as TAttributeType[];
             if (atts != null && atts.Length > 0)
-                structureLevelAttributes.AddRange(atts.ToList());
+                structureLevelAttributes.AddRange(atts);
         }
 
         public List<TAttributeType> GetAttributes()
