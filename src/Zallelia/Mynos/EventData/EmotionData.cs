@@ -16,7 +16,6 @@ namespace Zallelia.Mynos.EventData
 			Duration = 0f;
 			Intensity = 1f;
 			EmotionMoveSpeed = 30;
-			Intensity = 1f;
 			EmotionIndex = 0;
 		}
 

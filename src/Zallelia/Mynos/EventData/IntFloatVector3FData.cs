@@ -3,10 +3,7 @@ namespace Zallelia.Mynos.EventData
 	using System;
 	using System.Xml.Serialization;
 
-	using Zallelia.Mynos.Attributes;
 	using Zallelia.Mynos.Math;
-
-	using Zallelia.Mynos;
 
 	/// <summary>
 	/// Data class for the SimpleEvent containing an integer, a float and a Vector3F.
@@ -34,13 +31,13 @@ namespace Zallelia.Mynos.EventData
 		/// Initializes a new instance of the <see cref="Zallelia.Mynos.EventData.IntFloatVector3FData"/> class.
 		/// </summary>
 		/// <param name="i">The integer value.</param>
-		/// <param name="q">The float value.</param>
-		public IntFloatVector3FData(int i, float q) : this(i)
+		/// <param name="f">The float value.</param>
+		public IntFloatVector3FData(int i, float f) : this(i)
 		{
-			Float = q;
+			Float = f;
 		}
 
-		public IntFloatVector3FData(int i, float q, Vector3F vector) : this(i, q)
+		public IntFloatVector3FData(int i, float f, Vector3F vector) : this(i, f)
 		{
 			Vector3F = vector;
 		}

@@ -4,8 +4,6 @@ using System.Xml.Serialization;
 using Zallelia.Mynos.Attributes;
 using Zallelia.Mynos.Math;
 
-using Zallelia.Mynos;
-
 namespace Zallelia.Mynos.EventData
 {
 	/// <summary>

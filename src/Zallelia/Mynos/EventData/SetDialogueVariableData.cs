@@ -6,7 +6,6 @@ namespace Zallelia.Mynos.EventData
 
 	[Serializable]
 	[ActionDataType(MynosActionType.SetDialogueVariable)]
-	[ActionDataType(MynosActionType.SetDialogueVariable)]
 	public class SetDialogueVariableData
 	{
 		public SetDialogueVariableData()

@@ -9,8 +9,6 @@ namespace Zallelia.Mynos.EventData
 	[ActionDataType(MynosActionType.Play2DSound)]
 	[ActionDataType(MynosActionType.PlaySoundAtPosition)]
 	[ActionDataType(MynosActionType.PauseSound)]
-	[ActionDataType(MynosActionType.PauseSound)]
-	[ActionDataType(MynosActionType.StopSound)]
 	[ActionDataType(MynosActionType.StopSound)]
 	public class SoundActionData : IEntityData
 	{

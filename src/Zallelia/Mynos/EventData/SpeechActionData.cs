@@ -7,9 +7,6 @@ namespace Zallelia.Mynos.EventData
 	
 	[Serializable]
 	[ActionDataType(MynosActionType.SpeakText)]
-	[ActionDataType(MynosActionType.SpeakText)]
-	[ActionDataType(MynosActionType.SpeakText)]
-	[ActionDataType(MynosActionType.SpeakText)]
 	[ActionDataType(MynosActionType.SpeakTextLipSynced)]
 	public class SpeechActionData : IEntityData
 	{

@@ -62,7 +62,7 @@ namespace Zallelia.Mynos.EventData
 
 		public bool GetUseRandomDuration()
 		{
-			return randomDuration == 0 ? false : true;
+			return randomDuration != 0;
 		}
 
 		public void SetUseRandomDuration(bool use)
@@ -72,7 +72,7 @@ namespace Zallelia.Mynos.EventData
 
 		public bool GetPeriodic()
 		{
-			return periodic == 0 ? false : true;
+			return periodic != 0;
 		}
 
 		public void SetPeriodic(bool isPeriodic)
