@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Zallelia.Ecosystems.Steam;
 using Zallelia.Mynos.Triggers;
 using System;
 using System.IO;
-using Zallelia.Utilities;
 using Zallelia.Mynos;
-using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.Util;
-using System.Xml.Serialization;
 
 public class MynosGame : MonoBehaviour, IGame
 {

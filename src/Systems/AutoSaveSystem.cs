@@ -4,7 +4,6 @@ using System.Globalization;
 using UnityEngine;
 
 using Zallelia.Mynos;
-using Zallelia.Mynos.EventData;
 
 public class AutoSaveSystem : MynosSystem
 {

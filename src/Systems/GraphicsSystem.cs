@@ -1,7 +1,6 @@
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using UnityEngine;
-using Zallelia.Utilities;
 
 public class GraphicsSystem : MynosSystem
 {

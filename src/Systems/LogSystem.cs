@@ -1,6 +1,5 @@
 using System.IO;
 using Zallelia.Mynos;
-using Zallelia.Mynos.Systems.Logging;
 using log4net;
 using log4net.Config;
 using UnityEngine;

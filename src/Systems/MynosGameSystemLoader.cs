@@ -3,12 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Zallelia.Mynos;
-using Zallelia.Ecosystems.Steam;
-using Zallelia.Mynos.Dialogues;
-using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Subtitles;
-using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.Util;
 using System.Xml.Serialization;
 

@@ -4,8 +4,6 @@ using System.IO;
 using UnityEngine;
 
 using Zallelia.Mynos;
-using Zallelia.Mynos.Extensions;
-using Zallelia.Mynos.Systems.Scene;
 using Zallelia.Mynos.Systems.Savegames;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.Util;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.Systems.Scene;
 using Zallelia.Mynos.Triggers;
 using UnityEngine;

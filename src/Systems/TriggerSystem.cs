@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Triggers;

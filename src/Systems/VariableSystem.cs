@@ -5,7 +5,6 @@ using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Math;
 using Zallelia.Mynos.Triggers;
-using Zallelia.Mynos.Util;
 using UnityEngine;
 
 public partial class VariableSystem : MynosSystem, IVariableTable

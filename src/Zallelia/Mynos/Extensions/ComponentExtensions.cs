@@ -1,12 +1,6 @@
-using System;
-using System.Linq;
-
 using UnityEngine;
 
-using Zallelia.Mynos.Collections;
-using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.Math;
-using Zallelia.Mynos.Triggers;
 
 namespace Zallelia.Mynos.Extensions
 {

@@ -1,5 +1,4 @@
 using System;
-using Zallelia.Mynos;
 
 namespace Zallelia.Mynos.Triggers
 {

@@ -1,7 +1,5 @@
 using System;
-using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Triggers;
 using UnityEngine;
 
 namespace Zallelia.Mynos.Triggers

@@ -1,7 +1,4 @@
 using System;
-using Zallelia.Mynos;
-using Zallelia.Mynos.Triggers;
-using Zallelia.Mynos.Util;
 using log4net;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 #region Using Directives
 
 using UnityEngine;
-using Zallelia.Mynos.Math;
-using Zallelia.Mynos.Extensions;
 
 #endregion
 

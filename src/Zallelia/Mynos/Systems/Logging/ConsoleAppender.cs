@@ -1,6 +1,5 @@
 using log4net.Appender;
 using log4net.Core;
-using UnityEngine;
 
 
 namespace Zallelia.Mynos.Systems.Logging

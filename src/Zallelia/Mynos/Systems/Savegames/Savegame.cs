@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Zallelia.Mynos;
 using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.Dialogues;
 using Zallelia.Mynos.EventData;

@@ -1,8 +1,4 @@
-using System.Collections.Generic;
-
-using Zallelia.Mynos;
 using Zallelia.Mynos.Collections;
-using Zallelia.Mynos.Util;
 
 namespace Zallelia.Mynos.Systems.Scene
 {

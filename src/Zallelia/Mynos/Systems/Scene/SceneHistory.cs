@@ -1,13 +1,8 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
-using Zallelia.Mynos;
 using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Extensions;
-using Zallelia.Mynos.Systems.Scene;
-using Zallelia.Mynos.Triggers;
 
 namespace Zallelia.Mynos.Systems.Scene
 {
