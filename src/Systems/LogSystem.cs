@@ -26,7 +26,7 @@ public class LogSystem : MynosSystem
 
         game.EventManager.RegisterListener(OnEvent);
         game.EventManager.RegisterListener(MynosActionType.LogMessage, OnLogMessage);
-        Info(string.Format("Mynos Framework Version {0}", global::Zallelia.Mynos.VersionInfo.FrameworkVersion));
+        Info(string.Format("Mynos Framework Version {0}", VersionInfo.FrameworkVersion));
     }
 
     public void Debug(string msg)

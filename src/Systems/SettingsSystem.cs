@@ -67,7 +67,7 @@ public class SettingsSystem : MynosSystem, ISettingsSystem {
 
 		if(!userSettings.ContainsKey(user)) {
 			try {
-				userSettings.Add(user, (MynosGameSettings) XmlPersistence.ReadXmlFromFile<T>(Application.persistentDataPath + "/Settings/" + user + "Settings." + fileEnding, encodeData));
+				userSettings.Add(user, XmlPersistence.ReadXmlFromFile<T>(Application.persistentDataPath + "/Settings/" + user + "Settings." + fileEnding, encodeData));
 			}
 			catch {
 				Debug.LogWarning("Currently no user settings are avaliable for user \"" + user + "\".");
@@ -93,10 +93,10 @@ public class SettingsSystem : MynosSystem, ISettingsSystem {
 		}
 
 		if(!userSettings.ContainsKey(user)) {
-			userSettings.Add(user, (MynosGameSettings) settingData);
+			userSettings.Add(user, settingData);
 		}
 		else {
-			userSettings[user] = (MynosGameSettings) settingData;
+			userSettings[user] = settingData;
 		}
 
 		if(!Directory.Exists(Application.persistentDataPath + "/Settings")) {

@@ -139,7 +139,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			return;
 		}
 
-		var dialogueSystem = ((Component)Game).GetComponent<DialogueSystem>();
+		var dialogueSystem = Game.GetComponent<DialogueSystem>();
 		if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null)
 		{
 			boolVariables = dialogueSystem.CurrentDialogue.VariableTable.GetSerializedBoolVariables();
@@ -172,7 +172,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			return;
 		}
 
-		var dialogueSystem = ((Component)Game).GetComponent<DialogueSystem>();
+		var dialogueSystem = Game.GetComponent<DialogueSystem>();
 		if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null)
 		{
 			intVariables = dialogueSystem.CurrentDialogue.VariableTable.GetSerializedIntVariables();
@@ -205,7 +205,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			return;
 		}
 
-		var dialogueSystem = ((Component)Game).GetComponent<DialogueSystem>();
+		var dialogueSystem = Game.GetComponent<DialogueSystem>();
 		if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null)
 		{
 			stringVariables = dialogueSystem.CurrentDialogue.VariableTable.GetSerializedStringVariables();
@@ -401,7 +401,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 	private void OnLocalItemReached(MynosEvent e)
 	{
 		var intIntData = (IntIntData)e.EventData;
-		var characterSystem = ((Component)Game).GetComponent<CharacterSystem>();
+		var characterSystem = Game.GetComponent<CharacterSystem>();
 		var characterRootedInPlace = characterSystem.CharacterRootedInPlace;
 		if (!characterRootedInPlace && Game.EntitySystem.GetEntity(intIntData.SecondInt).GetComponent<LocalItemComponent>().AutomaticRotateOnItemReached)
 		{

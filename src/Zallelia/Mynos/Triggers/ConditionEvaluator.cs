@@ -54,7 +54,7 @@ namespace Zallelia.Mynos.Triggers
                     break;
                 case ConditionValueType.DialogueVariable:
                     {
-                        var dialogueSystem = game.SystemManager.GetSystem<global::DialogueSystem>();
+                        var dialogueSystem = game.SystemManager.GetSystem<DialogueSystem>();
 
                         if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null)
                         {
@@ -67,7 +67,7 @@ namespace Zallelia.Mynos.Triggers
                     }
                 default:
                     {
-                        var variableSystem = game.SystemManager.GetSystem<global::VariableSystem>();
+                        var variableSystem = game.SystemManager.GetSystem<VariableSystem>();
                         if (variableSystem != null)
                         {
                             return variableSystem.GetBoolValue(condition.Value.Value);
@@ -90,7 +90,7 @@ namespace Zallelia.Mynos.Triggers
                 throw new InvalidOperationException("Internal dialogue variables have to be boolean variables.");
             }
 
-            var variableSystem = game.SystemManager.GetSystem<global::VariableSystem>();
+            var variableSystem = game.SystemManager.GetSystem<VariableSystem>();
             if (variableSystem != null)
             {
                 try
@@ -150,7 +150,7 @@ namespace Zallelia.Mynos.Triggers
                 throw new InvalidOperationException("Internal dialogue variables have to be boolean variables.");
             }
 
-            var variableSystem = game.SystemManager.GetSystem<global::VariableSystem>();
+            var variableSystem = game.SystemManager.GetSystem<VariableSystem>();
             if (variableSystem != null)
             {
                 var firstValue = (condition.FirstValue.ValueType == ConditionValueType.Constant) ? condition.FirstValue.Value : variableSystem.GetStringValue(condition.FirstValue.Value);

@@ -65,7 +65,7 @@ namespace Zallelia.Mynos.Triggers
         {
             int iterationCount = 0;
 
-            var variableSystem = game.SystemManager.GetSystem<global::VariableSystem>();
+            var variableSystem = game.SystemManager.GetSystem<VariableSystem>();
             if (variableSystem != null)
             {
                 variableSystem.SetIntValue(statement.VariableName, statement.Start);
@@ -171,7 +171,7 @@ namespace Zallelia.Mynos.Triggers
 
             if (actionData.Duration <= 0.0f)
             {
-                var soundSystem = game.SystemManager.GetSystem<global::SoundSystem>();
+                var soundSystem = game.SystemManager.GetSystem<SoundSystem>();
 
                 actionData.Duration = actionData.TextMsg.Length * 0.075f;
                 if (actionData.Duration <= 2.0f)
@@ -206,7 +206,7 @@ namespace Zallelia.Mynos.Triggers
                 AnimationClip clip = null;
                 try
                 {
-                    GameObject gameObj = game.SystemManager.GetSystem<global::EntitySystem>().GetEntity(actionData.EntityId).gameObject;
+                    GameObject gameObj = game.SystemManager.GetSystem<EntitySystem>().GetEntity(actionData.EntityId).gameObject;
                     clip = (gameObj.GetComponentInChildren<Animation>()).GetClip(actionData.AnimationName);
                     actionData.Duration = (clip.length / actionData.Speed);
                 }
@@ -237,7 +237,7 @@ namespace Zallelia.Mynos.Triggers
                 else
                 {
                     MynosGame myGame = (MynosGame)game;
-                    return myGame.GetComponent<global::FadeSystem>().DefaultTime;
+                    return myGame.GetComponent<FadeSystem>().DefaultTime;
                 }
             }
             else

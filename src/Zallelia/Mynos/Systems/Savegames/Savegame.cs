@@ -30,7 +30,7 @@ namespace Zallelia.Mynos.Systems.Savegames
     [XmlInclude(typeof(AnimationData))]
     [XmlInclude(typeof(MouseClickData))]
     [XmlInclude(typeof(ResolutionData))]
-    [XmlInclude(typeof(global::ObjectiveSystem.ObjectiveData))]
+    [XmlInclude(typeof(ObjectiveSystem.ObjectiveData))]
     [XmlInclude(typeof(SoundActionData))]
     [XmlInclude(typeof(SetDialogueVariableData))]
     public class Savegame
@@ -87,6 +87,6 @@ namespace Zallelia.Mynos.Systems.Savegames
         /// Gets or sets the objectives.
         /// </summary>
         /// <value>The objectives that are active.</value>
-        public SerializableDictionary<int, global::ObjectiveSystem.ObjectiveData> CurrentObjectives { get; set; }
+        public SerializableDictionary<int, ObjectiveSystem.ObjectiveData> CurrentObjectives { get; set; }
     }
 }
