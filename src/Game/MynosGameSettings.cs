@@ -26,7 +26,7 @@ public class MynosGameSettings
 
 	public bool GetFullscreen()
 	{
-		return (Fullscreen == 0) ? false : true;
+		return Fullscreen != 0;
 	}
 
 	public int AntiAliasing { get; set; }
@@ -40,7 +40,7 @@ public class MynosGameSettings
 
 	public bool GetVSyncEnabled()
 	{
-		return (VSyncEnabled == 0) ? false : true;
+		return VSyncEnabled != 0;
 	}
 
 	public int QualitySetting{ get; set; }
@@ -54,7 +54,7 @@ public class MynosGameSettings
 
 	public bool GetVideoHD()
 	{
-		return (VideoHD == 0) ? false : true;
+		return VideoHD != 0;
 	}
 
 	public int ShowSubtitles { get; set; }
@@ -66,7 +66,7 @@ public class MynosGameSettings
 
 	public bool GetShowSubtitles()
 	{
-		return (ShowSubtitles == 0) ? false : true;
+		return ShowSubtitles != 0;
 	}
 
 	public int ActivateSnoopKeys { get; set; }
@@ -78,7 +78,7 @@ public class MynosGameSettings
 
 	public bool GetActivateSnoopKeys()
 	{
-		return (ActivateSnoopKeys == 0) ? false : true;
+		return ActivateSnoopKeys != 0;
 	}
 
 	public int InvertMouseButtons { get; set; }
@@ -90,7 +90,7 @@ public class MynosGameSettings
 
 	public bool GetInvertMouseButtons()
 	{
-		return (InvertMouseButtons == 0) ? false : true;
+		return InvertMouseButtons != 0;
 	}
 
 	public int AlcatrazMode { get; set; }
@@ -102,7 +102,7 @@ public class MynosGameSettings
 
 	public bool GetAlcatrazMode()
 	{
-		return (AlcatrazMode == 0) ? false : true;
+		return AlcatrazMode != 0;
 	}
 
 	public float VolumeOverall { get; set; }

@@ -94,7 +94,7 @@ public class TimerSystem : MynosSystem
 				// Update elapse count
 				timer.Value.ElapseCountActual++;
 				
-				if (timer.Value.GetPeriodic() || (!(timer.Value.ElapseCountActual == timer.Value.ElapseCountTotal)))
+				if (timer.Value.GetPeriodic() || timer.Value.ElapseCountActual != timer.Value.ElapseCountTotal)
 				{
 					if (timer.Value.GetUseRandomDuration())
 					{

@@ -411,8 +411,7 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 			var localItemId = intIntData.SecondInt;
 			var pointId = Game.EntitySystem.GetEntity(localItemId).GetComponent<LocalItemComponent>().WalkToPoint.EntityId;
 			walkToPointActionData.SecondInt = pointId;
-			Vector3F EngineVector3FZero = new Vector3F(0, 0, 0);
-			walkToPointActionData.Vector3F = EngineVector3FZero;
+			walkToPointActionData.Vector3F = new Vector3F(0, 0, 0);
 			Game.EventManager.FireImmediately(MynosActionType.RotateTheSameAsId, walkToPointActionData);
 		}
 	}

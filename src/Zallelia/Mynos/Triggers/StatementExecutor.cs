@@ -135,7 +135,7 @@ namespace Zallelia.Mynos.Triggers
                 {
                     action.Delay = (float)action.EventData;
                 }
-                else if (action.IsActionOfType(MynosActionType.SpeakText) || action.IsActionOfType(MynosActionType.SpeakText))
+                else if (action.IsActionOfType(MynosActionType.SpeakText))
                 {
                     action.Delay = StatementExecutor.DelayOfSpeakText(action, game);
                 }
