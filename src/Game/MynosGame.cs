@@ -526,11 +526,11 @@ public class MynosGame : MonoBehaviour, IGame
 		}
 
 		Dictionary<int, string> messages;
-		string[] fileInfos = System.IO.Directory.GetFiles(path);
+		string[] filePaths = System.IO.Directory.GetFiles(path);
 
 		this.AvailableLanguages.Add(this.ScriptLanguage.ToLower());
 
-		foreach (string s in fileInfos)
+		foreach (string s in filePaths)
 		{
 			FileInfo fileInfo = new FileInfo(s);
 

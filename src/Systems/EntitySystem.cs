@@ -307,7 +307,7 @@ public class EntitySystem : MynosSystem
     /// <param name="activate">True or false</param>
     private void ActivateComponent(SetIntActionData data, bool activate)
     {
-        bool component = false;
+        bool componentChanged = false;
         GameObject entity = GetEntity(data.VariableValue);
         if (entity == null)
         {
@@ -323,16 +323,16 @@ public class EntitySystem : MynosSystem
                     return;
                 }
                 collider.enabled = activate;
-                component = true;
+                componentChanged = true;
             }
             else
             {
                 behaviour.enabled = activate;
-                component = true;
+                componentChanged = true;
             }
         
         
-            if (component)
+            if (componentChanged)
             {
                 if (activate)
                 {

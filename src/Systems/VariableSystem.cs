@@ -436,8 +436,8 @@ public partial class VariableSystem : MynosSystem, IVariableTable
 
 	private void OnSetIntByVariable(MynosEvent e)
 	{
-		var setIntActionData = (SetStringActionData)e.EventData;
-		SetIntValueByVariable(setIntActionData.VariableName, setIntActionData.VariableValue);
+		var setIntVariableActionData = (SetStringActionData)e.EventData;
+		SetIntValueByVariable(setIntVariableActionData.VariableName, setIntVariableActionData.VariableValue);
 	}
 
 	private void OnSetString(MynosEvent e)
