@@ -1,4 +1,3 @@
-using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using SharpUnit;
 using UnityEngine;

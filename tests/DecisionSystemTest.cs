@@ -1,7 +1,5 @@
-using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using SharpUnit;
-using UnityEngine;
 
 namespace Zallelia.Mynos.Tests
 {

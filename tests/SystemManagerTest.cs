@@ -1,4 +1,3 @@
-using System;
 using SharpUnit;
 
 namespace Zallelia.Mynos.Tests

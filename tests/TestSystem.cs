@@ -1,4 +1,3 @@
-using UnityEngine;
 
 namespace Zallelia.Mynos.Tests
 {

@@ -1,10 +1,7 @@
-using System;
-using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.Math;
 using Zallelia.Mynos.Triggers;
-using Zallelia.Mynos.Util;
 using SharpUnit;
 using UnityEngine;
 

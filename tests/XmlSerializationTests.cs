@@ -4,7 +4,6 @@ using Zallelia.Mynos.Util;
 using SharpUnit;
 using System.IO;
 using Zallelia.Mynos.Collections;
-using UnityEngine;
 
 #endregion
 

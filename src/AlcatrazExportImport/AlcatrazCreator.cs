@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Util;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zallelia.Mynos;
 
 /// <summary>
 /// Mover class, moves the object by keyboard input and notifies observers of its position.
