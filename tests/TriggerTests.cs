@@ -21,28 +21,28 @@ namespace Zallelia.Mynos.Tests
         public void TestConditionAndFalseFalse()
         {
             var cond = new ConditionAnd { First = new ConditionFalse(), Second = new ConditionFalse() };
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionAndFalseTrue()
         {
             var cond = new ConditionAnd { First = new ConditionFalse(), Second = new ConditionTrue() };
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionAndTrueFalse()
         {
             var cond = new ConditionAnd { First = new ConditionTrue(), Second = new ConditionFalse() };
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionAndTrueTrue()
         {
             var cond = new ConditionAnd { First = new ConditionTrue(), Second = new ConditionTrue() };
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -51,7 +51,7 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.UserVariable } };
             variableSystem.SetBoolValue("b", true);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -60,7 +60,7 @@ namespace Zallelia.Mynos.Tests
             var cond = new ConditionBool { Value = new ConditionValue { Value = "b", ValueType = ConditionValueType.UserVariable } };
             variableSystem.SetBoolValue("b", false);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -76,11 +76,11 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("i", 1);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -96,11 +96,11 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("i", 1);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -116,11 +116,11 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("i", 1);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -136,11 +136,11 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("j", 1);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -156,15 +156,15 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("i", 1);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("j", 2);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -180,57 +180,57 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetIntValue("i", 0);
             variableSystem.SetIntValue("j", 0);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("j", 1);
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetIntValue("i", 2);
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionNotTrue()
         {
             var cond = new ConditionNot { Negated = new ConditionTrue() };
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionNotFalse()
         {
             var cond = new ConditionNot { Negated = new ConditionFalse() };
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionOrFalseFalse()
         {
             var cond = new ConditionOr { First = new ConditionFalse(), Second = new ConditionFalse() };
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionOrFalseTrue()
         {
             var cond = new ConditionOr { First = new ConditionFalse(), Second = new ConditionTrue() };
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionOrTrueFalse()
         {
             var cond = new ConditionOr { First = new ConditionTrue(), Second = new ConditionFalse() };
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionOrTrueTrue()
         {
             var cond = new ConditionOr { First = new ConditionTrue(), Second = new ConditionTrue() };
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -246,11 +246,11 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetStringValue("s", "Hello");
             variableSystem.SetStringValue("t", "Hello");
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetStringValue("s", "Worlds");
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
@@ -266,25 +266,25 @@ namespace Zallelia.Mynos.Tests
             variableSystem.SetStringValue("s", "Hello");
             variableSystem.SetStringValue("t", "Hello");
 
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
 
             variableSystem.SetStringValue("s", "Worlds");
 
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionTrue()
         {
             var cond = new ConditionTrue();
-            Assert.True(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.True(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         [UnitTest]
         public void TestConditionFalse()
         {
             var cond = new ConditionFalse();
-            Assert.False(ConditionEvaluator.Evaluate((IGame)Game, cond));
+            Assert.False(ConditionEvaluator.Evaluate(Game, cond));
         }
 
         #endregion
@@ -323,7 +323,7 @@ namespace Zallelia.Mynos.Tests
         [UnitTest]
         public void TestStatementActionBlock()
         {
-            StatementExecutor.ExecuteStatement((IGame)Game, null, statementTranslate);
+            StatementExecutor.ExecuteStatement(Game, null, statementTranslate);
             Game.EventManager.ProcessEvents();
             Assert.Equal(new Vector3F(1, 0, 0), VectorConversions.ToMynosVector(entityObject.transform.position));
         }
@@ -333,7 +333,7 @@ namespace Zallelia.Mynos.Tests
         {
             var statement = new StatementFor { Start = 1, End = 8, Increment = 2, VariableName = "i" };
             statement.Statements.Add(statementTranslate);
-            StatementExecutor.ExecuteStatement((IGame)Game, null, statement);
+            StatementExecutor.ExecuteStatement(Game, null, statement);
             Game.EventManager.ProcessEvents();
 
             Assert.Equal(new Vector3F(4, 0, 0), VectorConversions.ToMynosVector(entityObject.transform.position));
@@ -347,14 +347,14 @@ namespace Zallelia.Mynos.Tests
             statement.Condition = new ConditionTrue();
 
             statement.StatementsThen.Add(statementTranslate);
-            StatementExecutor.ExecuteStatement((IGame)Game, null, statement);
+            StatementExecutor.ExecuteStatement(Game, null, statement);
             Game.EventManager.ProcessEvents();
 
             Assert.Equal(new Vector3F(1, 0, 0), VectorConversions.ToMynosVector(entityObject.transform.position));
 
             statement.Condition = new ConditionFalse();
 
-            StatementExecutor.ExecuteStatement((IGame)Game, null, statement);
+            StatementExecutor.ExecuteStatement(Game, null, statement);
             Game.EventManager.ProcessEvents();
 
             Assert.Equal(new Vector3F(1, 0, 0), VectorConversions.ToMynosVector(entityObject.transform.position));
@@ -382,7 +382,7 @@ namespace Zallelia.Mynos.Tests
 
             variableSystem.SetIntValue("a", 0);
             variableSystem.SetIntValue("b", 10);
-            StatementExecutor.ExecuteStatement((IGame)Game, null, whStmt);
+            StatementExecutor.ExecuteStatement(Game, null, whStmt);
             Game.EventManager.ProcessEvents();
 
             Assert.Equal(new Vector3F(10, 0, 0), VectorConversions.ToMynosVector(entityObject.transform.position));

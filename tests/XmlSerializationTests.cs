@@ -56,7 +56,7 @@ namespace Zallelia.Mynos.Tests
         private T WriteAndRead<T>(T data, bool encrypt)
         {
             XmlPersistence.WriteXmlToFile(OutputFileName, data, encrypt);
-            return (T) XmlPersistence.ReadXmlFromFile<T>(OutputFileName, encrypt);
+            return XmlPersistence.ReadXmlFromFile<T>(OutputFileName, encrypt);
         }
     }
 }

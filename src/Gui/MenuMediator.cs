@@ -926,10 +926,10 @@ public class MenuMediator : MenuComponent
 		this.optionData = ReadCurrentMenuSettings();
 		GraphicsSystem graphicsSystem = this.game.GetComponent<GraphicsSystem>();
 		this.restartRequired = false;
-		this.restartRequired |= !(graphicsSystem.FullScreenMode == this.optionData.GetFullscreen());
-		this.restartRequired |= !(graphicsSystem.ResolutionWidth == this.optionData.XResolution);
-		this.restartRequired |= !(graphicsSystem.ResolutionHeight == this.optionData.YResolution);
-		this.restartRequired |= !(graphicsSystem.ResolutionRefreshRate == this.optionData.Refreshrate);
+		this.restartRequired |= graphicsSystem.FullScreenMode != this.optionData.GetFullscreen();
+		this.restartRequired |= graphicsSystem.ResolutionWidth != this.optionData.XResolution;
+		this.restartRequired |= graphicsSystem.ResolutionHeight != this.optionData.YResolution;
+		this.restartRequired |= graphicsSystem.ResolutionRefreshRate != this.optionData.Refreshrate;
 		if(this.restartRequired)
 		{
 			StopAllCoroutines();

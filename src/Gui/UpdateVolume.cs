@@ -12,7 +12,7 @@ public class UpdateVolume : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		game = (MynosGame) GameObject.Find("GamePrefab").GetComponent<MynosGame>();
+		game = GameObject.Find("GamePrefab").GetComponent<MynosGame>();
 	}
 	
 	void Update () {

@@ -50,7 +50,7 @@ class MenuSystem : MynosSystem
         {
             if (menuVisualization == null)
             {
-                menuVisualization = Game.EntitySystem.GetEntity(guiId).gameObject.GetComponent<MenuComponent>() as MenuComponent;
+                menuVisualization = Game.EntitySystem.GetEntity(guiId).gameObject.GetComponent<MenuComponent>();
             }
 
             if (menuVisualization != null)
