@@ -17,9 +17,9 @@ public class JoePainFade : MonoBehaviour
     }
 
     private void GetVarSystem() {
-        Object test = FindObjectOfType(typeof(VariableSystem));
-        if (test != null) {
-            varSystem = (VariableSystem)test;
+        Object found = FindObjectOfType(typeof(VariableSystem));
+        if (found != null) {
+            varSystem = (VariableSystem)found;
         }
     }
 	

@@ -14,9 +14,9 @@ public class PINInventory : MonoBehaviour {
 	}
 	
 	private void GetVarSystem() {
-        Object test = FindObjectOfType(typeof(VariableSystem));
-        if (test != null) {
-            varSystem = (VariableSystem)test;
+        Object found = FindObjectOfType(typeof(VariableSystem));
+        if (found != null) {
+            varSystem = (VariableSystem)found;
         }
     }
 	

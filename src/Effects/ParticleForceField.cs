@@ -62,10 +62,10 @@ public class ParticleForceField : MonoBehaviour
             Vector3 velocity = _particleBuffer[i].velocity;
             
             // Compute forces pushing this particle around.
-            Vector3 positionToPixel = emitterPosition - _particleBuffer[i].position;
+            Vector3 particleToEmitter = emitterPosition - _particleBuffer[i].position;
 
             // Vortex strength is not uniform (the force is generally stronger when the particle is closer to the emitter).
-            Vector3 vortexForceResult = Vector3.Cross(positionToPixel, emitterAxis);
+            Vector3 vortexForceResult = Vector3.Cross(particleToEmitter, emitterAxis);
             if (!_vortexStrengthIsUniform)
                 vortexForceResult.Normalize();
 
@@ -74,8 +74,8 @@ public class ParticleForceField : MonoBehaviour
             // Gravity strength is generally NOT uniform (the force is generally stronger when the particle is closer to the emitter).
             float gravityStrengthResult = _gravityStrength;
             if (!_gravityIsUniform)
-                gravityStrengthResult /= Mathf.Max(positionToPixel.magnitude, 0.1f);
-            velocity += gravityStrengthResult * dt * positionToPixel.normalized;
+                gravityStrengthResult /= Mathf.Max(particleToEmitter.magnitude, 0.1f);
+            velocity += gravityStrengthResult * dt * particleToEmitter.normalized;
 
             // Apply turbulence.
             if (_turbulenceStrength > 0.01f)

@@ -29,7 +29,7 @@ public class RotateObject : MonoBehaviour {
 	
 	void Update () 
 	{
-		Transform tansformComponment = transform; // Accessing 'transform' is expensive, that's why we cache it.
+		Transform cachedTransform = transform; // Accessing 'transform' is expensive, that's why we cache it.
 		_time += Time.deltaTime / _duration;
 		if (_time >=1)
 		{
@@ -44,15 +44,15 @@ public class RotateObject : MonoBehaviour {
 				if (_keepOffset)
 				{
 					Vector3 offset = EvaluateCurves(1) - EvaluateCurves(0);
-					tansformComponment.localRotation = _baseOrientation;
-					tansformComponment.Rotate(offset);
+					cachedTransform.localRotation = _baseOrientation;
+					cachedTransform.Rotate(offset);
 					_baseOrientation = transform.localRotation;
 				}
 			}
 		}
 		Vector3 result = EvaluateCurves(_time);
-		tansformComponment.localRotation = _baseOrientation;
-		tansformComponment.Rotate(result);
+		cachedTransform.localRotation = _baseOrientation;
+		cachedTransform.Rotate(result);
 	}
 	
 	Vector3 EvaluateCurves(float t)

@@ -82,19 +82,19 @@ public class TranslateTentacle : MonoBehaviour
 			}
 		}
 		
-		int currentTenticleKey = (_translateX ? _translationCurveX : _translateY ? _translationCurveY : _translationCurveZ).keys.Length-2;
+		int currentTentacleKey = (_translateX ? _translationCurveX : _translateY ? _translationCurveY : _translationCurveZ).keys.Length-2;
 
 		if (_translateX)
 		{
-			_translationCurveX.MoveKey(currentTenticleKey+1, new Keyframe(_keyTime[currentTenticleKey], _keys[currentTenticleKey].position.x));
+			_translationCurveX.MoveKey(currentTentacleKey+1, new Keyframe(_keyTime[currentTentacleKey], _keys[currentTentacleKey].position.x));
 		}
 		if (_translateY)
 		{
-			_translationCurveY.MoveKey(currentTenticleKey+1, new Keyframe(_keyTime[currentTenticleKey], _keys[currentTenticleKey].position.y));
+			_translationCurveY.MoveKey(currentTentacleKey+1, new Keyframe(_keyTime[currentTentacleKey], _keys[currentTentacleKey].position.y));
 		}
 		if (_translateZ)
 		{
-			_translationCurveZ.MoveKey(currentTenticleKey+1, new Keyframe(_keyTime[currentTenticleKey], _keys[currentTenticleKey].position.z));
+			_translationCurveZ.MoveKey(currentTentacleKey+1, new Keyframe(_keyTime[currentTentacleKey], _keys[currentTentacleKey].position.z));
 		}
 		
 		Vector3 result = _basePosition + EvaluateCurves(_time) - EvaluateCurves(0);

@@ -13,11 +13,11 @@ public class ChangeTextColorOnHover : MonoBehaviour, MonoObserver
 	{
 		if (sender.gameObject.GetComponent<GuiButton>() != null)
 		{
-			GuiButton sendingHelper = sender.gameObject.GetComponent<GuiButton>();
+			GuiButton sendingButton = sender.gameObject.GetComponent<GuiButton>();
 			
-			if (sendingHelper.IsActive())
+			if (sendingButton.IsActive())
 				gameObject.guiText.font = activeFont;
-			else if(sendingHelper.IsHovered())
+			else if(sendingButton.IsHovered())
 				gameObject.guiText.font = hoverFont;
 			else
 				gameObject.guiText.font = baseFont;

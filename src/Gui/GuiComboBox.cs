@@ -306,13 +306,13 @@ public class GuiComboBox : MonoBehaviour
         {
             int optionIndex = currentStartIndex + i;
 
-            GameObject gameObject = activeItems[i];
-            GuiTextHelper textHelper = gameObject.GetComponentInChildren<GuiTextHelper>();
-            GuiButton button = gameObject.GetComponentInChildren<GuiButton>();
+            GameObject item = activeItems[i];
+            GuiTextHelper textHelper = item.GetComponentInChildren<GuiTextHelper>();
+            GuiButton button = item.GetComponentInChildren<GuiButton>();
 
             string option = options[optionIndex];
 
-            gameObject.name = "Option " + options[optionIndex];
+            item.name = "Option " + options[optionIndex];
 
             SetOptionButton(i, optionIndex, button, textHelper, option);
         }
@@ -363,15 +363,15 @@ public class GuiComboBox : MonoBehaviour
             if (Input.GetMouseButtonUp(0))
             {
 
-                bool investigations = false;
+                bool anyButtonHovered = false;
 
                 GuiButton[] allCurrentButtons = this.gameObject.GetComponentsInChildren<GuiButton>();
                 foreach (GuiButton g in allCurrentButtons)
                 {
-                    investigations |= g.IsHovered();
+                    anyButtonHovered |= g.IsHovered();
                 }
 
-                if (!investigations)
+                if (!anyButtonHovered)
                 {
                     HideFrame();
                 }

@@ -109,11 +109,11 @@ public class GuiSlider : GuiHelper
 
         if (sliderPoint == null)
         {
-            float ysp = yPosInScreenPercent - heightInScreenPercent * sliderpointSizeFactor * 0.25f;
-            float sps = heightInScreenPercent * sliderpointSizeFactor;
+            float sliderPointYPos = yPosInScreenPercent - heightInScreenPercent * sliderpointSizeFactor * 0.25f;
+            float sliderPointSize = heightInScreenPercent * sliderpointSizeFactor;
             sliderPoint = CreateSubTextureObject(xPosInScreenPercent,
-                                          ysp,
-                                          sps,
+                                          sliderPointYPos,
+                                          sliderPointSize,
                                           "SliderPoint",
                                           sliderPointTexture);
         }
@@ -191,8 +191,8 @@ public class GuiSlider : GuiHelper
                     sliderValue = 1.0f;
                 }
 
-            GuiTextureHelper guiTextHelper = sliderPoint.GetComponent<GuiTextureHelper>();
-            guiTextHelper.xPosInScreenPercent = xPosInScreenPercent + sliderValue * widthInScreenPercent - heightInScreenPercent * sliderpointSizeFactor * 0.5f;
+            GuiTextureHelper sliderPointHelper = sliderPoint.GetComponent<GuiTextureHelper>();
+            sliderPointHelper.xPosInScreenPercent = xPosInScreenPercent + sliderValue * widthInScreenPercent - heightInScreenPercent * sliderpointSizeFactor * 0.5f;
             lastMousePosition = Input.mousePosition;
 
             if (Input.GetMouseButtonDown(0))

@@ -100,17 +100,17 @@ public class GuiTextHelper : GuiHelper
         }
 
         input = input.Replace("\n", string.Empty);
-        string[] lst = input.Split(' ');
+        string[] words = input.Split(' ');
         string result = string.Empty;
-        for (int i = 0; i < lst.Length; i++)
+        for (int i = 0; i < words.Length; i++)
         {
-            string k = lst[i];
+            string word = words[i];
 
             if (i == 0)
-                result = k;
+                result = word;
 
             if (i > 0)
-                result = result + " " + k;
+                result = result + " " + word;
 
             guiText.text = result;
             float width = guiText.GetScreenRect().width;
@@ -118,8 +118,8 @@ public class GuiTextHelper : GuiHelper
             {
                 if (i > 0)
                 {
-                    result = result.Substring(0, result.Length - k.Length);
-                    result = result + "\n" + k;
+                    result = result.Substring(0, result.Length - word.Length);
+                    result = result + "\n" + word;
                     guiText.text = result;
                 }
                 if(dynamicFontsize)

@@ -187,10 +187,10 @@ public class MenuMediator : MenuComponent
 	// Use this for initialization
 	private void Start ()
 	{
-		Transform a43 = transform.Find("4_3");
-		if(a43 != null)
+		Transform layout4To3 = transform.Find("4_3");
+		if(layout4To3 != null)
 		{
-			a43.gameObject.SetActive(false);
+			layout4To3.gameObject.SetActive(false);
 		}
 		
 		game = GameObject.Find("GamePrefab").GetComponent<MynosGame>();
@@ -754,47 +754,47 @@ public class MenuMediator : MenuComponent
 			qualityComboBox.transform.parent = ironBarsOptionsMover.gameObject.transform;
 		}
 		
-		GuiComboBox comboBox2 = qualityComboBox.GetComponent<GuiComboBox>();
-		comboBox2.SetOption(comboBox2.options[QualitySettings.GetQualityLevel()]);
-		comboBox2.GetComponentInChildren<GuiButton>().depthSensitive = true;
-		comboBox2.maxOptionsToShow = 7;
-		comboBox2.SetMainClickAction(ComboBoxAction);
-		comboBox2.SetItemClickAction(ComboBoxAction);
-		comboBox2.nextButtonTexture = combobox_next;
-		comboBox2.nextButtonTextureHover = combobox_next_hover;
-		comboBox2.nextButtonTextureActive = combobox_next_active;
-		comboBox2.previousButtonTexture = combobox_previous;
-		comboBox2.previousButtonTextureHover = combobox_previous_hover;
-		comboBox2.previousButtonTextureActive = combobox_previous_active;
+		GuiComboBox qualityBox = qualityComboBox.GetComponent<GuiComboBox>();
+		qualityBox.SetOption(qualityBox.options[QualitySettings.GetQualityLevel()]);
+		qualityBox.GetComponentInChildren<GuiButton>().depthSensitive = true;
+		qualityBox.maxOptionsToShow = 7;
+		qualityBox.SetMainClickAction(ComboBoxAction);
+		qualityBox.SetItemClickAction(ComboBoxAction);
+		qualityBox.nextButtonTexture = combobox_next;
+		qualityBox.nextButtonTextureHover = combobox_next_hover;
+		qualityBox.nextButtonTextureActive = combobox_next_active;
+		qualityBox.previousButtonTexture = combobox_previous;
+		qualityBox.previousButtonTextureHover = combobox_previous_hover;
+		qualityBox.previousButtonTextureActive = combobox_previous_active;
 		
-		List<string> options3 = new List<string>();
-		options3.AddRange(game.AvailableLanguages);
+		List<string> languageOptions = new List<string>();
+		languageOptions.AddRange(game.AvailableLanguages);
 		
 		if(languageComboBox == null)
 		{
-			languageComboBox = AlcatrazGuiCreator.CreateComboBox(resolutionY, minorY, dialogT, true, false, true, 337f, 78f, 6.94f, null, 0f, 6.94f, 0f, null, combobox_list, combobox_list_hover, combobox_list_active, null, options3.ToArray(), 30f, combobox_inaktiv, combobox_hover, combobox_active);
+			languageComboBox = AlcatrazGuiCreator.CreateComboBox(resolutionY, minorY, dialogT, true, false, true, 337f, 78f, 6.94f, null, 0f, 6.94f, 0f, null, combobox_list, combobox_list_hover, combobox_list_active, null, languageOptions.ToArray(), 30f, combobox_inaktiv, combobox_hover, combobox_active);
 			languageComboBox.transform.parent = ironBarsOptionsMover.gameObject.transform;
 		}
 		
-		GuiComboBox comboBox3 = languageComboBox.GetComponent<GuiComboBox>();
-		comboBox3.SetOption(this.game.SelectedLanguage.ToLower());
-		comboBox3.maxOptionsToShow = 8;
-		comboBox3.SetMainClickAction(ComboBoxAction);
-		comboBox3.SetItemClickAction(ComboBoxAction);
+		GuiComboBox languageBox = languageComboBox.GetComponent<GuiComboBox>();
+		languageBox.SetOption(this.game.SelectedLanguage.ToLower());
+		languageBox.maxOptionsToShow = 8;
+		languageBox.SetMainClickAction(ComboBoxAction);
+		languageBox.SetItemClickAction(ComboBoxAction);
 		
-		string[] options4 = this.game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>().GetDefaultSettings().MasterVoiceAudioLevel.Keys.ToArray();
+		string[] voiceLanguageOptions = this.game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>().GetDefaultSettings().MasterVoiceAudioLevel.Keys.ToArray();
 		
 		if(voiceLanguageComboBox == null)
 		{
-			voiceLanguageComboBox = AlcatrazGuiCreator.CreateComboBox(resolutionY, playMinorY, dialogP, true, false, true, 337f, 78f, 6.94f, null, 0f, 6.94f, 0f, null, combobox_list, combobox_list_hover, combobox_list_active, null, options4, 30f, combobox_inaktiv, combobox_hover, combobox_active);
+			voiceLanguageComboBox = AlcatrazGuiCreator.CreateComboBox(resolutionY, playMinorY, dialogP, true, false, true, 337f, 78f, 6.94f, null, 0f, 6.94f, 0f, null, combobox_list, combobox_list_hover, combobox_list_active, null, voiceLanguageOptions, 30f, combobox_inaktiv, combobox_hover, combobox_active);
 			voiceLanguageComboBox.transform.parent = ironBarsOptionsMover.gameObject.transform;
 		}
 		
-		GuiComboBox comboBox4 = voiceLanguageComboBox.GetComponent<GuiComboBox>();
-		comboBox4.SetOption(this.game.VoiceLanguage.ToLower());
-		comboBox4.maxOptionsToShow = 7;
-		comboBox4.SetMainClickAction(ComboBoxAction);
-		comboBox4.SetItemClickAction(ComboBoxAction);
+		GuiComboBox voiceLanguageBox = voiceLanguageComboBox.GetComponent<GuiComboBox>();
+		voiceLanguageBox.SetOption(this.game.VoiceLanguage.ToLower());
+		voiceLanguageBox.maxOptionsToShow = 7;
+		voiceLanguageBox.SetMainClickAction(ComboBoxAction);
+		voiceLanguageBox.SetItemClickAction(ComboBoxAction);
 		
 		if(antiAliasingComboBox == null)
 		{
@@ -803,17 +803,17 @@ public class MenuMediator : MenuComponent
 			antiAliasingComboBox.transform.parent = ironBarsOptionsMover.gameObject.transform;
 		}
 		
-		GuiComboBox comboBox5 = antiAliasingComboBox.GetComponent<GuiComboBox>();
-		comboBox5.SetOption(graphicsSystem.AntiAliasing.ToString());
-		comboBox5.maxOptionsToShow = 5;
-		comboBox5.SetMainClickAction(ComboBoxAction);
-		comboBox5.SetItemClickAction(ComboBoxAction);
-		comboBox5.nextButtonTexture = combobox_next;
-		comboBox5.nextButtonTextureHover = combobox_next_hover;
-		comboBox5.nextButtonTextureActive = combobox_next_active;
-		comboBox5.previousButtonTexture = combobox_previous;
-		comboBox5.previousButtonTextureHover = combobox_previous_hover;
-		comboBox5.previousButtonTextureActive = combobox_previous_active;
+		GuiComboBox antiAliasingBox = antiAliasingComboBox.GetComponent<GuiComboBox>();
+		antiAliasingBox.SetOption(graphicsSystem.AntiAliasing.ToString());
+		antiAliasingBox.maxOptionsToShow = 5;
+		antiAliasingBox.SetMainClickAction(ComboBoxAction);
+		antiAliasingBox.SetItemClickAction(ComboBoxAction);
+		antiAliasingBox.nextButtonTexture = combobox_next;
+		antiAliasingBox.nextButtonTextureHover = combobox_next_hover;
+		antiAliasingBox.nextButtonTextureActive = combobox_next_active;
+		antiAliasingBox.previousButtonTexture = combobox_previous;
+		antiAliasingBox.previousButtonTextureHover = combobox_previous_hover;
+		antiAliasingBox.previousButtonTextureActive = combobox_previous_active;
 	}
 	
 	private void ActionCredits()
@@ -1216,11 +1216,11 @@ public class MenuMediator : MenuComponent
 	private MynosGameSettings ReadCurrentMenuSettings()
 	{
 		MynosGameSettings result = new MynosGameSettings();
-		GuiComboBox cbSubtitle = languageComboBox.GetComponent<GuiComboBox>();
-		result.Language = cbSubtitle.GetOption();
+		GuiComboBox cbLanguage = languageComboBox.GetComponent<GuiComboBox>();
+		result.Language = cbLanguage.GetOption();
 		
-		GuiComboBox cbSubtitleLanguage = voiceLanguageComboBox.GetComponent<GuiComboBox>();
-		result.VoiceLanguage = cbSubtitleLanguage.GetOption();
+		GuiComboBox cbVoiceLanguage = voiceLanguageComboBox.GetComponent<GuiComboBox>();
+		result.VoiceLanguage = cbVoiceLanguage.GetOption();
 		
 		result.SetShowSubtitles(subtitleCheckBox.toggle);
 		result.SetActivateSnoopKeys(snoopKeyBox.toggle);
@@ -1241,11 +1241,11 @@ public class MenuMediator : MenuComponent
 		currentResolution = new Resolution();
 		
 		string resolution = resolutionComboBox.GetComponent<GuiComboBox>().GetOption();		
-		string[] tmp = resolution.Split('x');
+		string[] resolutionParts = resolution.Split('x');
 		
-		currentResolution.width = int.Parse(tmp[0].Replace(" ", string.Empty));
-		currentResolution.height = int.Parse(tmp[1].Replace(" ", string.Empty));
-		currentResolution.refreshRate = int.Parse(tmp[2].Replace(" ", string.Empty));	
+		currentResolution.width = int.Parse(resolutionParts[0].Replace(" ", string.Empty));
+		currentResolution.height = int.Parse(resolutionParts[1].Replace(" ", string.Empty));
+		currentResolution.refreshRate = int.Parse(resolutionParts[2].Replace(" ", string.Empty));	
 		
 		result.XResolution = currentResolution.width;
 		result.YResolution = currentResolution.height;
@@ -1883,16 +1883,16 @@ public class MenuMediator : MenuComponent
 	    }	
 	    savestatePics.Add(newStateIdentifier, assetSystem.LoadAssetByName("Menu/new") as Texture2D);
 	    
-	    int spi = currentSavestateRow;
-	    if(spi>0)
+	    int pictureRow = currentSavestateRow;
+	    if(pictureRow>0)
 		{
-	        spi--;
+	        pictureRow--;
 	    }
 	    List<string> picturePathCollection = new List<string>();
 	    for(int counter=0; counter<9; counter++)
 		{
-	        int offset = spi *3 +counter;
-	        if(spi>0)
+	        int offset = pictureRow *3 +counter;
+	        if(pictureRow>0)
 			{
 	            offset+=2;
 	        }

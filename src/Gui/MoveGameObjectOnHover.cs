@@ -17,11 +17,11 @@ public class MoveGameObjectOnHover : MonoBehaviour, MonoObserver
 	{
 		if (sender.gameObject.GetComponent<GuiButton>() != null)
 		{
-			GuiButton sendingHelper = sender.gameObject.GetComponent<GuiButton>();
+			GuiButton sendingButton = sender.gameObject.GetComponent<GuiButton>();
 			
 			float z = transform.localPosition.z;
 
-			if(sendingHelper.IsActive())
+			if(sendingButton.IsActive())
 			{
 				transform.localPosition = new Vector3(
 					basePosition.x + activeMovementX, 
@@ -30,7 +30,7 @@ public class MoveGameObjectOnHover : MonoBehaviour, MonoObserver
 				isHovered = false;
 				isActive = true;
 			}
-			else if(sendingHelper.IsHovered())
+			else if(sendingButton.IsHovered())
 			{
 				transform.localPosition = new Vector3(
 					basePosition.x + hoverMovementX, 

@@ -14,13 +14,13 @@ public class MoveGuiHelperOnHover : MonoBehaviour, MonoObserver
 	{
 		if (sender.gameObject.GetComponent<GuiButton>() != null)
 		{
-			GuiButton sendingHelper = sender.gameObject.GetComponent<GuiButton>();
+			GuiButton sendingButton = sender.gameObject.GetComponent<GuiButton>();
 			
-			if(sendingHelper.IsActive())
+			if(sendingButton.IsActive())
 			{
 				helper.xPosInScreenPercent = basePosition + activeMovement;
 			}
-			else if(sendingHelper.IsHovered())
+			else if(sendingButton.IsHovered())
 			{
 				helper.xPosInScreenPercent = basePosition + hoverMovement;
 			}

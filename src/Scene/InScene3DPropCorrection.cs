@@ -170,19 +170,19 @@ public class InScene3DPropCorrection : MonoBehaviour, MonoObserver
 
         float rotAngle = transform.rotation.eulerAngles.x * Mathf.Deg2Rad;
 
-        float camStarPosX = cameraBelongingTo.transform.position.x;
-        float propStarPosX = startPosition.x;
+        float camCurrentPosX = cameraBelongingTo.transform.position.x;
+        float propPosXOnStudio = startPosition.x;
 
         float backgroundFollowerPositionX = followPosition.x;
 
         float nextX;
         if (editorToIngamePosition)
         {
-            nextX = camStarPosX + propStarPosX + (overallWidth / (ortographicBackgroundCamSize * 2.0f * cameraBelongingTo.camera.aspect)) * (backgroundFollowerPositionX - followerStartPosition.x);
+            nextX = camCurrentPosX + propPosXOnStudio + (overallWidth / (ortographicBackgroundCamSize * 2.0f * cameraBelongingTo.camera.aspect)) * (backgroundFollowerPositionX - followerStartPosition.x);
         }
         else
         {
-            nextX = camStarPosX + propStarPosX + (overallWidth / (ortographicBackgroundCamSize * 2.0f * cameraBelongingTo.camera.aspect)) * backgroundFollowerPositionX;
+            nextX = camCurrentPosX + propPosXOnStudio + (overallWidth / (ortographicBackgroundCamSize * 2.0f * cameraBelongingTo.camera.aspect)) * backgroundFollowerPositionX;
         }
 
         float propPosYOnStudio = startPosition.y;
