@@ -731,8 +731,6 @@ public class MenuMediator : MenuComponent
 			resolutionComboBox.transform.parent = ironBarsOptionsMover.gameObject.transform;
 		}
 		
-		Resolution current = Screen.currentResolution;
-		
 		GraphicsSystem graphicsSystem = this.game.GetComponent<GraphicsSystem>();
 		
 		GuiComboBox comboBox = resolutionComboBox.GetComponent<GuiComboBox>();
@@ -1474,7 +1472,6 @@ public class MenuMediator : MenuComponent
 		savestateFace.name = key + "_face_Button";
 		savestateBorderList.Add(savestateFace.GetComponent<GuiButton>());
 		
-		GuiButton button = savestateFace.GetComponent<GuiButton>();
 		savestateFace.GetComponent<GuiButton>().SetOnClickAction(()=>{
 			PlaySound(SavestateButtonSound);
 			StopAllCoroutines();
