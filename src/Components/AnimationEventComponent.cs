@@ -1,8 +1,6 @@
-using System;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using UnityEngine;
-using log4net;
 
 public class AnimationEventComponent : MonoBehaviour
 {

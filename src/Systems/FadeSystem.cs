@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -6,8 +5,6 @@ using UnityEngine;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Triggers;
-using Zallelia.Mynos.Util;
-using Zallelia.Utilities;
 
 public class FadeSystem : MynosSystem
 { 

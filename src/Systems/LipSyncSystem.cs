@@ -5,9 +5,6 @@ using Zallelia.Mynos.EventData;
 using UnityEngine;
 using Zallelia.Mynos.Systems.LipSync;
 using System.Xml;
-using Zallelia.Mynos.Triggers;
-using Zallelia.Utilities;
-using Zallelia.Mynos.Util;
 
 /// <summary>Lip sync system.</summary>
 public class LipSyncSystem : MynosSystem

@@ -2,7 +2,6 @@ using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.Triggers;
-using Zallelia.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

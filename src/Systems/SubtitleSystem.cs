@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Zallelia.Ecosystems.Steam;
 using Zallelia.Mynos;
-using Zallelia.Mynos.Dialogues;
 using Zallelia.Mynos.EventData;
 using UnityEngine;
-using System.Xml.Serialization;
 using System.IO;
 using Zallelia.Mynos.Util;
 

@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using UnityEngine;
-using Zallelia.Mynos.Systems.LipSync;
 
 namespace Zallelia.Mynos.Systems.LipSync
 {
