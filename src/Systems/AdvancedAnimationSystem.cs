@@ -77,11 +77,11 @@ public class AdvancedAnimationSystem : AnimationSystem {
                 if(data.AnimationName == AnimationNameIdle)
                 {
                     data.AnimationName = character.IdleAni.name;
-                } else if(data.AnimationName == "walk")
+                } else if(data.AnimationName == AnimationNameWalk)
                 {
                     data.AnimationName = character.WalkAni.name;
                 }
-                e.EventData = data as Zallelia.Mynos.EventData.AnimationData;
+                e.EventData = data;
             }
             
             base.OnPlayAnimation(e);

@@ -102,8 +102,8 @@ internal class AnimatedSpriteSystem : MynosSystem {
         int currentTextureIndex = spriteComponent.CurrentFrame / tilesPerTexture;
         Rect source = new Rect(
             spriteComponent.CurrentFrame % spriteComponent.TileCount.x / spriteComponent.TileCount.x,
-            (1f - 1 / (float)spriteComponent.TileCount.y) - (int)(spriteComponent.CurrentFrame / spriteComponent.TileCount.x % spriteComponent.TileCount.y) / (float)spriteComponent.TileCount.y,
-            1f / (float)spriteComponent.TileCount.x, 1f / (float)spriteComponent.TileCount.y
+            (1f - 1 / spriteComponent.TileCount.y) - (int)(spriteComponent.CurrentFrame / spriteComponent.TileCount.x % spriteComponent.TileCount.y) / spriteComponent.TileCount.y,
+            1f / spriteComponent.TileCount.x, 1f / spriteComponent.TileCount.y
         );
         if (LoadTextureIfNeed(spriteComponent, currentTextureIndex)) {
             Vector2 tileSize = new Vector2(spriteComponent.SpriteTexture[0].width / spriteComponent.TileCount.x, spriteComponent.SpriteTexture[0].height / spriteComponent.TileCount.y);
@@ -129,7 +129,7 @@ internal class AnimatedSpriteSystem : MynosSystem {
             spriteVisualization.renderer.sharedMaterial.mainTextureScale = new Vector2(1f / spriteComponent.TileCount.x, 1f / spriteComponent.TileCount.y);
             Vector2 offset = new Vector2(
                 spriteComponent.CurrentFrame % spriteComponent.TileCount.x / spriteComponent.TileCount.x,
-                (1f - 1 / (float)spriteComponent.TileCount.y) - (int)(spriteComponent.CurrentFrame / spriteComponent.TileCount.x % spriteComponent.TileCount.y) / (float)spriteComponent.TileCount.y
+                (1f - 1 / spriteComponent.TileCount.y) - (int)(spriteComponent.CurrentFrame / spriteComponent.TileCount.x % spriteComponent.TileCount.y) / spriteComponent.TileCount.y
             );
             spriteVisualization.renderer.sharedMaterial.mainTextureOffset = offset;
         } else {

@@ -162,7 +162,7 @@ public class FadeSystem : MynosSystem
 
 	private void OnSceneChanged(MynosEvent e)
 	{
-		if(!(bool)Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
+		if(!Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
 		{
 			isChangingScene = false;
 		}
@@ -170,7 +170,7 @@ public class FadeSystem : MynosSystem
 	
 	private void OnSceneHistoryApplied(MynosEvent e)
 	{
-		if((bool)Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
+		if(Game.VariableSystem.GetBoolValue(ReservedVariable.GameLoaded.ToString()))
 		{
 			isChangingScene = false;
 		}

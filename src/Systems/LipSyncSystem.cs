@@ -652,7 +652,7 @@ public class LipSyncSystem : MynosSystem
     /// <param name="lsComp">Ls comp.</param>
     public void SetCurVisemeToFirst(LipSyncComponent lsComp)
     {
-        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode("VisemeToMorph").SelectSingleNode("Viseme");
+        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode(VisemeXML.ROOTNODE_NAME).SelectSingleNode(VisemeXML.VISEMENODE_NAME);
         XMLnodeToViseme(lsComp.CurNode, out lsComp.CurVis);
     }
 
@@ -724,8 +724,8 @@ public class LipSyncSystem : MynosSystem
     /// <param name="vis">viseme</param>
     public void XMLnodeToViseme(XmlNode node, out Viseme vis)
     {
-        double start = System.Convert.ToDouble(node.Attributes["startingPoint"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
-        double end = System.Convert.ToDouble(node.Attributes["endPoint"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+        double start = System.Convert.ToDouble(node.Attributes[VisemeXML.ATTRIBUTE_STARTINGPOINT_NAME].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+        double end = System.Convert.ToDouble(node.Attributes[VisemeXML.ATTRIBUTE_ENDPOINT_NAME].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
         string name = node.InnerText;
         vis = new Viseme(start, end, name);
@@ -755,7 +755,7 @@ public class LipSyncSystem : MynosSystem
 
         lsComp.XmlDoc.LoadXml(lsComp.XMLsource.text);
 
-        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode("VisemeToMorph").SelectSingleNode("Viseme");
+        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode(VisemeXML.ROOTNODE_NAME).SelectSingleNode(VisemeXML.VISEMENODE_NAME);
         XMLnodeToViseme(lsComp.CurNode, out lsComp.CurVis);
         lsComp.LastViseme = false;
     }
@@ -769,7 +769,7 @@ public class LipSyncSystem : MynosSystem
     {
         lsComp.XmlDoc = doc;
 
-        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode("VisemeToMorph").SelectSingleNode("Viseme");
+        lsComp.CurNode = lsComp.XmlDoc.SelectSingleNode(VisemeXML.ROOTNODE_NAME).SelectSingleNode(VisemeXML.VISEMENODE_NAME);
         XMLnodeToViseme(lsComp.CurNode, out lsComp.CurVis);
         lsComp.LastViseme = false;
     }
@@ -1219,7 +1219,7 @@ public class LipSyncSystem : MynosSystem
         }
 
         lsComp.EmotionMoveSpeed = actionData.EmotionMoveSpeed;
-        lsComp.EmotionDuration = (float)actionData.Duration;
+        lsComp.EmotionDuration = actionData.Duration;
 
         if (actionData.EmotionIndex < 0 || actionData.EmotionIndex >= lsComp.Emotions.Count)
         {
@@ -1229,7 +1229,7 @@ public class LipSyncSystem : MynosSystem
         }
         else
         {
-            lsComp.EmotionValue = (int)actionData.EmotionIndex;
+            lsComp.EmotionValue = actionData.EmotionIndex;
         }
 
         lsComp.AnimateToEmotion = true;

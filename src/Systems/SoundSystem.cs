@@ -796,7 +796,7 @@ public class SoundSystem : MynosSystem
      * Skip the playing sound.
      * :effects: Considered soundType.
      *
-     * @param e (MynosActionType.Play2DSound, MynosActionType.Play2DSound, MynosActionType.Play2DSound)
+     * @param e (MynosActionType.Play2DSound)
      */
     private void OnSkipSound(MynosEvent e)
     {
@@ -865,7 +865,7 @@ public class SoundSystem : MynosSystem
     {
         float timeToDelete = Game.EventManager.ShortenDelays(delayingTimeLeft, triggerName);
 
-        DialogueSystem dialogueSystem = ((Component)this.Game).GetComponent<DialogueSystem>();
+        DialogueSystem dialogueSystem = this.Game.GetComponent<DialogueSystem>();
         if (dialogueSystem != null && dialogueSystem.CurrentDialogue != null && dialogueSystem.CurrentDialogue.Name == triggerName)
         {
             dialogueSystem.Delay -= timeToDelete;

@@ -488,8 +488,7 @@ public class TextSystem : MynosSystem
         if(!Game.ShowLocaTextIds)
         {
             string[] texttables = cursorText.Split(new char[] {'{', '_'});
-            string result = texttables[0];
-            cursorText = result;
+            cursorText = texttables[0];
         }
     }
     
@@ -523,7 +522,7 @@ public class TextSystem : MynosSystem
         {
             TextActionData data = (TextActionData)e.EventData;
             VersionInfo version = Game.Version;
-            string gameVersion = string.Concat(version.Major, ".", version.Minor, ".", version.Build);
+            string gameVersion = version.Major + "." + version.Minor + "." + version.Build;
 
             ShowText(data.Position.ToUnityVector(),
                      data.Duration,
@@ -710,8 +709,7 @@ public class TextSystem : MynosSystem
         if(!Game.ShowLocaTextIds)
         {
             string[] texttables = content.Split(new char[] {'{', '_'});
-            string result = texttables[0];
-            text.Text = result;
+            text.Text = texttables[0];
         }
         
         displayedTexts.Add(text);

@@ -175,7 +175,7 @@ namespace Zallelia.Mynos.Systems.LipSync
 
                 if (root.NextSibling != null)
                 {
-                    while (System.Convert.ToDouble(GetVisemeDurationFromNode(root)) < (minDuration / 1000.0))
+                    while (GetVisemeDurationFromNode(root) < (minDuration / 1000.0))
                     {
                         savedEndPointTimeStamp = root.NextSibling.Attributes[ATTRIBUTE_ENDPOINT_NAME].InnerText;
 
@@ -198,7 +198,7 @@ namespace Zallelia.Mynos.Systems.LipSync
 
             XmlNode lastNode = documentRoot.LastChild;
             if (lastNode != null &&
-                (System.Convert.ToDouble(GetVisemeDurationFromNode(lastNode)) < (minDuration / 1000.0)))
+                (GetVisemeDurationFromNode(lastNode) < (minDuration / 1000.0)))
             {
                 documentRoot.RemoveChild(lastNode);
             }
