@@ -84,7 +84,7 @@ public class HeadLookAtMovement : MonoBehaviour {
             if (!characterInSight && Vector3.Distance(head.position, objectToLookAt.position) <= maxDistance || //only check Character is in sight-distance, if the character isn't already in sight
                 characterInSight && Vector3.Distance(head.position, objectToLookAt.position) <= maxDistance * percentageTolerance) {//if character is in sight, increase looking distance by tolerance
                 
-                Vector3 temp = head.rotation.eulerAngles;
+                Vector3 rotationBeforeLookAt = head.rotation.eulerAngles;
                 head.LookAt(objectToLookAt.position);
                 
                 
@@ -106,7 +106,7 @@ public class HeadLookAtMovement : MonoBehaviour {
                 } else if (characterInSight && angleY <= maxYAngleLooking / 2.0f) {
                     head.rotation = Quaternion.Euler(lastRotation);
                 } else {
-                    head.rotation = Quaternion.Euler(temp);
+                    head.rotation = Quaternion.Euler(rotationBeforeLookAt);
                     characterInSight = false;
                 }
             } else {

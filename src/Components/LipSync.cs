@@ -84,9 +84,9 @@ public class LipSync : MonoBehaviour {
 
     private void GetMynosGame() {
         if (mynosGame == null) {
-            Object test = FindObjectOfType(typeof(MynosGame));
-            if (test != null) {
-                mynosGame = (MynosGame)test;
+            Object foundGame = FindObjectOfType(typeof(MynosGame));
+            if (foundGame != null) {
+                mynosGame = (MynosGame)foundGame;
             }
         }
     }

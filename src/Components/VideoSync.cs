@@ -9,8 +9,8 @@ public class VideoSync : MonoBehaviour
     public AudioSource playingSource;
     public AudioSource toSetSource;
 
-    private bool source1Ready;
-    private bool source2Ready;
+    private bool playingSourceReady;
+    private bool toSetSourceReady;
 
     void Start()
     {
@@ -18,21 +18,21 @@ public class VideoSync : MonoBehaviour
 
     void Update()
     {
-        if (!source1Ready || !source2Ready)
+        if (!playingSourceReady || !toSetSourceReady)
         {
             if (playingSource.isPlaying)
             {
-                source1Ready = true;
+                playingSourceReady = true;
                 playingSource.enabled = false;
             }
 
             if (toSetSource.isPlaying)
             {
-                source2Ready = true;
+                toSetSourceReady = true;
                 toSetSource.enabled = false;
             }
 
-            if (source1Ready && source2Ready)
+            if (playingSourceReady && toSetSourceReady)
             {
                 playingSource.enabled = true;
                 toSetSource.enabled = true;

@@ -597,8 +597,8 @@ public class AnimationSystem : MynosSystem
 	{
 		var data = (AnimationData)e.EventData;
 		
-		float animageDuration = data.Duration;
-		if (animageDuration <= 0f)
+		float animationDuration = data.Duration;
+		if (animationDuration <= 0f)
 		{
 			GameObject animEntity = Game.EntitySystem.GetEntity(data.EntityId);
 			Animation comp = animEntity.GetComponentInChildren<Animation>();
@@ -607,12 +607,12 @@ public class AnimationSystem : MynosSystem
 				AnimationClip clip = comp.GetClip(data.AnimationName);
 				if (clip != null)
 				{
-					animageDuration = clip.length;
+					animationDuration = clip.length;
 				}
 			}
 		}
 		
-		float timeLeft = animageDuration - e.EventAge;
+		float timeLeft = animationDuration - e.EventAge;
 		if (timeLeft > 0)
 		{
 			Game.EventManager.QueueEvent(MynosActionType.PlayAnimationIdle, data.EntityId, "AnimationSystem.OnSkipAnimation");

@@ -223,17 +223,17 @@ public class SoundSystem : MynosSystem
     /// <param name="e">Mynos Event.</param>
     private void OnSceneChanged(MynosEvent e)
     {
-        List<int> clipNameToRemove = new List<int>();
+        List<int> entityIdsToRemove = new List<int>();
         foreach (KeyValuePair<int, SoundSourceData> audioData in this.playingSoundsData)
         {
             if (!audioData.Value.DontStopOnSceneChange)
             {
-                clipNameToRemove.Add(audioData.Key);
+                entityIdsToRemove.Add(audioData.Key);
             }
         }
-        foreach (int clipName in clipNameToRemove)
+        foreach (int entityId in entityIdsToRemove)
         {
-            this.playingSoundsData.Remove(clipName);
+            this.playingSoundsData.Remove(entityId);
         }
 
         this.audioClips.Clear();

@@ -38,10 +38,10 @@ public class SubtitleSystem : MynosSystem
     {
         base.InitSystem(game);
 
-        string[] directories = Directory.GetFiles(MynosGame.PathToGameData + "Subtitles");
-        for (int i = 0; i < directories.Length; ++i)
+        string[] subtitleFiles = Directory.GetFiles(MynosGame.PathToGameData + "Subtitles");
+        for (int i = 0; i < subtitleFiles.Length; ++i)
         {
-            FileInfo currentFileInfo = new FileInfo(directories[i]);
+            FileInfo currentFileInfo = new FileInfo(subtitleFiles[i]);
             string subtitleKey = currentFileInfo.Name.Substring(0, currentFileInfo.Name.Length - currentFileInfo.Extension.Length).ToLower();
             if (!subtitles.ContainsKey(subtitleKey))
             {
@@ -88,10 +88,10 @@ public class SubtitleSystem : MynosSystem
         {
             currentMovieTime += dt;
 
-            List<Zallelia.Mynos.EventData.SubtitleData> helpList = null;
-            if (subtitles.TryGetValue(currentMovieName, out helpList))
+            List<Zallelia.Mynos.EventData.SubtitleData> movieSubtitles = null;
+            if (subtitles.TryGetValue(currentMovieName, out movieSubtitles))
             {
-                Zallelia.Mynos.EventData.SubtitleData currentSubtitleData = helpList[currentMovieSubtitleIndex];
+                Zallelia.Mynos.EventData.SubtitleData currentSubtitleData = movieSubtitles[currentMovieSubtitleIndex];
                 if (currentSubtitleData.StartTime <= currentMovieTime)
                 {
                     TextActionData textData = new TextActionData();
@@ -105,7 +105,7 @@ public class SubtitleSystem : MynosSystem
                     Game.EventManager.QueueEvent(textEvent);
                     ++currentMovieSubtitleIndex;
 
-                    if (helpList.Count == currentMovieSubtitleIndex)
+                    if (movieSubtitles.Count == currentMovieSubtitleIndex)
                     {
                         currentMovieName = string.Empty;
                         currentMovieTime = 0;

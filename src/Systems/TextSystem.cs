@@ -203,9 +203,9 @@ public class TextSystem : MynosSystem
         guiStyle.fontSize = (int)fontSize;
         Vector2 size = CalcHeightWidth(position.x, message, guiStyle);
 
-        Rect position1 = new Rect(position.x, position.y, size.x, size.y);
+        Rect contentRect = new Rect(position.x, position.y, size.x, size.y);
 
-        GUI.Label(position1, message, guiStyle);
+        GUI.Label(contentRect, message, guiStyle);
     }
 
     public override void InitSystem(IGame game)

@@ -73,14 +73,14 @@ public class TextSystemOld : MynosSystem
 
 		foreach (DisplayedText displayedText in displayedTexts)
 		{
-			Rect shadowRect = new Rect(displayedText.Position.x, displayedText.Position.y, displayedText.Size.x, displayedText.Size.y);
+			Rect contentRect = new Rect(displayedText.Position.x, displayedText.Position.y, displayedText.Size.x, displayedText.Size.y);
 
 			if (Game.TextSystemCastShadows)
 			{
-				Rect contentRect = new Rect(displayedText.Position.x + textShadowXOffset, displayedText.Position.y + textShadowYOffset, displayedText.Size.x, displayedText.Size.y);
+				Rect shadowRect = new Rect(displayedText.Position.x + textShadowXOffset, displayedText.Position.y + textShadowYOffset, displayedText.Size.x, displayedText.Size.y);
 				GUIStyle shadowStyle = new GUIStyle(displayedText.GuiSkin.label);
 				shadowStyle.normal.textColor = textShadowColor;
-				GUI.Label(contentRect, displayedText.Text, shadowStyle);
+				GUI.Label(shadowRect, displayedText.Text, shadowStyle);
 			}
 
 			if (Game.TextSystemOutlinedText)
@@ -100,7 +100,7 @@ public class TextSystemOld : MynosSystem
 				}
 			}
 
-			GUI.Label(shadowRect, displayedText.Text, displayedText.GuiSkin.label);
+			GUI.Label(contentRect, displayedText.Text, displayedText.GuiSkin.label);
 
 			if (displayedText.Duration < 0f)
 			{
@@ -461,19 +461,19 @@ public class TextSystemOld : MynosSystem
 	private Vector2 CalculateTextPosition(int entityId, string content, GUISkin guiSkin)
 	{
 		Vector2 newPosition = new Vector2();
-		GameObject gameObject = Game.EntitySystem.GetEntity(entityId);
-		if (gameObject != null)
+		GameObject entity = Game.EntitySystem.GetEntity(entityId);
+		if (entity != null)
 		{
-			Vector3 position = gameObject.transform.position;
+			Vector3 position = entity.transform.position;
 
-			CapsuleCollider capsuleCollider = gameObject.GetComponentInChildren(typeof(CapsuleCollider)) as CapsuleCollider;
+			CapsuleCollider capsuleCollider = entity.GetComponentInChildren(typeof(CapsuleCollider)) as CapsuleCollider;
 			if (capsuleCollider != null)
 			{
 				position.y = position.y + capsuleCollider.height;
 			}
 			else
 			{
-				BoxCollider boxCollider = gameObject.GetComponentInChildren(typeof(BoxCollider)) as BoxCollider;
+				BoxCollider boxCollider = entity.GetComponentInChildren(typeof(BoxCollider)) as BoxCollider;
 				if (boxCollider != null)
 				{
 					position.y = position.y + boxCollider.size.y;
