@@ -6,7 +6,7 @@ public class ActionAreaComponent: MynosComponent {
 	private ActionAreaSystem actionAreaSystem;
 	
 	public void Start() {
-		actionAreaSystem = (ActionAreaSystem) FindObjectOfType(typeof(ActionAreaSystem)) as ActionAreaSystem;
+		actionAreaSystem = (ActionAreaSystem) FindObjectOfType(typeof(ActionAreaSystem));
 	}
 
 	public void OnTriggerEnter(Collider other) {

@@ -543,7 +543,7 @@ public class InventoryMediator : InventoryComponent
 		folderFader.FadeOut();
 		
 		// Wait until the current action has finished
-		while (folderFader.IsMoving() || folderFader.IsMoving())
+		while (folderFader.IsMoving())
 		{
 			yield return null;
 		}
@@ -625,8 +625,7 @@ public class InventoryMediator : InventoryComponent
 			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, true));
 			foreach(var action in actions)
 			{
-				MynosEvent event01 = new MynosEvent(MynosActionType.SpeakTextById, action);
-				failStmt.ActionBlock.AddAction(event01);
+				failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.SpeakTextById, action));
 			}
 			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, false));
 							

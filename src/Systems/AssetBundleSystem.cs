@@ -165,7 +165,7 @@ public class AssetBundleSystem : MynosSystem, IAssetSystem
 	{
 		LoadSceneStuff(sceneName);
 		
-		AssetOverviewComponent assetOverview = ((Component)Game).GetComponent<AssetOverviewComponent>();
+		AssetOverviewComponent assetOverview = Game.GetComponent<AssetOverviewComponent>();
 		if(assetOverview != null)
 		{
 			AssetOverviewComponent.SceneAssetDependency sceneDependency = assetOverview.Get(sceneName);

@@ -95,7 +95,7 @@ public class CharacterSwitchSystem : MynosSystem
 	{
 		string currentSceneName = Game.VariableSystem.GetStringValue(ReservedVariable.CurrentScene.ToString());
 		
-		if(((Component)Game).GetComponent<CharacterSystem>().MainCharacterId == JoeId)
+		if(Game.GetComponent<CharacterSystem>().MainCharacterId == JoeId)
 		{
 			Game.VariableSystem.SetStringValue("CurrentSceneJoe", Game.SystemManager.GetSystem<SceneSystem>().CurrentScene);
 							

@@ -466,8 +466,6 @@ internal class CursorSystem : MynosSystem
 	{
 		if (cursorTextureObject is Texture2D)
 		{
-			Texture2D cursorTexture = cursorTextureObject as Texture2D;
-
 			GUI.DrawTexture(new Rect(	Input.mousePosition.x - cursorSize/2, 
 										Screen.height - Input.mousePosition.y - cursorSize/2, 
 										cursorSize, 
@@ -500,8 +498,6 @@ internal class CursorSystem : MynosSystem
 		
 		if (cursorTextureObject is Texture2D)
 		{
-			Texture2D cursorTexture = cursorTextureObject as Texture2D;
-
 			Rect cursorRect = new Rect(Input.mousePosition.x, Screen.height - Input.mousePosition.y, cursorSize, cursorSize);
 
 			if (reverseMouseButtons)

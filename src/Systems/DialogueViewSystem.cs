@@ -188,8 +188,8 @@ public class DialogueViewSystem : MynosSystem
         dialogueLeftBorder.name = "Left Border";
         dialogueLeftBorder.transform.parent = visualization.transform;
         GuiTextureHelper leftPartHelper = dialogueLeftBorder.GetComponent<GuiTextureHelper>();
-        currentX += ((float)leftPartHelper.xResolution
-                        / (float)leftPartHelper.yResolution
+        currentX += (leftPartHelper.xResolution
+                        / leftPartHelper.yResolution
                         * (leftPartHelper.heightInSceenPercent * leftPartHelper.ViewportHeight * 0.01f));
 
         GuiTextureHelper centerPartHelper = null;
@@ -202,8 +202,8 @@ public class DialogueViewSystem : MynosSystem
             dialogueCenter.name = "Center part";
             centerPartHelper = dialogueCenter.GetComponent<GuiTextureHelper>();
             dialogueCenter.transform.parent = visualization.transform;
-            currentX += ((float)centerPartHelper.xResolution
-                            / (float)centerPartHelper.yResolution
+            currentX += (centerPartHelper.xResolution
+                            / centerPartHelper.yResolution
                             * (centerPartHelper.heightInSceenPercent * centerPartHelper.ViewportHeight * 0.01f));
         }
 
@@ -213,8 +213,8 @@ public class DialogueViewSystem : MynosSystem
         dialogueRightBorder.name = "Right Border";
         dialogueRightBorder.transform.parent = visualization.transform;
         GuiTextureHelper rightPartHelper = dialogueRightBorder.GetComponent<GuiTextureHelper>();
-        currentX += ((float)rightPartHelper.xResolution
-                     / (float)rightPartHelper.yResolution
+        currentX += (rightPartHelper.xResolution
+                     / rightPartHelper.yResolution
                      * (rightPartHelper.heightInSceenPercent * rightPartHelper.ViewportHeight * 0.01f))
                      * rightBorderWidthMultiplier;
 
@@ -259,7 +259,7 @@ public class DialogueViewSystem : MynosSystem
     #region EventHandling
     private void OnSceneChanged(MynosEvent e)
     {
-        CharacterSystem characterSystem = ((Component)Game).GetComponent<CharacterSystem>();
+        CharacterSystem characterSystem = Game.GetComponent<CharacterSystem>();
         int mainCharacterID = characterSystem.MainCharacterId;
         BuildVisualization(mainCharacterID);
 
@@ -304,7 +304,7 @@ public class DialogueViewSystem : MynosSystem
         if (visualization == null)
         {
             //this statement is required to let the system start automatically
-            CharacterSystem characterSystem = ((Component)Game).GetComponent<CharacterSystem>();
+            CharacterSystem characterSystem = Game.GetComponent<CharacterSystem>();
             int mainCharacterID = characterSystem.MainCharacterId;
             BuildVisualization(mainCharacterID);
             visualization.SetActive(false);

@@ -83,7 +83,7 @@ public class InputSystem : MynosSystem
 			 
 		}
 
-		this.variableSystem = ((MynosGame)this.Game).GetComponent<VariableSystem>();
+		this.variableSystem = this.Game.GetComponent<VariableSystem>();
 
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ChangeScene, OnChangeScene);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosEventType.SceneChanged, OnSceneChanged);
@@ -483,9 +483,7 @@ public class InputSystem : MynosSystem
 
 	private void OnIgnoreAllInput(Zallelia.Mynos.MynosEvent e)
 	{
-        var ignoreInput = (bool)e.EventData;
-
-        ignoreInputCompletely = ignoreInput;
+        ignoreInputCompletely = (bool)e.EventData;
 	}
 
     private void OnShowMenu(Zallelia.Mynos.MynosEvent e)

@@ -14,7 +14,7 @@ public class LocalItemInteractionSystem : MynosSystem
     {
         base.InitSystem(game);
 
-        variableSystem = ((Component)Game).GetComponent<VariableSystem>();
+        variableSystem = Game.GetComponent<VariableSystem>();
 
         Game.EventManager.RegisterListener(MynosActionType.SetLocalItemWalkToPoint, OnSetWalkToPoint);
         Game.EventManager.RegisterListener(MynosActionType.SetLocalItemReachable, OnSetLocalItemReachable);

@@ -448,12 +448,9 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         UnityEngine.GameObject currentEntity = Game.EntitySystem.GetEntity(id);
         if (currentEntity != null)
         {
-            var pos = currentEntity.transform.position;
-            startPosition.X = pos.x;
-            pos = currentEntity.transform.position;
-            startPosition.Y = pos.y;
-            pos = currentEntity.transform.position;
-            startPosition.Z = pos.z;
+            startPosition.X = currentEntity.transform.position.x;
+            startPosition.Y = currentEntity.transform.position.y;
+            startPosition.Z = currentEntity.transform.position.z;
         }
         else
         {
@@ -498,13 +495,6 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         {
             movedEntities.Add(id);
         }
-
-        AnimationData anim = new AnimationData()
-        {
-            EntityId = id,
-            AnimationName = "walk",
-            Loop = true
-        };
 
         float mvedDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
         Quaternion lookRotation = currentEntity.transform.rotation;

@@ -318,7 +318,6 @@ public class MovementNavmeshSystem : MovementBasicSystem
         agent.speed = WalkSpeed;
 
         Vector3 charPos = agent.gameObject.transform.position;
-        float savedDistance = (charPos - destination).magnitude;
         float flatDist = (new Vector2(charPos.x, charPos.z) - new Vector2(destination.x, destination.z)).magnitude;
 
         if (flatDist >= agent.stoppingDistance && flatDist < float.MaxValue)

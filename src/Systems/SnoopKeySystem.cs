@@ -90,7 +90,7 @@ public class SnoopKeySystem : MynosSystem
 						{
                             // This is for Tex0 and Tex1
 				
-							Texture2D keyTexture = (Texture2D)(imageFile as Texture2D);
+							Texture2D keyTexture = imageFile as Texture2D;
 							int height = (int)(snoopkeySize * keyTexture.height / keyTexture.width * Camera.mainCamera.rect.height);
                             int width = (int)(snoopkeySize * keyTexture.width / keyTexture.height * Camera.mainCamera.rect.height);
 				
@@ -150,7 +150,7 @@ public class SnoopKeySystem : MynosSystem
 	{
 		if (snoopKeys != null)
 		{
-			snoopKeys = snoopKeys = new List<SnoopKeyComponent> (FindObjectsOfType (typeof(SnoopKeyComponent)) as SnoopKeyComponent[]);
+			snoopKeys = new List<SnoopKeyComponent> (FindObjectsOfType (typeof(SnoopKeyComponent)) as SnoopKeyComponent[]);
 		}
 	}
 }
