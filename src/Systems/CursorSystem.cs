@@ -85,8 +85,6 @@ internal class CursorSystem : MynosSystem
 
 		Game.EventManager.RegisterListener(MynosActionType.ReverseMouseButtons, OnReverseMouseButtons);
 		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
-		Game.EventManager.RegisterListener(MynosActionType.ToggleMouseCursor, OnSwitchVisibility);
 		Game.EventManager.RegisterListener(MynosActionType.DisableUserInteraction, OnDisableUserInteraction);
 		Game.EventManager.RegisterListener(MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
 		Game.EventManager.RegisterListener(MynosEventType.MenuShowing, OnShowMenu);

@@ -94,7 +94,6 @@ public class InputSystem : MynosSystem
 		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.EnableUserInteraction, OnEnableUserInteraction);
 		Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.IgnoreAllInput, this.OnIgnoreAllInput);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowMenu, this.OnShowMenu);
-        Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.ShowMenu, this.OnShowMenu);
         Game.EventManager.RegisterListener(Zallelia.Mynos.MynosActionType.EnableKeyPressedEvent, OnKeyPressedEvent);
 
 		var settingsSystem = Game.SystemManager.GetSystemDerivedFrom<ISettingsSystem>();
