@@ -1,4 +1,3 @@
-using Zallelia.Mynos;
 using UnityEngine;
 
 public class ActionAreaComponent: MynosComponent {

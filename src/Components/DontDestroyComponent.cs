@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Keeps its game object when another scene is loaded.
 /// </summary>

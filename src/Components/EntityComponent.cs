@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Makes its game object an entity: the entity id is the component's own Id.
 /// </summary>

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// An entity that follows its persecutee on the nav mesh, keeping between the minimum and the maximum distance.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zallelia.Mynos.Util;
 
 /// <summary>
 /// NavMesh agent rotating script, to rotate a character on 3D NavMeshes with terrains and steep rocks

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class Achievement {
 
 	public string AchievementName {

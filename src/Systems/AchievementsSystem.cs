@@ -1,4 +1,3 @@
-using UnityEngine;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 

@@ -1,6 +1,5 @@
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using UnityEngine;
 
 public class ActionAreaSystem : MynosSystem {
 

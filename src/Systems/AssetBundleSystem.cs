@@ -7,8 +7,6 @@ using UnityEngine;
 
 using Zallelia.Mynos;
 
-using Zallelia.Mynos.EventData;
-
 
 public class AssetBundleSystem : MynosSystem, IAssetSystem
 {

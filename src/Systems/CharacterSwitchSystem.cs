@@ -1,6 +1,3 @@
-using UnityEngine;
-
-
 using Zallelia.Mynos;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.EventData;

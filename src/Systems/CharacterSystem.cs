@@ -3,8 +3,6 @@ using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.Math;
 using Zallelia.Mynos.Triggers;
-using System;
-using System.Diagnostics;
 using UnityEngine;
 
 public class CharacterSystem : MynosSystem

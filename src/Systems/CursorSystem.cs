@@ -4,7 +4,6 @@ using UnityEngine;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos;
-using Zallelia.Ecosystems.Steam;
 
 internal class CursorSystem : MynosSystem
 {	

@@ -1,7 +1,5 @@
-using System;
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Triggers;
 
 public class DecisionSystem : MynosSystem
 {

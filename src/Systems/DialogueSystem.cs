@@ -7,7 +7,6 @@ using Zallelia.Mynos.Dialogues;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.Util;
-using UnityEngine;
 
 /// <summary>
 ///     This System is responsible for

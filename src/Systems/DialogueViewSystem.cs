@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Zallelia.Mynos;
-using Zallelia.Mynos.Util;
 using Zallelia.Mynos.Triggers;
 using Zallelia.Mynos.Dialogues;
 using Zallelia.Mynos.EventData;

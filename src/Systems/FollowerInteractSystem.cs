@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
-using Zallelia.Mynos.Util;
 
 public class FollowerInteractSystem : MynosSystem 
 {

@@ -1,7 +1,6 @@
 using Zallelia.Mynos;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Triggers;
-using UnityEngine;
 
 public class LocalItemInteractionSystem : MynosSystem
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Zallelia.Mynos.Collections;
 using Zallelia.Mynos.Extensions;
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Util;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 using Zallelia.Mynos.EventData;
 using Zallelia.Mynos.Collections;

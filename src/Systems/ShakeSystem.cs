@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Zallelia.Mynos;
-using Zallelia.Mynos.Util;
 using Zallelia.Mynos.EventData;
-using System.Linq;
 using System.Collections;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zallelia.Mynos;
-using Zallelia.Mynos.Util;
 
 public class SnoopKeySystem : MynosSystem
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using Zallelia.Ecosystems.Steam;
 using Zallelia.Utilities;
 using Zallelia.Mynos;
