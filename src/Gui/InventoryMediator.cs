@@ -301,9 +301,9 @@ public class InventoryMediator : InventoryComponent
 	private void AddItemsToWatch (int characterID, string prefix)
 	{
 		ISerializableDictionary<string, int> intVariables = game.VariableSystem.VariableTable.GetSerializedIntVariables();
-		foreach(KeyValuePair<string, int> var in intVariables)
+		foreach(KeyValuePair<string, int> pair in intVariables)
 		{
-			string variable = var.Key;
+			string variable = pair.Key;
 			if(variable.StartsWith(prefix))
 			{
 				inventorySystem.AddVariableToWatch(characterID, variable);
@@ -620,18 +620,18 @@ public class InventoryMediator : InventoryComponent
 				++parallelSpeechIndex;
 			}
 			
-			StatementActionBlock failStmt = new StatementActionBlock();
-			failStmt.SourceName = "InventoryMediator.SpeakItemText";
-			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, true));
+			StatementActionBlock speakStatement = new StatementActionBlock();
+			speakStatement.SourceName = "InventoryMediator.SpeakItemText";
+			speakStatement.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, true));
 			foreach(var action in actions)
 			{
-				failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.SpeakTextById, action));
+				speakStatement.ActionBlock.AddAction(new MynosEvent(MynosActionType.SpeakTextById, action));
 			}
-			failStmt.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, false));
+			speakStatement.ActionBlock.AddAction(new MynosEvent(MynosActionType.IgnoreAllInput, false));
 							
-			if(failStmt.ActionBlock.ActionCount > 0)
+			if(speakStatement.ActionBlock.ActionCount > 0)
 			{
-				StatementExecutor.ExecuteStatement(game, null, 0f, failStmt);
+				StatementExecutor.ExecuteStatement(game, null, 0f, speakStatement);
 			}
 		}
 	}

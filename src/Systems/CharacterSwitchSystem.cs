@@ -80,11 +80,11 @@ public class CharacterSwitchSystem : MynosSystem
 	{
 		this.switchEnabled = (bool)e.EventData;
 		
-		SetBoolActionData sbad = new SetBoolActionData();
-		sbad.VariableName = this.switchEnabledVariableName;
-		sbad.VariableValue = this.switchEnabled;
+		SetBoolActionData switchValue = new SetBoolActionData();
+		switchValue.VariableName = this.switchEnabledVariableName;
+		switchValue.VariableValue = this.switchEnabled;
 		
-		Game.EventManager.QueueEvent(MynosActionType.SetBool, sbad, "CharacterSwitchSystem.OnEnableCharacterSwitch");
+		Game.EventManager.QueueEvent(MynosActionType.SetBool, switchValue, "CharacterSwitchSystem.OnEnableCharacterSwitch");
 		Game.EventManager.QueueEvent(MynosEventType.CharacterSwitchEnabled, this.switchEnabled, "CharacterSwitchSystem.OnEnableCharacterSwitch");
 	}
 	

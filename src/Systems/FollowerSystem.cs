@@ -475,7 +475,7 @@ public class FollowerSystem : MynosSystem
 		    Vector3 directionVector = positionPersecutor - positionPersecutee;
 		    Vector3 normDirectionVector = Vector3.Normalize(directionVector);
 
-            Vector3 foardVector = normDirectionVector
+            Vector3 forwardVector = normDirectionVector
                                   * (persecutor.MinimumDistance + persecutorAgent.GetRadius() + persecuteeAgent.GetRadius());
 		    
 		    for (int i = 0; i < 1 + 2*keepDistanceAngleSteps; i++)
@@ -487,7 +487,7 @@ public class FollowerSystem : MynosSystem
                 Quaternion rotation = Quaternion.AngleAxis(rotationAngle, Vector3.up);
 		        
 		        // Calculate vector according to the fixed distance using the rotation of above
-                Vector3 vectorTowardsNextAgentPosition = positionPersecutee + rotation*foardVector;
+                Vector3 vectorTowardsNextAgentPosition = positionPersecutee + rotation*forwardVector;
 
                 List<GameObject> obstruction;
 		        

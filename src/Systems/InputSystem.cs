@@ -178,9 +178,9 @@ public class InputSystem : MynosSystem
 						bool hotspotHit = false;
 						foreach (var hit in hits)
 						{
-							var t = hit.collider.gameObject.GetComponentAtParents<HotspotComponent>();
+							var hotspotComponent = hit.collider.gameObject.GetComponentAtParents<HotspotComponent>();
 
-							if (t != null && t.ReachAbleHotspot && (!hotspotHit || hit.distance < closestHit.distance))
+							if (hotspotComponent != null && hotspotComponent.ReachAbleHotspot && (!hotspotHit || hit.distance < closestHit.distance))
 							{
 								closestHit = hit;
 								hotspotHit = true;

@@ -30,10 +30,10 @@ public class LocalItemInteractionSystem : MynosSystem
 
     private void OnSetWalkToPoint(MynosEvent e)
     {
-        IntIntData ia = (IntIntData) e.EventData;
-        LocalItemComponent item = Game.EntitySystem.GetMynosComponent<LocalItemComponent>(ia.FirstInt);
-        WalkToPointComponent ComponentToPoint = Game.EntitySystem.GetMynosComponent<WalkToPointComponent>(ia.SecondInt);
-        item.WalkToPoint = ComponentToPoint;
+        IntIntData data = (IntIntData) e.EventData;
+        LocalItemComponent item = Game.EntitySystem.GetMynosComponent<LocalItemComponent>(data.FirstInt);
+        WalkToPointComponent walkToPoint = Game.EntitySystem.GetMynosComponent<WalkToPointComponent>(data.SecondInt);
+        item.WalkToPoint = walkToPoint;
     }
 
     private void OnSetLocalItemReachable(MynosEvent e)

@@ -285,8 +285,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
         {
             try
             {
-                string[] arr = { "idle", "run", "walk", "walk", "walk" };
-                if (!CheckIfAnimationIsOtherThan(entityId, arr))
+                string[] animationNames = { "idle", "run", "walk", "walk", "walk" };
+                if (!CheckIfAnimationIsOtherThan(entityId, animationNames))
                 {
                     Game.EventManager.FireImmediately(MynosActionType.PlayAnimationIdle,
                                                                     entityId, "MovementBasicSystem.OnRotateToFinished");
@@ -302,15 +302,15 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
     protected virtual void OnSetPosition(MynosEvent e)
     {
-        IntVector3FData test = (IntVector3FData)e.EventData;
-        var id = test.Int;
+        IntVector3FData data = (IntVector3FData)e.EventData;
+        var id = data.Int;
         StopMovingEntity(id);
     }
 
     protected virtual void OnSetPositionByEntity(MynosEvent e)
     {
-        IntIntData test = (IntIntData)e.EventData;
-        var id = test.FirstInt;
+        IntIntData data = (IntIntData)e.EventData;
+        var id = data.FirstInt;
         StopMovingEntity(id);
     }
 
@@ -387,20 +387,20 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
     protected virtual void OnSkipMoveTo(MynosEvent e)
     {
-        IntVector3FData test = (IntVector3FData)e.EventData;
-        var id = test.Int;
+        IntVector3FData data = (IntVector3FData)e.EventData;
+        var id = data.Int;
         if (movingEntities.ContainsKey(id))
         {
-            Game.EventManager.FireImmediately(MynosActionType.SetPosition, test, "MovementBasicSystem.OnSkipMoveTo");
-            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, test, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosActionType.SetPosition, data, "MovementBasicSystem.OnSkipMoveTo");
+            Game.EventManager.FireImmediately(MynosEventType.DestinationReached, data, "MovementBasicSystem.OnSkipMoveTo");
             Game.EventManager.FireImmediately(MynosEventType.HasStopped, id, "MovementBasicSystem.OnSkipMoveTo");
         }
     }
 
     private void OnSkipMoveToWithoutNav(MynosEvent e)
     {
-        IntFloatVector3FData test = (IntFloatVector3FData)e.EventData;
-        var id = test.Int;
+        IntFloatVector3FData data = (IntFloatVector3FData)e.EventData;
+        var id = data.Int;
         if (movingEntities.ContainsKey(id))
         {
             IntVector3FData d = new IntVector3FData();
@@ -414,8 +414,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
     protected virtual void OnSkipMoveTowardsEntity(MynosEvent e)
     {
-        IntIntData test = (IntIntData)e.EventData;
-        var id = test.FirstInt;
+        IntIntData data = (IntIntData)e.EventData;
+        var id = data.FirstInt;
         if (movingEntities.ContainsKey(id))
         {
             IntVector3FData d = new IntVector3FData();
@@ -429,8 +429,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
     protected virtual void OnSkipMoveTowardsEntityWithoutNav(MynosEvent e)
     {
-        IntIntFloatData test = (IntIntFloatData)e.EventData;
-        var id = test.FirstInt;
+        IntIntFloatData data = (IntIntFloatData)e.EventData;
+        var id = data.FirstInt;
         if (movingEntities.ContainsKey(id))
         {
             IntVector3FData d = new IntVector3FData();
@@ -478,17 +478,17 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
 
         if (movingEntities.ContainsKey(id))
         {
-            IntFloatVector3FData testOld = movingEntities[id];
-            testOld.Float = speed;
-            testOld.Vector3F = destination;
-            movingEntities[id] = testOld;
+            IntFloatVector3FData movingData = movingEntities[id];
+            movingData.Float = speed;
+            movingData.Vector3F = destination;
+            movingEntities[id] = movingData;
             // ^ note: this could be done in the loop over movingEntities,
             // but the current construction allows the use of existing methods
         }
         else
         {
-            IntFloatVector3FData test = new IntFloatVector3FData(id, speed, destination);
-            movingEntities.Add(id, test);
+            IntFloatVector3FData movingData = new IntFloatVector3FData(id, speed, destination);
+            movingEntities.Add(id, movingData);
         }
 
         if (!movedEntities.Contains(id))
@@ -496,9 +496,9 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             movedEntities.Add(id);
         }
 
-        float mvedDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
+        float flatDist = (new Vector2(startPosition.X, startPosition.Z) - new Vector2(destination.X, destination.Z)).magnitude;
         Quaternion lookRotation = currentEntity.transform.rotation;
-        if (mvedDist >= .01f) // no need to play a step animation for something that doesn't move, nor to turn it: there is no direction on the ground
+        if (flatDist >= .01f) // no need to play a step animation for something that doesn't move, nor to turn it: there is no direction on the ground
         {
             Game.EventManager.QueueEvent(MynosEventType.IsMoving, id, "MovementBasicSystem.MoveEntity");
             lookRotation = Quaternion.LookRotation(destination.ToUnityVector() - currentEntity.transform.position, currentEntity.transform.up);
@@ -574,8 +574,8 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
             rotatingEntities.Add(entityId, rotationData);
         }
         
-        string[] arr = { "idle", "run", "walk" };
-        if (!CheckIfAnimationIsOtherThan(entityId, arr) && Mathf.Abs(difference) > 0.01f)
+        string[] animationNames = { "idle", "run", "walk" };
+        if (!CheckIfAnimationIsOtherThan(entityId, animationNames) && Mathf.Abs(difference) > 0.01f)
         {
             string animationToPlay = "walk";
             if (difference > 0)
@@ -596,7 +596,7 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
     private bool CheckIfAnimationIsOtherThan(int id, string[] animationNames)
     {
         UnityEngine.Animation animation = null;
-        bool stopAnim = false;
+        bool otherIsPlaying = false;
 
         try
         {
@@ -622,9 +622,9 @@ public class MovementBasicSystem : MynosSystem, IMovementSystem
                 {
                     result &= (!state.name.Equals(anim));
                 }
-                stopAnim |= (result);
+                otherIsPlaying |= (result);
             }
         }
-        return stopAnim;
+        return otherIsPlaying;
     }
 }
